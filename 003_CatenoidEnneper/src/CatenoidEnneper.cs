@@ -1,0 +1,119 @@
+using System;
+using WeierstrassMinimalSurface;
+using ValrilixMath;
+using ValrilixCSharp;
+
+namespace CatenoidEnneper
+{
+    public class CatenoidEnneper : Controller
+    {
+        protected override void ManageInputs()
+        {
+            Index1 = AddInput("Index1", ValriLixTypes.number, UpdateMethod.everyFrame);
+            Index2 = AddInput("Index2", ValriLixTypes.number, UpdateMethod.everyFrame);
+            UCount = AddInput("UCount", ValriLixTypes.number, UpdateMethod.threadSafe);
+            VCount = AddInput("VCount", ValriLixTypes.number, UpdateMethod.threadSafe);
+            Umin = AddInput("Umin", ValriLixTypes.number, UpdateMethod.threadSafe);
+            Umax = AddInput("Umax", ValriLixTypes.number, UpdateMethod.threadSafe);
+            Vmin = AddInput("Vmin", ValriLixTypes.number, UpdateMethod.threadSafe);
+            Vmax = AddInput("Vmax", ValriLixTypes.number, UpdateMethod.threadSafe);
+            AA = AddInput("AA", ValriLixTypes.number, UpdateMethod.threadSafe);
+            Exponent = AddInput("Exponent", ValriLixTypes.number, UpdateMethod.threadSafe);
+            AFP = AddInput("AFP", ValriLixTypes.number, UpdateMethod.threadSafe);
+        }
+        protected override void ManageOutputs()
+        {
+            AddOutput(ValrilixCSharp.ValriLixTypes.point);
+        }
+        public override void Update()
+        {
+            // Inputs count grid points, so one less gives the patch count the base class is built
+            // with; a UCount of 10 gives 9 patches.
+            int a = (int)UCount.GetValueAsDouble() - 1;
+            int b = (int)VCount.GetValueAsDouble() - 1;
+            // The surface is rebuilt on each thread-safe update, so every parameter is set again
+            // before Run.
+            MS = new CatenoidEnneper_Minimal(a, b);
+            MS.Umin = Umin.GetValueAsDouble();
+            MS.Umax = Umax.GetValueAsDouble();
+            MS.Vmin = Vmin.GetValueAsDouble();
+            MS.Vmax = Vmax.GetValueAsDouble();
+            MS.AFP = AFP.GetValueAsDouble();
+            MS.exponent = (int)Exponent.GetValueAsDouble();
+            MS.aa = AA.GetValueAsDouble();
+            MS.Run();
+        }
+        public override Vector3D VectorOutput()
+        {
+            // Indices are one-based on the input side; Index1 of 1 reads grid entry 0.
+            return MS.Result((int)Index1.GetValueAsDouble() - 1, (int)Index2.GetValueAsDouble() - 1);
+
+        }
+    }
+    class CatenoidEnneper_Minimal : MinimalSurface
+    {
+        public CatenoidEnneper_Minimal(int uPatchCount, int vPatchCount) : base(uPatchCount, vPatchCount) 
+        {
+            AFP = 0.0;
+            canShowConjugateSurface = true;
+        }
+        protected override Complex DomainGrid(double u, double v)
+        {
+            Complex ans;
+            // Exp maps the u range to a radius, so the grid covers an annulus around the origin: u
+            // from -1 to 1 spans radii of about 0.37 to 2.72.
+            double p = Math.Exp(u);
+            ans = new Complex(p * Math.Cos(v), p * Math.Sin(v));
+            return ans;
+        }
+        protected override Complex Gauss(Complex z)
+        {
+
+            Complex ans = new Complex(a * z.re, a * z.im);
+            ans.AssignPow(ans, (double)ex);
+            ans += q1 ;
+            ans *= r1 ;
+            // Dividing by z is defined because DomainGrid never yields zero, as exp(u) is always
+            // positive.
+            ans /= z;
+
+            return ans;
+        }
+        protected override Complex HPrime(Complex z)
+        {
+            return Gauss(z) * r2;
+        }
+        protected override Complex GaussTimesHPrime(Complex z)
+        {
+            Complex ans = Gauss(z);
+            ans *= ans;
+            // Because HPrime is Gauss times r2, this is Gauss squared times r2.
+            return ans *r2;
+
+        }
+
+        protected override Complex GaussInverseTimesHPrime(Complex z)
+        {
+            // Gauss times r2 divided by Gauss leaves only r2, so this stays constant.
+            return new Complex(r2, 0);
+        }
+        protected override ComplexVector3D GetCenter()
+        {
+            
+            // The centre is the grid entry at half of each count, rounded down.
+            ComplexVector3D center = new ComplexVector3D(HelperArray[(int)Math.Floor(Ucount/2.0),(int)Math.Floor(Vcount/2.0)]);
+            return center;
+        }
+        protected override void RedoConstants()
+        {
+            base.RedoConstants();
+            ex = exponent;
+            a = aa;
+            r1 = 1 / (3.0 + a * a);
+            // With aa of 1 and exponent 2, this gives 0.4 / 2 = 0.2.
+            r2 = .4 / ((1.0 + a * a * (double)ex / 2.0));
+            q1 = new Complex(-3.0 + a, 0);
+        }
+
+    }
+}

@@ -1,0 +1,75 @@
+using ValrilixCSharp;
+using ValrilixMath;
+using System;
+using WeierstrassMinimalSurface;
+
+namespace CostaHoffmanMeeks
+{
+    /// <summary>
+    /// Controller exposing the surface as a constructed shape; Update rebuilds the whole surface
+    /// and VectorOutput reads points from it.
+    /// </summary>
+    public class CostaHoffmanMeeks : Controller
+    {
+        protected override void ManageInputs()
+        {
+            //***********************************
+            //  Weierstrass 
+            //***********************************
+            Index1 = this.AddInput("Index1", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.ShapeRebuildRequired);
+            // The three indices address one point of the result, so changing them forces a shape
+            // rebuild.
+            Index2 = this.AddInput("Index2", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.ShapeRebuildRequired);
+            Index3 = this.AddInput("Index3", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.ShapeRebuildRequired);
+            Umin = this.AddInput("Umin", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+            Umax = this.AddInput("Umax", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+            Ucount = this.AddInput("UCount", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+            Vcount = this.AddInput("VCount", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+            AFP = this.AddInput("AFP", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+            Exponent = this.AddInput("Exponent", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+            LRP = this.AddInput("LRP", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+        }
+
+        protected override void ManageOutputs()
+        {
+            AddOutput(ValriLixTypes.ConstructedShape);
+        }
+
+        public override void Update()
+        {
+            //***********************************
+            //  Weierstrass 
+            //***********************************
+
+            int vpc = (int)Ucount.GetValueAsDouble() - 1;
+            // Counts are points per direction, so patches are one fewer: UCount 21 gives 20
+            // patches.
+            int hpc = (int)Vcount.GetValueAsDouble() - 1;
+
+            // A new surface object is built on every update, so no state carries over between
+            // runs.
+            MS = new CostaHoffmanMeeks_Minimal(vpc, hpc);
+
+            MS.Umin = Umin.GetValueAsDouble();
+            MS.Umax = Umax.GetValueAsDouble();
+            MS.AFP = AFP.GetValueAsDouble();
+            // Exponent and LRP are truncated to int; a value of 2.9 becomes 2.
+            MS.exponent = (int)Exponent.GetValueAsDouble();
+            MS.lrp = (int)LRP.GetValueAsDouble();
+            MS.Run();
+        }
+
+        /// <summary>
+        /// Inputs are one-based, so Index 1 maps to array index 0.
+        /// </summary>
+        public override Vector3D VectorOutput()
+        {
+            //***********************************
+            //  Weierstrass 
+            //***********************************
+
+            return (Vector3D)MS.Result((int)Index1.GetValueAsDouble() - 1, (int)Index2.GetValueAsDouble() - 1, (int)Index3.GetValueAsDouble() - 1);
+        }
+
+    }
+}

@@ -1,0 +1,52 @@
+using ValrilixCSharp;
+using ValrilixMath;
+
+namespace DoublyPeriodicJD
+{
+    /// <summary>
+    /// Exposes the surface as a plug-in: three index inputs pick one point, the rest set up the
+    /// surface on Update.
+    /// </summary>
+    public class DoublyPeriodicJD : Controller
+    {
+        protected override void ManageInputs()// This manages the inputs
+        {
+            // Only the index inputs trigger an update when changed; grid and shape inputs are read
+            // on the next Update.
+            Index1 = AddInput("Index1", ValriLixTypes.DOUBLE, UpdateMethod.UPDATE_AFTER_CHANGED);
+            Index2 = AddInput("Index2", ValriLixTypes.DOUBLE, UpdateMethod.UPDATE_AFTER_CHANGED);
+            Index3 = AddInput("Index3", ValriLixTypes.DOUBLE, UpdateMethod.UPDATE_AFTER_CHANGED);
+            Umin = AddInput("Umin", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
+            Ucount = AddInput("UCount", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
+            Vcount = AddInput("VCount", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
+            Copies = AddInput("Copies", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
+            AA = AddInput("AA", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
+            AFP = AddInput("AFP", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
+        }
+
+        protected override void ManageOutputs()// Manages the expected outputs
+        {
+            AddOutput(ValriLixTypes.VECTOR3D);
+        }
+
+        public override void Update()
+        {
+            // Counts are read as point counts and passed on less one as patch counts, so 11 points
+            // give 10 patches.
+            int ucount = (int)Ucount.GetValueAsDouble() - 1;
+            int vcount = (int)Vcount.GetValueAsDouble() - 1;
+            MS = new DoublyPeriodicJD_Minimal(ucount, vcount);
+            MS.Umin = Umin.GetValueAsDouble();
+            MS.aa = AA.GetValueAsDouble();
+            MS.AFP = AFP.GetValueAsDouble();
+            MS.Copies = (int)Copies.GetValueAsDouble();
+            MS.Run();
+        }
+
+        public override Vector3D VectorOutput()
+        {
+            // Inputs are 1-based and Result takes 0-based indices, so Index1 = 1 reads element 0.
+            return MS.Result((int)Index1.GetValueAsDouble() - 1, (int)Index2.GetValueAsDouble() - 1, (int)Index3.GetValueAsDouble() - 1);
+        }
+    }
+}

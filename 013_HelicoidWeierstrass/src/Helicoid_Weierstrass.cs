@@ -1,0 +1,71 @@
+using System;
+using ValrilixCSharp;
+using ValrilixMath;
+using WeierstrassMinimalSurface;
+
+namespace Helicoid_Weierstrass
+{
+    public partial class Helicoid_Weierstrass:Controller
+    {
+        protected override void ManageInputs()
+        {
+            Index1 = AddInput("Index1", ValriLixTypes.Double, UpdateMethod.Bang);
+            Index2 = AddInput("Index2", ValriLixTypes.Double, UpdateMethod.Bang);
+            Umin = AddInput("Umin", ValriLixTypes.Double, UpdateMethod.Default);
+            Umax = AddInput("Umax", ValriLixTypes.Double, UpdateMethod.Default);
+            Vmin = AddInput("Vmin", ValriLixTypes.Double, UpdateMethod.Default);
+            Vmax = AddInput("Vmax", ValriLixTypes.Double, UpdateMethod.Default);
+            Ucount = AddInput("UCount", ValriLixTypes.Double, UpdateMethod.Default);
+            Vcount = AddInput("VCount", ValriLixTypes.Double, UpdateMethod.Default);
+            AFP = AddInput("AFP", ValriLixTypes.Double, UpdateMethod.Default);
+        }
+
+        protected override void ManageOutputs()
+        {
+            AddOutput(ValriLixTypes.Vector);//0
+        }
+
+        public override void Update()
+        {
+            // Point counts become patch counts: n grid points span n - 1 patches, so UCount = 10
+            // gives 9 patches. The cast truncates toward zero.
+            int uCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vCount = (int)Vcount.GetValueAsDouble() - 1;
+            // A fresh surface is built on every update, so Result always reads the grid from the
+            // latest Run.
+            MS = new Helicoid_Weierstrass_Minimal(uCount, vCount);
+            MS.Umin = Umin.GetValueAsDouble();MS.Umax = Umax.GetValueAsDouble();
+            MS.Vmin = Vmin.GetValueAsDouble();MS.Vmax = Vmax.GetValueAsDouble();
+            MS.AFP = AFP.GetValueAsDouble();
+            MS.Run();
+        }
+
+
+        public override Vector3D VectorOutput()
+        {
+            // Indices are 1-based on input and shifted to 0-based; Index1 = 1 reads the first grid
+            // point.
+            return MS.Result((int)Index1.GetValueAsDouble()-1, (int)Index2.GetValueAsDouble()-1);
+        }
+    }
+
+    internal class Helicoid_Weierstrass_Minimal:MinimalSurface
+    {
+        public Helicoid_Weierstrass_Minimal(int upatchcount, int vpatchcount)
+            : base(upatchcount, vpatchcount)
+        {
+            canShowConjugateSurface = true;
+        }
+        protected override Complex Gauss(Complex z)
+        {
+            // With Gauss map e^z and constant height differential i below, the Weierstrass data
+            // give the helicoid.
+            return z.Exponential();
+        }
+
+        protected override Complex HPrime(Complex z)
+        {
+            return new Complex(0, 1);
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using ValrilixCSharp;
+using ValrilixMath;
+
+namespace Riemann
+{
+    public class Riemann: Controller
+    {
+
+        #region ParaGUI methods
+        #region inputmanagement
+
+        protected override void ManageInputs()
+        {
+            // The three index inputs only select an output point and trigger light updates; the
+            // rest rebuild the surface.
+            Index1 = AddInput("Index1", ValriLixTypes.INT, UpdateMethod.LIGHT);
+            Index2 = AddInput("Index2", ValriLixTypes.INT, UpdateMethod.LIGHT);
+            Index3 = AddInput("Index3", ValriLixTypes.INT, UpdateMethod.LIGHT);
+            Vmax = AddInput("Vmax", ValriLixTypes.INT, UpdateMethod.HEAVY);
+            Ucount = AddInput("UCount", ValriLixTypes.INT, UpdateMethod.HEAVY);
+            Vcount = AddInput("VCount", ValriLixTypes.INT, UpdateMethod.HEAVY);
+            Copies = AddInput("Copies", ValriLixTypes.INT, UpdateMethod.HEAVY);
+            AFP = AddInput("AFP", ValriLixTypes.INT, UpdateMethod.HEAVY);           
+            AA = AddInput("AA", ValriLixTypes.INT, UpdateMethod.HEAVY);
+        }
+        #endregion
+        protected override void ManageOutputs()
+        {
+            AddOutput(ValriLixTypes.SURF);
+        }
+        #endregion
+        public override void Update() 
+        {
+            // The user enters point counts; the surface works in patch counts, one fewer than
+            // points per direction.
+            int ucount = (int)Ucount.GetValueAsDouble()-1;
+            int vcount = (int)Vcount.GetValueAsDouble()-1;
+
+
+            // A fresh surface is built on every heavy update, so all parameters are set again
+            // before Run.
+            MS = new Riemann_Minimal(ucount,vcount);
+            MS.Copies = (int)Copies.GetValueAsDouble();
+            MS.Vmax = Vmax.GetValueAsDouble();
+            MS.AFP = AFP.GetValueAsDouble();
+            MS.AA = AA.GetValueAsDouble();
+            // The v range is kept symmetric about zero, so only Vmax is exposed as an input.
+            MS.Vmin = -MS.Vmax;
+           
+            MS.Run();
+            
+        }
+        public override Vector3D VectorOutput() 
+        {
+            // Index inputs count from one while Result expects zero-based indices.
+            return MS.Result((int)Index1.GetValueAsDouble()-1,(int) Index2.GetValueAsDouble()-1, (int)Index3.GetValueAsDouble()-1); 
+        }
+
+    }
+}

@@ -1,0 +1,34 @@
+namespace SurfaceOptimization
+{
+    internal class TwoPointsLine
+    {
+        private Point3 _startPoint;
+        private Point3 _endPoint;
+        private Point3 _normal;
+
+        public TwoPointsLine(Point3 pointA, Point3 pointB)
+        {
+            _startPoint = pointA;
+            _endPoint = pointB;
+            // Unit direction, so a and c below are 1 and denom equals 1 minus the squared cosine
+            // between the lines.
+            _normal = (_endPoint - _startPoint).Normalize();
+        }
+
+        public Point3 ClosestPoint(TwoPointsLine otherLine)
+        {
+            var r = _startPoint - otherLine._startPoint;
+            var a = Point3.Dot(_normal, _normal);
+            var b = Point3.Dot(_normal, otherLine._normal);
+            var c = Point3.Dot(otherLine._normal, otherLine._normal);
+            var f = Point3.Dot(_normal, r);
+            var e = Point3.Dot(otherLine._normal, r);
+            var denom = a*c - b*b;
+            // Zero only for exactly parallel lines.
+            if (denom == 0) return null;
+            
+            var s = (b*e - c*f)/denom;
+            return _startPoint + s*_normal;
+        }
+    }
+}

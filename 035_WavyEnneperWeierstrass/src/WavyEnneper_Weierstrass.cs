@@ -1,0 +1,52 @@
+using ValrilixCSharp;
+
+namespace WavyEnneper_Weierstrass {
+    public partial class WavyEnneper_Weierstrass :Controller {
+        protected override void ManageInputs() {
+            Index1 =AddInput("Index1", ValriLixTypes.Number, UpdateMethod.SetValue);
+            Index2 =AddInput("Index2", ValriLixTypes.Number, UpdateMethod.SetValue);
+            Umin =AddInput("Umin", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            Umax =AddInput("Umax", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            Vmin =AddInput("Vmin", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            Vmax =AddInput("Vmax", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            Ucount =AddInput("UCount", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            Vcount =AddInput("VCount", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            BB =AddInput("BB", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            CC =AddInput("CC", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            Exponent =AddInput("Exponent", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            HigherExponent =AddInput("HigherExponent", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            AFP =AddInput("AFP", ValriLixTypes.Number, UpdateMethod.PatientChange);
+        }
+        protected override void ManageOutputs() {
+            AddOutput(ValriLixTypes.Point);
+        }
+        public override void Update() {
+            // Grid counts arrive as point counts and are passed on as patch counts, so 11 points
+            // give 10 patches; a count below 1 gives a negative patch count.
+            var _ucount = (int)Ucount.GetValueAsDouble() - 1;
+            var _vcount = (int)Vcount.GetValueAsDouble() - 1;
+            // A fresh surface is built on every update, so results from earlier inputs never carry
+            // over.
+            MS =new WavyEnneper_Weierstrass_Minimal(_ucount, _vcount);
+            MS.Umin =Umin.GetValueAsDouble();
+            MS.Umax =Umax.GetValueAsDouble();
+            MS.Vmin =Vmin.GetValueAsDouble();
+            MS.Vmax =Vmax.GetValueAsDouble();
+            // HigherExponent is assigned here and again below; both read the same input, so the
+            // order has no effect.
+            MS.higherExponent =(int)HigherExponent.GetValueAsDouble();
+            MS.bb =BB.GetValueAsDouble();
+            MS.cc =CC.GetValueAsDouble();
+            // Exponents are truncated toward zero, so 2.9 becomes 2.
+            MS.exponent =(int)Exponent.GetValueAsDouble();
+            MS.higherExponent =(int)HigherExponent.GetValueAsDouble();
+            MS.AFP =AFP.GetValueAsDouble();
+            MS.Run(); 
+        }
+        public override ValrilixMath.Vector3D VectorOutput() {
+            // Indices are 1-based for the user and shifted to 0-based here; Update must have run
+            // first or MS is null.
+            return MS.Result( (int)Index1.GetValueAsDouble() - 1,  (int)Index2.GetValueAsDouble() - 1); 
+        }
+    }
+}
