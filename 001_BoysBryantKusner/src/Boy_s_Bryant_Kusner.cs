@@ -5,15 +5,18 @@ namespace Boy_s_Bryant_Kusner
 {
     public class Boy_s_Bryant_Kusner : ValrilixCSharp.Controller
     {
+        Input U, V, AA;
+        double aa;
+        Complex One_C, I_C;
         protected override void ManageInputs( )
         {
-            U = AddInput( "U", ValriLixTypes.DOUBLE, UpdateMethod.TIME );
-            V = AddInput( "V", ValriLixTypes.DOUBLE, UpdateMethod.TIME );
-            AA = AddInput( "AA", ValriLixTypes.DOUBLE, UpdateMethod.CALL );
+            U = AddInput( "U", ValriLixTypes.Scalar, UpdateMethod.Always );
+            V = AddInput( "V", ValriLixTypes.Scalar, UpdateMethod.Always );
+            AA = AddInput( "AA", ValriLixTypes.Scalar, UpdateMethod.ByController );
         }
         protected override void ManageOutputs( )
         {
-            AddOutput( ValriLixTypes.VECTOR );
+            AddOutput( ValriLixTypes.Vector );
         }
         public override void Update( )
         {

@@ -5,6 +5,8 @@ namespace Enneper_Cartesian
 {
     public class Enneper_Cartesian : Controller
   {
+    Input U, V, aa, bb, cc;
+    double AA, BB, CC, u, v;
     private static Complex AplusZW(double a, Complex z, Complex w)
     {
       Complex A = new Complex(a, 0.0);
@@ -13,15 +15,15 @@ namespace Enneper_Cartesian
 
     protected override void ManageInputs()
     {
-      U = AddInput("U", ValriLixTypes.Number, UpdateMethod.WhenChanged);
-      V = AddInput("V", ValriLixTypes.Number, UpdateMethod.WhenChanged);
-      aa = AddInput("AA", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-      bb = AddInput("BB", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-      cc = AddInput("CC", ValriLixTypes.Number, UpdateMethod.OnUpdate);
+      U = AddInput("U", ValriLixTypes.Scalar, UpdateMethod.Always);
+      V = AddInput("V", ValriLixTypes.Scalar, UpdateMethod.Always);
+      aa = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+      bb = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
+      cc = AddInput("CC", ValriLixTypes.Scalar, UpdateMethod.ByController);
     }
     protected override void ManageOutputs()
     {
-      AddOutput(ValriLixTypes.ValriLixVector);
+      AddOutput(ValriLixTypes.Vector);
     }
     
     /// <summary>
