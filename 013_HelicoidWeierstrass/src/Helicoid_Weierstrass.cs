@@ -7,17 +7,19 @@ namespace Helicoid_Weierstrass
 {
     public partial class Helicoid_Weierstrass:Controller
     {
+        Input Index1, Index2, Umin, Umax, Vmin, Vmax, Ucount, Vcount, AFP;
+        Helicoid_Weierstrass_Minimal MS;
         protected override void ManageInputs()
         {
-            Index1 = AddInput("Index1", ValriLixTypes.Double, UpdateMethod.Bang);
-            Index2 = AddInput("Index2", ValriLixTypes.Double, UpdateMethod.Bang);
-            Umin = AddInput("Umin", ValriLixTypes.Double, UpdateMethod.Default);
-            Umax = AddInput("Umax", ValriLixTypes.Double, UpdateMethod.Default);
-            Vmin = AddInput("Vmin", ValriLixTypes.Double, UpdateMethod.Default);
-            Vmax = AddInput("Vmax", ValriLixTypes.Double, UpdateMethod.Default);
-            Ucount = AddInput("UCount", ValriLixTypes.Double, UpdateMethod.Default);
-            Vcount = AddInput("VCount", ValriLixTypes.Double, UpdateMethod.Default);
-            AFP = AddInput("AFP", ValriLixTypes.Double, UpdateMethod.Default);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umax = AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmin = AddInput("Vmin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmax = AddInput("Vmax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()
