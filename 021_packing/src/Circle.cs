@@ -47,10 +47,9 @@ namespace packing
             double rr = c1.radius + c2.radius;
 
 
-            // Triggers when the squared distance is below rr² − gap², and the push then aims at rr
-            // + gap. For radii 1 and 1, gap 0 and distance 1.5, t = 0.5, so each circle moves 0.25
-            // apart.
-            double diff = r2 - (rr * rr - gap*gap);
+            // Triggers when the distance is below rr + gap, and the push then aims at rr + gap. For
+            // radii 1 and 1, gap 0 and distance 1.5, t = 0.5, so each circle moves 0.25 apart.
+            double diff = r2 - (rr + gap) * (rr + gap);
             if (diff < 0)
             {
                 double t = gap + rr - Math.Sqrt(r2);

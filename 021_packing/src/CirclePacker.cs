@@ -48,8 +48,8 @@ namespace packing
         {
             List<Circle> sorted = new List<Circle>(circles);
             sorted.Sort(RadiusCompare);
-            minRadius = sorted[0].Radius;
-            maxRadius = sorted[sorted.Count - 1].Radius;
+            maxRadius = sorted[0].Radius;
+            minRadius = sorted[sorted.Count - 1].Radius;
         }
 
         /// <summary>

@@ -48,11 +48,11 @@ namespace packing{
 
             if (forces.Count > 0)
             {
-                // Sorting ascending lets the first and last entries give the minimum and maximum
+                // Sorting descending lets the first and last entries give the maximum and minimum
                 // strength used when scaling each pull.
                 forces.Sort(Force.CompareStrenght);
-                minForce = forces[0].amount;
-                maxForce = forces[forces.Count - 1].amount;
+                maxForce = forces[0].amount;
+                minForce = forces[forces.Count - 1].amount;
             }
         }
         void CalculateForce(Circle c, Force f)
@@ -94,8 +94,8 @@ namespace packing{
 
         public override void Run(int maximumIteration)
         {
-            // Nothing runs unless there are at least as many circles as requested neighbours.
-            if(circles.Count >= _numNeighbours)
+            // Nothing runs unless there are more circles than requested neighbours.
+            if(circles.Count > _numNeighbours)
             {
                 for (int i = 0; i < maximumIteration; i++)
                 {
