@@ -92,11 +92,11 @@ namespace Tests
         [InlineData(2)]
         [InlineData(3)]
         [InlineData(4)]
-        public void RectanglesStayInsideTheirBinsWithoutOverlap(int algorithm)
+        public void RectanglesStayInsideTheirBinsAtLeastMinDistanceApart(int algorithm)
         {
             float[,] s = { { 4, 3 }, { 6, 2 }, { 3, 5 }, { 5, 5 }, { 2, 2 }, { 7, 1 }, { 2, 6 }, { 4, 4 }, { 1, 1 }, { 11, 1 } };
             int n = s.GetLength(0);
-            var p = new RectanglePacker { Algorithm = algorithm, BinDistance = 2 };
+            var p = new RectanglePacker { Algorithm = algorithm, BinDistance = 2, MinDistance = 1 };
             for (int i = 0; i < n; i++)
                 p.LoadRectangle(s[i, 0], s[i, 1]);
             p.StartPacking(10, 8, 100, 50, 0);
@@ -109,8 +109,9 @@ namespace Tests
                 bins[i] = (int)Math.Floor((c[i].X - 100) / 12);
                 Assert.InRange(c[i].X - 100 - 12 * bins[i], 0, 10 - s[i, 0]);
                 Assert.InRange(c[i].Y - 50, 0, 8 - s[i, 1]);
+                // At least MinDistance apart.
                 for (int j = 0; j < i; j++)
-                    Assert.False(c[i].X < c[j].X + s[j, 0] && c[j].X < c[i].X + s[i, 0] && c[i].Y < c[j].Y + s[j, 1] && c[j].Y < c[i].Y + s[i, 1]);
+                    Assert.False(c[i].X < c[j].X + s[j, 0] + 1 && c[j].X < c[i].X + s[i, 0] + 1 && c[i].Y < c[j].Y + s[j, 1] + 1 && c[j].Y < c[i].Y + s[i, 1] + 1);
             }
             // 104 units of area do not fit one 80-unit bin.
             Assert.True(bins.Max() >= 1);

@@ -29,7 +29,7 @@ namespace packing
 
         /// <summary>
         /// MinDistance must be set before loading, because half of it is added to each side. With w
-        /// = 10 and MinDistance = 2 the stored width is 11. Negative sizes are clamped to 0.
+        /// = 10 and MinDistance = 2 the stored width is 12. Negative sizes are clamped to 0.
         /// </summary>
         public void LoadRectangle(float w, float h)
         {
@@ -42,7 +42,7 @@ namespace packing
             {
                 h = 0;
             }
-            rec = new Rectangle(w + .5f * MinDistance, h + .5f * MinDistance);
+            rec = new Rectangle(w + MinDistance, h + MinDistance);
             rectangles.Add(rec);
             rec.ID = rectangles.Count-1;
         }
