@@ -6,23 +6,31 @@ namespace ConstantCurvature
 {
     public partial class ConstantCurvature : Controller
     {
+        Input aa, bb, cc, dd, ee, tResolution, tMin, tMax, tParam;
+        double kappa, b, c, d, e, tmin, tmax;
+        int tr, exampleNumber;
+        bool needsNewArray;
+        Vector3D startPoint, P, T, N, B;
+        Vector3D[] initialFrenet, repere, pointSet, helperFrame;
+        Vector3D dT1, dN1, dB1, dT2, dN2, dB2, dT3, dN3, dB3, dT4, dN4, dB4, Vvv;
+
         protected override void ManageInputs()
         {
-            aa = AddInput("AA", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            bb = AddInput("BB", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            cc = AddInput("CC", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            dd = AddInput("DD", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            ee = AddInput("EE", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            tResolution = AddInput("Resolution", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            tMin = AddInput("Min", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            tMax = AddInput("Max", ValriLixTypes.NUMERIC, UpdateMethod.UPDATE);
-            tParam = AddInput("T", ValriLixTypes.NUMERIC, UpdateMethod.CLOCK);
+            aa = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            bb = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            cc = AddInput("CC", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            dd = AddInput("DD", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            ee = AddInput("EE", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            tResolution = AddInput("Resolution", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            tMin = AddInput("Min", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            tMax = AddInput("Max", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            tParam = AddInput("T", ValriLixTypes.Scalar, UpdateMethod.Always);
             needsNewArray = true;
         }
 
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.VECTOR);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()

@@ -17,6 +17,13 @@ namespace ConstCurvOneHelicoids
 {
     public partial class ConstCurvOneHelicoids : Controller
     {
+        Input U, V, aa, hh, umin, umax, ucount;
+        double AA, HH, Umin, Umax, DU;
+        int Ucount, tr;
+        bool needsNewArray, in2ndMorph;
+        Vector3D startPoint;
+        Vector3D[] TransversCurve;
+
         // the definition of the generating and helical curves has two independent constants - 
         // currently implemented as fields AA and HH 
         // The method findUmax() finds a value Umax such that points u,v with 
@@ -254,18 +261,18 @@ namespace ConstCurvOneHelicoids
         
         protected override void ManageInputs()
         {
-            U = this.AddInput("U", ValriLixTypes.NUMERIC, UpdateMethod.RECALC_OUTPUT);
-            V = this.AddInput("V", ValriLixTypes.NUMERIC, UpdateMethod.RECALC_OUTPUT);
-            aa = this.AddInput("AA", ValriLixTypes.NUMERIC, UpdateMethod.RECALC_ALL);
-            hh = this.AddInput("HH", ValriLixTypes.NUMERIC, UpdateMethod.RECALC_ALL);
-            umin = this.AddInput("Umin", ValriLixTypes.NUMERIC, UpdateMethod.RECALC_ALL);
-            umax = this.AddInput("Umax", ValriLixTypes.NUMERIC, UpdateMethod.RECALC_ALL);
-            ucount = this.AddInput("U count", ValriLixTypes.NUMERIC, UpdateMethod.RECALC_ALL);
+            U = this.AddInput("U", ValriLixTypes.Scalar, UpdateMethod.Always);
+            V = this.AddInput("V", ValriLixTypes.Scalar, UpdateMethod.Always);
+            aa = this.AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            hh = this.AddInput("HH", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            umin = this.AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            umax = this.AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            ucount = this.AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()
         {
-            this.AddOutput(ValriLixTypes.POINT);
+            this.AddOutput(ValriLixTypes.Vector);
         }
         
         public override void Update()
@@ -286,9 +293,9 @@ namespace ConstCurvOneHelicoids
 
             theHCCCurveMaxT = findUmax();
 
-            // When the requested Umax is below the curve limit, the range is widened to the
+            // When the requested Umax is beyond the curve limit, the range is narrowed to the
             // symmetric interval [-limit, limit], and the Umin input is discarded.
-            if (Umax < theHCCCurveMaxT)
+            if (Umax > theHCCCurveMaxT)
             {
                 Umax = theHCCCurveMaxT;
                 Umin = -Umax;

@@ -11,6 +11,8 @@ namespace Enneper_Polar
     /// </summary>
     public class Enneper_Polar : Controller
     {
+        Input U, V, aa, bb, cc;
+        double AA, BB, CC, u, v;
         // the GUI outputs
         // output[0] will be the x value of the point, 
         // output[1] will be the y value of the point, 
@@ -26,16 +28,16 @@ namespace Enneper_Polar
         protected override void ManageInputs()
         {
             ///* Add inputs by setting them equal through AddInput.*/
-            U = AddInput("U", ValriLixTypes.EXPRESSION, UpdateMethod.ON_BOTH);
-            V = AddInput("V", ValriLixTypes.EXPRESSION, UpdateMethod.ON_BOTH);
-            aa = AddInput("AA", ValriLixTypes.EXPRESSION);
-            bb = AddInput("BB", ValriLixTypes.EXPRESSION);
-            cc = AddInput("CC", ValriLixTypes.EXPRESSION, UpdateMethod.ON_BOTH);
+            U = AddInput("U", ValriLixTypes.Scalar, UpdateMethod.Always);
+            V = AddInput("V", ValriLixTypes.Scalar, UpdateMethod.Always);
+            aa = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            bb = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            cc = AddInput("CC", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
         /* Set Outputs */
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.XYZ);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()

@@ -6,6 +6,9 @@ namespace InvertedBoys
 {
     public class InvertedBoys : Controller
     {
+        Input U, V, aa;
+        double afp, COSafp, SINafp, u, v;
+        Complex a, b;
 
 
         // Returns a + z * w as a complex number.
@@ -20,16 +23,16 @@ namespace InvertedBoys
         // Create input slot
         protected override void ManageInputs()
         {
-            U = AddInput("U", ValriLixTypes.DOUBLE, UpdateMethod.ON_NEW_RENDER);
-            V = AddInput("V", ValriLixTypes.DOUBLE, UpdateMethod.ON_NEW_RENDER);
-            aa = AddInput("AA", ValriLixTypes.DOUBLE, UpdateMethod.ON_SWITCH_ON);
+            U = AddInput("U", ValriLixTypes.Scalar, UpdateMethod.Always);
+            V = AddInput("V", ValriLixTypes.Scalar, UpdateMethod.Always);
+            aa = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
 
         // Create output slot
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.VECTOR);
+            AddOutput(ValriLixTypes.Vector);
         }
 
 

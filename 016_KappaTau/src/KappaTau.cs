@@ -40,20 +40,20 @@ namespace KappaTau
 		#region Add inputs
 		protected override void ManageInputs()
 		{
-			tResolution = AddInput("Resolution", ValriLixTypes.Double, UpdateMethod.Update);
-			tMin = AddInput("Min", ValriLixTypes.Double, UpdateMethod.Update);
-			tMax = AddInput("Max", ValriLixTypes.Double, UpdateMethod.Update);
+			tResolution = AddInput("Resolution", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			tMin = AddInput("Min", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			tMax = AddInput("Max", ValriLixTypes.Scalar, UpdateMethod.ByController);
 
-			aa = AddInput("AA", ValriLixTypes.Double, UpdateMethod.Update);
-			bb = AddInput("BB", ValriLixTypes.Double, UpdateMethod.Update);
-			cc = AddInput("CC", ValriLixTypes.Double, UpdateMethod.Update);
-			dd = AddInput("DD", ValriLixTypes.Double, UpdateMethod.Update);
+			aa = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			bb = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			cc = AddInput("CC", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			dd = AddInput("DD", ValriLixTypes.Scalar, UpdateMethod.ByController);
 
 			// T is read only when the output is requested, so changing it reuses the cached frame
 			// array.
-			tParam = AddInput("T", ValriLixTypes.Double, UpdateMethod.Instanteanous);
-			Kappa = AddInput("Kappa", ValriLixTypes.Script, UpdateMethod.Update);
-			Tau = AddInput("Tau", ValriLixTypes.Script, UpdateMethod.Update);
+			tParam = AddInput("T", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Kappa = AddInput("Kappa", ValriLixTypes.Text, UpdateMethod.ByController);
+			Tau = AddInput("Tau", ValriLixTypes.Text, UpdateMethod.ByController);
 		}
 
 		protected override void ManageOutputs ()
@@ -224,6 +224,29 @@ namespace KappaTau
 			return new Vector3D(meanx/numPoints,meany/numPoints,meanz/numPoints);
 		}
 		
+		// Samples the frame at tr+1 evenly spaced t from tmin to tmax, each integrated from the one
+		// before, starting at the origin with the standard frame; the points are then centred.
+		void createFrenetArray(){
+			double h = (tmax-tmin)/tr, ti = tmin;
+			helperFrame[0] = new Vector3D(0,0,0);
+			helperFrame[1] = new Vector3D(1,0,0);
+			helperFrame[2] = new Vector3D(0,1,0);
+			helperFrame[3] = new Vector3D(0,0,1);
+			pointSet[0] = helperFrame[0];
+			for(int k=0; k<tr; k++){
+				for(int j=0; j<4; j++)
+					initialFrenet[j] = helperFrame[j + 4*k];
+				repere = frenetODEstep4(ti,ti+h,initialFrenet,32);
+				for(int j=0; j<4; j++)
+					helperFrame[j + 4*(k+1)] = new Vector3D(repere[j]);
+				pointSet[k+1] = helperFrame[4*(k+1)];
+				ti += h;
+			}
+			startPoint = getCenterOfPoints(pointSet, tr+1);
+			for(int l=0; l<=tr; l++)
+				helperFrame[4*l].AssignMinus(startPoint);
+		}
+
 		bool needsNewArray = true;
 		public Vector3D[] makeRepereMobile(double t){
 			int i = 0;

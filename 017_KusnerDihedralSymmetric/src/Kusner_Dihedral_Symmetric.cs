@@ -6,20 +6,24 @@ namespace Kusner_Dihedral_Symmetric
 {
     public class Kusner_Dihedral_Symmetric : Controller
     {
+        Input U, V, aa, bb;
+        double afp, BB, COSafp, SINafp;
+        int Pp, Qq;
+        Complex a, b;
 
         //The Inputs
         protected override void ManageInputs()
         {
-            U = AddInput("U", ValriLixTypes.Parameter, UpdateMethod.Compile);
-            V = AddInput("V", ValriLixTypes.Parameter, UpdateMethod.Compile);
-            aa = AddInput("AA", ValriLixTypes.Parameter, UpdateMethod.Evert);
-            bb = AddInput("BB", ValriLixTypes.Parameter, UpdateMethod.Evert);
+            U = AddInput("U", ValriLixTypes.Scalar, UpdateMethod.Always);
+            V = AddInput("V", ValriLixTypes.Scalar, UpdateMethod.Always);
+            aa = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            bb = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         //The Outputs
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.Point);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         //This is called when the Inputs change
@@ -66,7 +70,7 @@ namespace Kusner_Dihedral_Symmetric
             // and MINUS must be taken before this step.
             kz_power_Q *= kz;
             r /= kz;
-            Complex NUM = kz_power_Q - r;
+            Complex NUM = kz_power_Q + r;
             Complex DEN = kz_power_Q - r;
             DEN = Complex.ONE_C / (DEN + a);
             Complex PRM1 = Complex.I_C * MINUS;
