@@ -147,6 +147,7 @@ namespace SurfaceOptimization
     }
 }
 
+#if NET20
 namespace System.Runtime.CompilerServices
 {
     /// <summary>
@@ -156,3 +157,4 @@ namespace System.Runtime.CompilerServices
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Method)]
     public sealed class ExtensionAttribute : Attribute { }
 }
+#endif

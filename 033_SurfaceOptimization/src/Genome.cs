@@ -1,0 +1,10 @@
+namespace SurfaceOptimization
+{
+    /// <summary>
+    /// Population member ordered by GenomeComparer.
+    /// </summary>
+    public class Genome
+    {
+        public double Fitness;
+    }
+}
