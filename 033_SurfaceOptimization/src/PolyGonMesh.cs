@@ -1002,7 +1002,7 @@ namespace SurfaceOptimization
             {
                 result.polyList.Add(new SubObject (polyList[index]));
                 
-                if (faceNormals[index] == null)
+                if (index >= faceNormals.Count || faceNormals[index] == null)
                 result.faceNormals.Add( null );
                 else
                 result.faceNormals.Add(new Point3 (faceNormals[index]));
@@ -1028,9 +1028,8 @@ namespace SurfaceOptimization
             for (int ii = 0; ii < numFaces; ii++)
             {
                 polyList.Add(new SubObject(poly.polyList[ii]));
-                // Each face normal is copied into a new Point3, so every face of the source must
-                // already have a normal.
-                faceNormals.Add(new Point3(poly.faceNormals[ii]));
+                // Each face normal is copied into a new Point3; one not yet computed stays null.
+                faceNormals.Add(ii < poly.faceNormals.Count && poly.faceNormals[ii] != null ? new Point3(poly.faceNormals[ii]) : null);
             }
         }
 

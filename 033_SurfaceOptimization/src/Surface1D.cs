@@ -279,13 +279,12 @@ namespace SurfaceOptimization
         }
         
         /// <summary>
-        /// Clamped against the edge count even though it is chosen for vertices, and it reads the
-        /// first face of that edge. The result is 1-based.
+        /// The first face of the vertex, 1-based.
         /// </summary>
         public double GetVertFaceIndex(float index, float count, float u, float v, float w)
         {
-            int safe = GetSafeIndex(index, numEdges);
-            return 1 + poly.edgeList[safe].Elements1[0];
+            int safe = GetSafeIndex(index, numVerts);
+            return 1 + poly.vertList[safe].Elements1[0];
         }
 
         public Point3 GetVertPos(float index, float count, float u, float v, float w)

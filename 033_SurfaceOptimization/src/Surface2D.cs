@@ -858,8 +858,8 @@ namespace SurfaceOptimization
 
             this.vertexList = new List<List<Vertex>>();
 
-            // The grid is filled only when count1 > 2; otherwise vertexList stays empty.
-            if (count1 > 2 && count1 > 2)
+            // The grid is filled only when both counts are above 2; otherwise vertexList stays empty.
+            if (count1 > 2 && count2 > 2)
             {
                 USize = count1;
                 VSize = count2;
@@ -1300,7 +1300,7 @@ namespace SurfaceOptimization
                 if (backLeft != null)
                 {
                     Vertex frontLeft = GetNextVertInV(backLeft);
-                    if (frontLeft != null) quads.Add(new QuadPoly(backLeft, v, frontLeft, backLeft));
+                    if (frontLeft != null) quads.Add(new QuadPoly(backLeft, v, frontRight, frontLeft));
                 }
             }
 

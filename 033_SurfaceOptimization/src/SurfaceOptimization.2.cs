@@ -120,9 +120,9 @@ namespace SurfaceOptimization
         /// </summary>
         public void Reset(int u_count, int v_count, bool offset)
         {
-            // Capacities are only size hints. For a 10x10 grid that is 100 vertices, 200 faces and
-            // 100 of the last slot.
-            this._tri = new PolyGonMesh((u_count * v_count), (2 * (u_count * v_count)), (u_count * v_count));
+            // Each added point builds at most two triangles, and the face count sizes QuadVertices;
+            // the edge and vertex counts are only size hints. For a 10x10 grid that is 200 faces.
+            this._tri = new PolyGonMesh((2 * (u_count * v_count)), (u_count * v_count), (u_count * v_count));
             this.Ucount = u_count;
             this.Vcount = v_count;
             this._2dArrayOfVerts = new int[u_count, v_count];
