@@ -12,8 +12,9 @@ namespace Host
         /// <summary>
         /// quads job rows cols [Name=value ...] &lt; mesh.obj: reads OBJ vertices (a rows x cols grid
         /// as `surface` prints it, U outer) and "f" lines, or else takes the grid's quads; runs the
-        /// job (planarity, edgelength, direction, surface2d, surface1d, honeycomb) and prints OBJ
-        /// or values.
+        /// job and prints OBJ or values. Options: planarity Error Penalty Wdist Wfair Keep;
+        /// edgelength Iter; direction Face Edge; surface1d Sub Action Normal Global u v w, or Scalar
+        /// for values; surface2d U V Action Global Interp Center w; honeycomb Offset.
         /// </summary>
         static void Quads(string[] args)
         {
@@ -28,10 +29,10 @@ namespace Host
                 if (t.Length > 3 && t[0] == "v") p.Add(new Point3(Num(t[1]), Num(t[2]), Num(t[3])));
                 if (t.Length > 3 && t[0] == "f") faces.Add(t.Skip(1).Select(s => int.Parse(s.Split('/')[0], Inv) - 1).ToArray());
             }
-            PolyGonMesh mesh = Mesh(p, faces.Count > 0 ? faces : GridQuads(rows, cols));
+            PolyGonMesh mesh = QuadMesh(p, faces.Count > 0 ? faces : GridQuads(rows, cols));
             Surface1D s1 = mesh.CreateSurface1D((int)get("Scalar", 1), (int)get("Action", 1), (int)get("Normal", 1), (int)get("Global", 1), (int)get("Sub", 3));
             float u = (float)get("u", 0.5), v = (float)get("v", 0.5), w = (float)get("w", 0);
-            string before = Measure(mesh);
+            string before = QuadReport(mesh);
             switch (args[0])
             {
                 case "planarity":
@@ -64,18 +65,18 @@ namespace Host
                             h.AddPoint(p[i * cols + j].x, p[i * cols + j].y, p[i * cols + j].z, i, j);
                     Console.WriteLine("# triangles " + h.GetNumberOfTriangles()[1]);
                     h.GenerateHexagon();
-                    WriteMesh(h);
+                    WriteQuads(h);
                     return;
                 default:
                     throw new ArgumentException("no job " + args[0]);
             }
             if (s1.Message != "") Console.WriteLine("# " + s1.Message.Trim().Replace("\n", " "));
-            Console.WriteLine("# before: " + before + "; after: " + Measure(s1.poly));
-            WriteMesh(s1.poly);
+            Console.WriteLine("# before: " + before + "; after: " + QuadReport(s1.poly));
+            WriteQuads(s1.poly);
         }
 
         /// <summary>Summed unplanarity of the faces and the shortest and longest edge.</summary>
-        static string Measure(PolyGonMesh m)
+        static string QuadReport(PolyGonMesh m)
         {
             var lengths = Enumerable.Range(0, m.numEdges).Select(e => m.GetEdgeLength(e)).ToList();
             return string.Format(Inv, "unplanarity {0:R}, edge length {1:R} to {2:R}",
@@ -84,7 +85,7 @@ namespace Host
 
         static string Obj(Point3 p) { return Obj(p.x, p.y, p.z); }
 
-        static void WriteMesh(PolyGonMesh m)
+        static void WriteQuads(PolyGonMesh m)
         {
             for (int i = 0; i < m.numVerts; i++)
                 Console.WriteLine(Obj(m.GetVertPos(i)));
@@ -106,7 +107,7 @@ namespace Host
         /// Hands the mesh over as the host does: for each face, each of its edges in turn with both
         /// ends, then the face normal.
         /// </summary>
-        public static PolyGonMesh Mesh(List<Point3> p, List<int[]> faces)
+        public static PolyGonMesh QuadMesh(List<Point3> p, List<int[]> faces)
         {
             var edges = new Dictionary<Tuple<int, int>, int>();
             Func<int, int, int> edge = (a, b) =>
