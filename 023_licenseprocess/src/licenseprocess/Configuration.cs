@@ -1,13 +1,18 @@
+using System;
+
 namespace licenseprocess
 {
     /// <summary>
-    /// Endpoint addresses. Only serverUri is a field. The server-based getters read it on every
-    /// access, so changing it moves all of them.
+    /// Endpoint addresses. The server-based getters read the serverUri field on every access, so
+    /// changing it moves all of them. The environment variables
+    /// VALRILIX_LICENSE_SERVER and VALRILIX_BLOG, when set, replace the server and blog addresses.
     /// </summary>
     class Configuration
     {
-        public static string serverUri = "https://www.licensing-vendor.example";
-        public static string purchaseUri { get { return "http://vendor-blog.example/parametric-array/?page_id=131"; } }
+        public static string serverUri = Setting("VALRILIX_LICENSE_SERVER", "https://www.licensing-vendor.example");
+        public static string sliderUri = Setting("VALRILIX_LICENSE_SERVER", "http://www.licensing-vendor.example") + "/license_manager/demo_slider/";
+        static string blogUri = Setting("VALRILIX_BLOG", "http://vendor-blog.example");
+        public static string purchaseUri { get { return blogUri + "/parametric-array/?page_id=131"; } }
         public static string resetPassLink { get { return serverUri + "/license_manager/ResetPassWord/Request/email/"; } }
         public static string latestVersionLink { get { return serverUri + "/license_manager/CheckUpdate"; } }
         public static string demoLicenseUri { get { return serverUri + "/license_manager/DemoLicense2/"; } }
@@ -19,7 +24,12 @@ namespace licenseprocess
         public static string LicenseDownloadUri { get { return serverUri + "/license_manager/DownloadLicense/"; } }
         public static string LicenseActivateUri { get { return serverUri + "/license_manager/Activate/"; } }
         public static string UpgradeLicenseUri { get { return serverUri + "/license_manager/Upgrade/"; } }
-        public static string feedUrl { get { return "http://vendor-blog.example/parametric-array/?feed=rss2"; } }
+        public static string feedUrl { get { return blogUri + "/parametric-array/?feed=rss2"; } }
         public static string licenseManagerUri { get { return serverUri + "/license_manager/Login/"; } }
+
+        static string Setting(string name, string production)
+        {
+            return Environment.GetEnvironmentVariable(name) ?? production;
+        }
     }
 }

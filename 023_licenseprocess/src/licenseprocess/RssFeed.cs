@@ -54,7 +54,7 @@ namespace licenseprocess
         {
             // Next's upper bound is exclusive, so picture numbers run from 1 to 3, e.g. "slide
             // (2).jpg".
-            return "http://www.licensing-vendor.example/license_manager/demo_slider/slide ("
+            return Configuration.sliderUri + "slide ("
                 + new Random().Next(1, 4).ToString() +").jpg";
         }
 
