@@ -25,7 +25,7 @@ namespace LanlaNex
         public WizardForm()
         {
             ClientSize = new Size(499, 362);
-            var bar = new Panel { Dock = DockStyle.Bottom, Height = BarHeight };
+            var bar = new Panel { Dock = DockStyle.Bottom, Width = ClientSize.Width, Height = BarHeight };
             m_statusLabel.SetBounds(8, 4, 228, 32);
             m_backButton.SetBounds(248, 8, 75, 24);
             m_nextButton.SetBounds(329, 8, 75, 24);
@@ -76,6 +76,7 @@ namespace LanlaNex
             WizardPage next = page.OnWizardNext(i + 1 < m_pages.Count ? m_pages[i + 1] : null);
             if (next != null)
             {
+                m_statusLabel.Text = "";
                 m_shown.Push(next);
                 next.OnSetActive();
             }
