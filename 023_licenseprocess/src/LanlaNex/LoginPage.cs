@@ -13,11 +13,6 @@ namespace LanlaNex
         public class LoginSuccesEventArgs : EventArgs
         {
             public ParaUser user;
-
-            public LoginSuccesEventArgs(ParaUser user)
-            {
-                this.user = user;
-            }
         }
 
         public delegate void LoginSuccessEventHandler(LoginSuccesEventArgs args);
@@ -66,7 +61,7 @@ namespace LanlaNex
             }
             if (LoginSuccessEvent != null)
             {
-                LoginSuccessEvent(new LoginSuccesEventArgs(user));
+                LoginSuccessEvent(new LoginSuccesEventArgs { user = user });
             }
             return following;
         }
