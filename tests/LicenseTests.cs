@@ -82,6 +82,7 @@ namespace Tests
                 Press(form, "Next >");
                 Press(form.startTrialPage, "Start trial");
                 Assert.Empty(events);
+                Assert.False(form.client.demoFileExists());
                 Assert.Same(form.startTrialPage, Shown(form));
                 Assert.Single(Find<Button>(form), b => b.Text == "Next >");
             }
