@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using LanlaNex;
@@ -21,29 +19,15 @@ namespace Tests
     /// </summary>
     public class LicenseTests
     {
-        static readonly string StandIn;
-
         static LicenseTests()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "stubs", "LicenseServer")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            StandIn = Path.Combine(dir, "stubs", "LicenseServer");
-            if (Exe() == null)
-                Process.Start("dotnet", "build \"" + StandIn + "\"").WaitForExit();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Assembly.LoadFrom(Exe()).GetType("LicenseServer.Program").GetMethod("Start").Invoke(null, new object[] { port });
+            LicenseServer.Program.Start(port);
             Environment.SetEnvironmentVariable("VALRILIX_LICENSE_SERVER", "http://127.0.0.1:" + port);
             Environment.SetEnvironmentVariable("VALRILIX_BLOG", "http://127.0.0.1:" + port);
-        }
-
-        static string Exe()
-        {
-            string bin = Path.Combine(StandIn, "bin");
-            return Directory.Exists(bin) ? Directory.GetFiles(bin, "LicenseServer.exe", SearchOption.AllDirectories).FirstOrDefault() : null;
         }
 
         static LicenseWizardForm Wizard(int demoDaysLeft, List<string> events)
@@ -130,7 +114,7 @@ namespace Tests
         [Fact]
         public void FeedHoldsTheBlogsPosts()
         {
-            XElement[] items = XDocument.Load(Path.Combine(Path.GetDirectoryName(Exe()), "feed.xml")).Descendants("item").ToArray();
+            XElement[] items = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "feed.xml")).Descendants("item").ToArray();
             List<BlogPost> posts = RssFeed.getFeed();
             Assert.Equal(items.Select(i => i.Element("title").Value), posts.Select(p => p.Title));
             Assert.Equal(items.Select(i => DateTimeOffset.Parse(i.Element("pubDate").Value).UtcDateTime), posts.Select(p => p.PubDate.ToUniversalTime()));

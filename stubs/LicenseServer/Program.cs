@@ -42,7 +42,7 @@ namespace LicenseServer
             if (context.Request.HttpMethod == "GET" && context.Request.QueryString["feed"] == "rss2")
             {
                 type = "application/rss+xml";
-                body = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "feed.xml"));
+                body = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "feed.xml"));
             }
             else if (path == "/license_manager/Login")
                 body = "{\"Login\": false}";
