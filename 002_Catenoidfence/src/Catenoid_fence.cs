@@ -7,26 +7,28 @@ namespace Catenoid_fence
 {
     public class Catenoid_fence : Controller
     {
+        Input Index1, Index2, Index3, UCount, VCount, Copies, Umin, Umax, Vmin, Vmax, AA, AFP;
+        Catenoid_fence_Minimal MS;
 
         protected override void ManageInputs()
         {
-            Index1 = AddInput("Index1", ValriLixTypes.TEXT, UpdateMethod.REDO_OUTPUT);
-            Index2 = AddInput("Index2", ValriLixTypes.TEXT, UpdateMethod.REDO_OUTPUT);
-            Index3 = AddInput("Index3", ValriLixTypes.TEXT, UpdateMethod.REDO_OUTPUT);
-            UCount = AddInput("UCount", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            VCount = AddInput("VCount", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            Copies = AddInput("Copies", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            Umin = AddInput("Umin", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            Umax = AddInput("Umax", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            Vmin = AddInput("Vmin", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            Vmax = AddInput("Vmax", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            AA = AddInput("AA", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
-            AFP = AddInput("AFP", ValriLixTypes.TEXT, UpdateMethod.SELF_UPDATE);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            UCount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            VCount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umax = AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmin = AddInput("Vmin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmax = AddInput("Vmax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.VECTOR_3D);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()
@@ -57,6 +59,11 @@ namespace Catenoid_fence
 
     internal class Catenoid_fence_Minimal : MinimalSurface
     {
+        public double AA;
+        double amp, P, R, R_, PR, PL, r1;
+        Complex qP;
+        int jP, um, vm;
+        ComplexVector3D halfPeriodII;
         public Catenoid_fence_Minimal(int uPatchCount, int vPatchCount):base(uPatchCount,vPatchCount)
         {
             amp = 0.04;

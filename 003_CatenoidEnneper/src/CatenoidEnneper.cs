@@ -7,23 +7,25 @@ namespace CatenoidEnneper
 {
     public class CatenoidEnneper : Controller
     {
+        Input Index1, Index2, UCount, VCount, Umin, Umax, Vmin, Vmax, AA, Exponent, AFP;
+        CatenoidEnneper_Minimal MS;
         protected override void ManageInputs()
         {
-            Index1 = AddInput("Index1", ValriLixTypes.number, UpdateMethod.everyFrame);
-            Index2 = AddInput("Index2", ValriLixTypes.number, UpdateMethod.everyFrame);
-            UCount = AddInput("UCount", ValriLixTypes.number, UpdateMethod.threadSafe);
-            VCount = AddInput("VCount", ValriLixTypes.number, UpdateMethod.threadSafe);
-            Umin = AddInput("Umin", ValriLixTypes.number, UpdateMethod.threadSafe);
-            Umax = AddInput("Umax", ValriLixTypes.number, UpdateMethod.threadSafe);
-            Vmin = AddInput("Vmin", ValriLixTypes.number, UpdateMethod.threadSafe);
-            Vmax = AddInput("Vmax", ValriLixTypes.number, UpdateMethod.threadSafe);
-            AA = AddInput("AA", ValriLixTypes.number, UpdateMethod.threadSafe);
-            Exponent = AddInput("Exponent", ValriLixTypes.number, UpdateMethod.threadSafe);
-            AFP = AddInput("AFP", ValriLixTypes.number, UpdateMethod.threadSafe);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            UCount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            VCount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umax = AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmin = AddInput("Vmin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmax = AddInput("Vmax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Exponent = AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
         protected override void ManageOutputs()
         {
-            AddOutput(ValrilixCSharp.ValriLixTypes.point);
+            AddOutput(ValrilixCSharp.ValriLixTypes.Vector);
         }
         public override void Update()
         {
@@ -52,6 +54,11 @@ namespace CatenoidEnneper
     }
     class CatenoidEnneper_Minimal : MinimalSurface
     {
+        public int exponent;
+        public double aa;
+        int ex;
+        double a, r1, r2;
+        Complex q1;
         public CatenoidEnneper_Minimal(int uPatchCount, int vPatchCount) : base(uPatchCount, vPatchCount) 
         {
             AFP = 0.0;

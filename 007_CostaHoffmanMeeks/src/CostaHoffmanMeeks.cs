@@ -11,28 +11,30 @@ namespace CostaHoffmanMeeks
     /// </summary>
     public class CostaHoffmanMeeks : Controller
     {
+        Input Index1, Index2, Index3, Umin, Umax, Ucount, Vcount, AFP, Exponent, LRP;
+        CostaHoffmanMeeks_Minimal MS;
         protected override void ManageInputs()
         {
             //***********************************
             //  Weierstrass 
             //***********************************
-            Index1 = this.AddInput("Index1", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.ShapeRebuildRequired);
+            Index1 = this.AddInput("Index1", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.Always);
             // The three indices address one point of the result, so changing them forces a shape
             // rebuild.
-            Index2 = this.AddInput("Index2", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.ShapeRebuildRequired);
-            Index3 = this.AddInput("Index3", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.ShapeRebuildRequired);
-            Umin = this.AddInput("Umin", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
-            Umax = this.AddInput("Umax", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
-            Ucount = this.AddInput("UCount", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
-            Vcount = this.AddInput("VCount", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
-            AFP = this.AddInput("AFP", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
-            Exponent = this.AddInput("Exponent", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
-            LRP = this.AddInput("LRP", ValriLixTypes.Double, ValrilixCSharp.UpdateMethod.Automatic);
+            Index2 = this.AddInput("Index2", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.Always);
+            Index3 = this.AddInput("Index3", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.Always);
+            Umin = this.AddInput("Umin", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.ByController);
+            Umax = this.AddInput("Umax", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.ByController);
+            Ucount = this.AddInput("UCount", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.ByController);
+            Vcount = this.AddInput("VCount", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.ByController);
+            AFP = this.AddInput("AFP", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.ByController);
+            Exponent = this.AddInput("Exponent", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.ByController);
+            LRP = this.AddInput("LRP", ValriLixTypes.Scalar, ValrilixCSharp.UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.ConstructedShape);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()
@@ -53,9 +55,9 @@ namespace CostaHoffmanMeeks
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = Umax.GetValueAsDouble();
             MS.AFP = AFP.GetValueAsDouble();
-            // Exponent and LRP are truncated to int; a value of 2.9 becomes 2.
+            // Exponent is truncated to int; a value of 2.9 becomes 2.
             MS.exponent = (int)Exponent.GetValueAsDouble();
-            MS.lrp = (int)LRP.GetValueAsDouble();
+            MS.lrp = LRP.GetValueAsDouble();
             MS.Run();
         }
 

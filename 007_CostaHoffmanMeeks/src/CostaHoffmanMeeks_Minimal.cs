@@ -10,6 +10,10 @@ namespace CostaHoffmanMeeks
     /// </summary>
     class CostaHoffmanMeeks_Minimal : MinimalSurface
     {
+        public int exponent;
+        public double lrp;
+        double LRP, amp, r1;
+        int Ex, iP, um, vm;
 
         public CostaHoffmanMeeks_Minimal(int upatchcount , int vpatchcount) : base( upatchcount, vpatchcount)
         {

@@ -6,30 +6,32 @@ namespace DoubleEnneper
 {
 	public partial class DoubleEnneper: Controller
 	{
+		Input Index1, Index2, Umin, Umax, Vmin, Vmax, Ucount, Vcount, AA, BB, Exponent, AFP;
+		DoubleEnneper_Minimal MS;
 		#region Inputs
 		protected override void ManageInputs()
 		{
-			Index1 = AddInput("Index1", ValriLixTypes.constDouble);
-			Index2 = AddInput("Index2", ValriLixTypes.constDouble);
+			Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
 
-			Umin = AddInput("Umin", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			Umax = AddInput("Umax", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			Vmin = AddInput("Vmin", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			Vmax = AddInput("Vmax", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
+			Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Umax = AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Vmin = AddInput("Vmin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Vmax = AddInput("Vmax", ValriLixTypes.Scalar, UpdateMethod.ByController);
 
-			Ucount = AddInput("UCount", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			Vcount = AddInput("VCount", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			AA = AddInput("AA", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			BB = AddInput("BB", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			Exponent = AddInput("Exponent", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
-			AFP = AddInput("AFP", ValriLixTypes.constDouble, UpdateMethod.OnLoadOnly);
+			Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			BB = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Exponent = AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
 		}
 
 		#endregion
 		#region Outputs
 		protected override void ManageOutputs()
 		{
-			AddOutput(ValriLixTypes.Vector3D);
+			AddOutput(ValriLixTypes.Vector);
 		}
 
 		#endregion

@@ -7,6 +7,10 @@ namespace DoubleEnneper
 {
 		class DoubleEnneper_Minimal: MinimalSurface
 		{
+			public double aa, bb;
+			int _exponent, ee;
+			double uminmax, BE, AA;
+			Complex q1, q2, q1q2, q3;
 			public int exponent
 			{
 				get

@@ -9,24 +9,26 @@ namespace DoublyPeriodicJD
     /// </summary>
     public class DoublyPeriodicJD : Controller
     {
+        Input Index1, Index2, Index3, Umin, Ucount, Vcount, Copies, AA, AFP;
+        DoublyPeriodicJD_Minimal MS;
         protected override void ManageInputs()// This manages the inputs
         {
             // Only the index inputs trigger an update when changed; grid and shape inputs are read
             // on the next Update.
-            Index1 = AddInput("Index1", ValriLixTypes.DOUBLE, UpdateMethod.UPDATE_AFTER_CHANGED);
-            Index2 = AddInput("Index2", ValriLixTypes.DOUBLE, UpdateMethod.UPDATE_AFTER_CHANGED);
-            Index3 = AddInput("Index3", ValriLixTypes.DOUBLE, UpdateMethod.UPDATE_AFTER_CHANGED);
-            Umin = AddInput("Umin", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
-            Ucount = AddInput("UCount", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
-            Vcount = AddInput("VCount", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
-            Copies = AddInput("Copies", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
-            AA = AddInput("AA", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
-            AFP = AddInput("AFP", ValriLixTypes.DOUBLE, UpdateMethod.DONT_UPDATE);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()// Manages the expected outputs
         {
-            AddOutput(ValriLixTypes.VECTOR3D);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()

@@ -14,6 +14,10 @@ namespace DoublyPeriodicJD
     {
         private double rB, r1;
         private int um, vm;
+        public double aa;
+        double PL;
+        Complex cP, qP;
+        ComplexVector3D halfPeriodII;
 
         public DoublyPeriodicJD_Minimal(int upatchcount, int vpatchcount)
             : base(upatchcount, vpatchcount)// Constructor

@@ -8,10 +8,15 @@ namespace DoublyPeriodicJE
     {
     class DoublyPeriodicJE_Minimal : MinimalSurface
     {
+        public double aa;
+        double PL, rB, rTest, detour, r1;
+        Complex cP, cP_, qP;
+        int iP, um, vm;
+        ComplexVector3D halfPeriodII;
         public DoublyPeriodicJE_Minimal(int upatchcount, int vpatchcount) : base(upatchcount, vpatchcount)
             {
             // The v-range is symmetric, -pi/2 to pi/2. DomainGrid's edge tests depend on Vmax.
-            Vmin = - Complex.pi / 2;
+            Vmin = - Math.PI / 2;
             Vmax = - Vmin;
             this.canShowConjugateSurface = true;
             this.wantsToSeeDomain = false;
@@ -185,7 +190,7 @@ namespace DoublyPeriodicJE
             base.RedoConstants();
             // With sin between -1 and 1, PL stays in [0, pi/2]. For example, aa = 0 gives PL =
             // pi/4 and rB = 2cos(pi/2) = 0.
-            PL = Complex.pi / 4 * (1 + Math.Sin(Complex.pi / 2 * aa));
+            PL = Math.PI / 4 * (1 + Math.Sin(Math.PI / 2 * aa));
             cP = new Complex(Math.Cos(PL), Math.Sin(PL));
             cP_ = new Complex(-Math.Cos(PL), Math.Sin(PL));
             qP = new Complex(cP * 0.9995);
@@ -325,17 +330,19 @@ namespace DoublyPeriodicJE
     // ValriLix wrapper/parser segment
     public class DoublyPeriodicJE : ValrilixCSharp.Controller
         {
+        Input Index1, Index2, Index3, Umin, Ucount, Vcount, Copies, AA, AFP;
+        DoublyPeriodicJE_Minimal MS;
         protected override void ManageInputs()
             {
-            Index1 = AddInput("Index1", ValriLixTypes.Number, UpdateMethod.Free);
-            Index2 = AddInput("Index2", ValriLixTypes.Number, UpdateMethod.Free);
-            Index3 = AddInput("Index3", ValriLixTypes.Number, UpdateMethod.Free);
-            Umin = AddInput("Umin", ValriLixTypes.Number, UpdateMethod.ConstructorReset);
-            Ucount = AddInput("UCount", ValriLixTypes.Number, UpdateMethod.ConstructorReset);
-            Vcount = AddInput("VCount", ValriLixTypes.Number, UpdateMethod.ConstructorReset);
-            Copies = AddInput("Copies", ValriLixTypes.Number, UpdateMethod.ConstructorReset);
-            AA = AddInput("AA", ValriLixTypes.Number, UpdateMethod.ConstructorReset);
-            AFP = AddInput("AFP", ValriLixTypes.Number, UpdateMethod.ConstructorReset);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
             }
 
         protected override void ManageOutputs()

@@ -7,21 +7,23 @@ using WeierstrassMinimalSurface;
 namespace ChenGackstatter {
 	//All controllers must extend from the Controller class.
 	public class ChenGackstatter : Controller {
+		Input Index1, Index2, Index3, UCount, VCount, Umax, Exponent, LRP, AFP;
+		ChenGackstatter_Minimal MS;
 
 		protected override void ManageInputs() {
-			Index1 = AddInput("Index1", ValriLixTypes.POINT, UpdateMethod.WHEN_COMPUTED);
-			Index2 = AddInput("Index2", ValriLixTypes.POINT, UpdateMethod.WHEN_COMPUTED);
-			Index3 = AddInput("Index3", ValriLixTypes.POINT, UpdateMethod.WHEN_COMPUTED);
-			UCount = AddInput("UCount", ValriLixTypes.POINT, UpdateMethod.WHEN_PARAM_ENTERED);
-			VCount = AddInput("VCount", ValriLixTypes.POINT, UpdateMethod.WHEN_PARAM_ENTERED);
-			Umax = AddInput("Umax", ValriLixTypes.POINT, UpdateMethod.WHEN_PARAM_ENTERED);
-			Exponent = AddInput("Exponent", ValriLixTypes.POINT, UpdateMethod.WHEN_PARAM_ENTERED);
-			LRP = AddInput("LRP", ValriLixTypes.POINT, UpdateMethod.WHEN_PARAM_ENTERED);
-			AFP = AddInput("AFP", ValriLixTypes.POINT, UpdateMethod.WHEN_PARAM_ENTERED);
+			Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+			UCount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			VCount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Umax = AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Exponent = AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			LRP = AddInput("LRP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
 		}
 
 		protected override void ManageOutputs() {
-			AddOutput(ValriLixTypes.LOCUS);
+			AddOutput(ValriLixTypes.Vector);
 		}
 
 		public override void Update() {
@@ -52,6 +54,10 @@ namespace ChenGackstatter {
 	}
 
 	public class ChenGackstatter_Minimal : MinimalSurface {
+		public int Exponent;
+		public double lrp;
+		double LRP, amp, r1;
+		int Ex, iP, um, vm;
 		public ChenGackstatter_Minimal(int _uPatch, int _vPatch) : base(_uPatch, _vPatch) {
 			Exponent = 3; //default value
 			lrp = 1;
