@@ -171,6 +171,8 @@ namespace DoublyPeriodicJE
             {
             Complex w, w0;
             double R;
+            // The middle node of the grid is z = 0, where the value is its limit; take it at del.
+            if (z.re == 0 && z.im == 0) return HPrime(z + del);
             w = z * z;
             w0 = new Complex(z.re, -z.im);
             R = w.re * w.re + w.im * w.im;
@@ -181,7 +183,7 @@ namespace DoublyPeriodicJE
             // point to point along the grid. Jumping to the other branch would flip the integrand.
             w = w.squareRootNearer(w0);
             w = w * z;
-            // The result is r1 / (z * sqrt(z^2 + z^-2 - rB)). It has no guard for z = 0.
+            // The result is r1 / (z * sqrt(z^2 + z^-2 - rB)).
             return w.inverse() * r1;
             }
 
