@@ -8,16 +8,18 @@ namespace LidinoidHfamily
 {
     public partial class LidinoidHfamily : Controller
     {
+        Input Index1, Index2, Index3, Ucount, Vcount, Copies, AFP, aa;
+        LidinoidHfamily_Minimal MS;
         protected override void ManageInputs()
         {
-            Index1 = AddInput("Index1", ValriLixTypes.Double, UpdateMethod.OnUpdate);
-            Index2 = AddInput("Index2", ValriLixTypes.Double, UpdateMethod.OnUpdate);
-            Index3 = AddInput("Index3", ValriLixTypes.Double, UpdateMethod.OnUpdate);
-            Ucount = AddInput("UCount", ValriLixTypes.Double, UpdateMethod.OnConstruction);
-            Vcount = AddInput("VCount", ValriLixTypes.Double, UpdateMethod.OnConstruction);
-            Copies = AddInput("Copies", ValriLixTypes.Double, UpdateMethod.OnConstruction);
-            AFP = AddInput("AFP", ValriLixTypes.Double, UpdateMethod.OnConstruction);
-            aa = AddInput("AA", ValriLixTypes.Double, UpdateMethod.OnConstruction);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            aa = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
         protected override void ManageOutputs()
         {
@@ -44,6 +46,11 @@ namespace LidinoidHfamily
 
     partial class LidinoidHfamily_Minimal : MinimalSurface
     {
+        internal double aa;
+        bool adaptAFP;
+        double gbranch, a3, scale;
+        Vector3D surf_1, surf_3, transY, transZ, norm_3, trans;
+        TransformMatrix Msym;
 
         public LidinoidHfamily_Minimal(int upatchcount, int vpatchcount) : base(upatchcount, vpatchcount)
         {

@@ -8,30 +8,32 @@ namespace LopezRosNoGo
 
 	public partial class LopezRosNoGo : Controller
 	{
+        Input Index1, Index2, Index3, Umin, Umax, Ucount, Vcount, AFP, lrp, pos;
+        LopezRosNoGo_Minimal MS;
 
        
 
         /// <summary>
-        /// Only the three index inputs are ONLOAD; every shape and grid input is GRIDRESET, so
-        /// changing any of them rebuilds the grid.
+        /// Only the three index inputs are read per point (Always); every shape and grid input is
+        /// ByController, so changing any of them rebuilds the grid.
         /// </summary>
         override protected void ManageInputs()
         {
-            Index1 = AddInput("Index1", ValriLixTypes._COMPLEX, UpdateMethod._ONLOAD);
-            Index2 = AddInput("Index2", ValriLixTypes._COMPLEX, UpdateMethod._ONLOAD);
-            Index3 = AddInput("Index3", ValriLixTypes._COMPLEX, UpdateMethod._ONLOAD);
-            Umin = AddInput("Umin", ValriLixTypes._COMPLEX, UpdateMethod._GRIDRESET);
-            Umax = AddInput("Umax", ValriLixTypes._COMPLEX, UpdateMethod._GRIDRESET);
-            Ucount = AddInput("UCount", ValriLixTypes._COMPLEX, UpdateMethod._GRIDRESET);
-            Vcount = AddInput("VCount", ValriLixTypes._COMPLEX, UpdateMethod._GRIDRESET);
-            AFP = AddInput("AFP", ValriLixTypes._COMPLEX, UpdateMethod._GRIDRESET);
-            lrp = AddInput("LRP", ValriLixTypes._COMPLEX, UpdateMethod._GRIDRESET);
-            pos = AddInput("Pos", ValriLixTypes._COMPLEX, UpdateMethod._GRIDRESET);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umax = AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            lrp = AddInput("LRP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            pos = AddInput("Pos", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         override protected void ManageOutputs()
         {
-            AddOutput(ValriLixTypes._VECTOR);
+            AddOutput(ValriLixTypes.Vector);
         }
 
 
@@ -70,6 +72,9 @@ namespace LopezRosNoGo
 
     class LopezRosNoGo_Minimal : MinimalSurface
     {
+        internal double lrp, pos;
+        bool in2ndMorph;
+        double POS, r1, LRP;
 
         public LopezRosNoGo_Minimal(int upatchcount, int vpatchcount)
            : base(upatchcount, vpatchcount)

@@ -6,25 +6,27 @@ namespace PlanarEnneper
 {
     public class PlanarEnneper : Controller
     {
+        Input Index1, Index2, Umin, Umax, Vmin, Vmax, Ucount, Vcount, Only3, Exponent, AFP;
+        PlanarEnneper_Minimal MS;
         protected override void ManageInputs()
         {
-            Index1 = AddInput("Index1", ValriLixTypes.Number, UpdateMethod.Update);
-            Index2 = AddInput("Index2", ValriLixTypes.Number, UpdateMethod.Update);
-            Umin = AddInput("Umin", ValriLixTypes.Number, UpdateMethod.Reset);
-            Umax = AddInput("Umax", ValriLixTypes.Number, UpdateMethod.Reset);
-            Vmin = AddInput("Vmin", ValriLixTypes.Number, UpdateMethod.Reset);
-            Vmax = AddInput("Vmax", ValriLixTypes.Number, UpdateMethod.Reset);
-            Ucount = AddInput("UCount", ValriLixTypes.Number, UpdateMethod.Reset);
-            Vcount = AddInput("VCount", ValriLixTypes.Number, UpdateMethod.Reset);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umax = AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmin = AddInput("Vmin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmax = AddInput("Vmax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
 
-            Only3 = AddInput("Only3", ValriLixTypes.Number, UpdateMethod.Reset);
-            Exponent = AddInput("Exponent", ValriLixTypes.Number, UpdateMethod.Reset);
-            AFP = AddInput("AFP", ValriLixTypes.Number, UpdateMethod.Reset);
+            Only3 = AddInput("Only3", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Exponent = AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.Vector3D);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()

@@ -6,6 +6,9 @@ namespace PlanarEnneper
 {
     class PlanarEnneper_Minimal : MinimalSurface
     {
+        internal int only3, exponent;
+        int kW, d3;
+        double r1;
         public PlanarEnneper_Minimal(int uPatchCount, int vPatchCount)
             : base(uPatchCount, vPatchCount)
         {

@@ -5,6 +5,8 @@ namespace Riemann
 {
     public class Riemann: Controller
     {
+        Input Index1, Index2, Index3, Vmax, Ucount, Vcount, Copies, AFP, AA;
+        Riemann_Minimal MS;
 
         #region ParaGUI methods
         #region inputmanagement
@@ -13,20 +15,20 @@ namespace Riemann
         {
             // The three index inputs only select an output point and trigger light updates; the
             // rest rebuild the surface.
-            Index1 = AddInput("Index1", ValriLixTypes.INT, UpdateMethod.LIGHT);
-            Index2 = AddInput("Index2", ValriLixTypes.INT, UpdateMethod.LIGHT);
-            Index3 = AddInput("Index3", ValriLixTypes.INT, UpdateMethod.LIGHT);
-            Vmax = AddInput("Vmax", ValriLixTypes.INT, UpdateMethod.HEAVY);
-            Ucount = AddInput("UCount", ValriLixTypes.INT, UpdateMethod.HEAVY);
-            Vcount = AddInput("VCount", ValriLixTypes.INT, UpdateMethod.HEAVY);
-            Copies = AddInput("Copies", ValriLixTypes.INT, UpdateMethod.HEAVY);
-            AFP = AddInput("AFP", ValriLixTypes.INT, UpdateMethod.HEAVY);           
-            AA = AddInput("AA", ValriLixTypes.INT, UpdateMethod.HEAVY);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Vmax = AddInput("Vmax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);           
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
         #endregion
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.SURF);
+            AddOutput(ValriLixTypes.Vector);
         }
         #endregion
         public override void Update() 

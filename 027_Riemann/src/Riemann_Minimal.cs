@@ -8,6 +8,9 @@ namespace Riemann
     /// </summary>
     class Riemann_Minimal : MinimalSurface
     {
+        internal double AA;
+        double PL, P, r1;
+        int jP, um, vm;
         
         public Riemann_Minimal(int uPatchCount, int vPatchCount): base ( uPatchCount,  vPatchCount) 
         {

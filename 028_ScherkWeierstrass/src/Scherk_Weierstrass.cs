@@ -9,6 +9,8 @@ namespace Scherk_Weierstrass
 {
     public class Scherk_Weierstrass : Controller
     {
+        Input Index1, Index2, Index3, Umin, Ucount, Vcount, Copies, AFP, AA, Exponent;
+        Scherk_Weierstrass_Minimal MS;
         /// <summary>
         /// Manage Inputs
         /// Input names and update status must be specified
@@ -18,16 +20,16 @@ namespace Scherk_Weierstrass
             // Only Update rebuilds the surface, so changing an index input just re-reads
             // VectorOutput from the last computed grid. All the other inputs change geometry and
             // wait for the next update.
-            Index1 = AddInput("Index1", ValriLixTypes.Number, UpdateMethod.OnParameterChange);
-            Index2 = AddInput("Index2", ValriLixTypes.Number, UpdateMethod.OnParameterChange);
-            Index3 = AddInput("Index3", ValriLixTypes.Number, UpdateMethod.OnParameterChange);
-            Umin = AddInput("Umin", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-            Ucount = AddInput("UCount", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-            Vcount = AddInput("VCount", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-            Copies = AddInput("Copies", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-            AFP = AddInput("AFP", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-            AA = AddInput("AA", ValriLixTypes.Number, UpdateMethod.OnUpdate);
-            Exponent = AddInput("Exponent", ValriLixTypes.Number, UpdateMethod.OnUpdate);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Exponent = AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         /// <summary>
@@ -36,7 +38,7 @@ namespace Scherk_Weierstrass
         /// </summary>
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.Vector3D);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         /// <summary>
@@ -73,6 +75,10 @@ namespace Scherk_Weierstrass
 
     class Scherk_Weierstrass_Minimal : MinSurf
     {
+        internal double aa;
+        internal int exponent;
+        int ex, j0;
+        double AA, rex, re_e, mob, r1;
         public Scherk_Weierstrass_Minimal(int upatchCount, int vPatchCount)
             : base(upatchCount, vPatchCount)
         {
@@ -293,13 +299,13 @@ namespace Scherk_Weierstrass
         {
             halfPeriod = new ComplexVector3D(HelperArray[Ucount - 1, 0]);
             ComplexVector3D localTemp = new ComplexVector3D(HelperArray[Ucount - 1, Vcount - 1]);
-            // These mix x and y as y-x and y+ix, the same combination SurfacePoint applies before
+            // These mix x and y as y-x and i(y+x), the same combination SurfacePoint applies before
             // output.
             halfPeriod = new ComplexVector3D((halfPeriod.y - halfPeriod.x),
-                                        (halfPeriod.y + halfPeriod.x * I_C),
+                                        (halfPeriod.y + halfPeriod.x) * I_C,
                                         halfPeriod.z * 2.0);
             localTemp = new ComplexVector3D(localTemp.y - localTemp.x,
-                                localTemp.y + localTemp.x * I_C,
+                                (localTemp.y + localTemp.x) * I_C,
                                 localTemp.z * 2.0);
             halfPeriod.x.re = 0;
             halfPeriod.y.re = 0;

@@ -8,22 +8,24 @@ namespace SchoenCLPsurface
 {
     public class SchoenCLPsurface : Controller
     {
+        Input Index1, Index2, Index3, Ucount, Vcount, Copies, AFP, AA, BB;
+        SchoenCLPsurface_Minimal MS;
         protected override void ManageInputs()
         {
-            Index1 = AddInput("Index1", ValriLixTypes.Double, UpdateMethod.Updated);
-            Index2 = AddInput("Index2", ValriLixTypes.Double, UpdateMethod.Updated);
-            Index3 = AddInput("Index3", ValriLixTypes.Double, UpdateMethod.Updated);
-            Ucount = AddInput("UCount", ValriLixTypes.Double, UpdateMethod.Formula);
-            Vcount = AddInput("VCount", ValriLixTypes.Double, UpdateMethod.Formula);
-            Copies = AddInput("Copies", ValriLixTypes.Double, UpdateMethod.Formula);
-            AFP = AddInput("AFP", ValriLixTypes.Double, UpdateMethod.Formula);
-            AA = AddInput("AA", ValriLixTypes.Double, UpdateMethod.Formula);
-            BB = AddInput("BB", ValriLixTypes.Double, UpdateMethod.Formula);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            BB = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()
         {
-            AddOutput(ValriLixTypes.Vector3D);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()
@@ -54,6 +56,10 @@ namespace SchoenCLPsurface
 
     internal class SchoenCLPsurface_Minimal : MinimalSurface
     {
+        internal double aa, bb;
+        double alpha, beta, c2a, c2b, coeff, coecc, scale;
+        Complex ccff;
+        Vector3D surf_1, surf_2;
         public SchoenCLPsurface_Minimal(int uPatchCount, int vPatchCount)
             : base(uPatchCount, vPatchCount)
         {
