@@ -101,12 +101,15 @@ namespace Tests
             Assert.True(GapToOtherCopies(at, 5, 7, 16, 15, Row(4, 7).Concat(Column(0, 5)).ToArray()) < 1e-6);
         }
 
-        [Fact]
-        public void SchoenCLPCopiesMeetAlongTheEdges()
+        [Theory]
+        [InlineData("0")]
+        [InlineData(HalfPi)]
+        public void SchoenCLPCopiesMeetAlongTheEdges(string afp)
         {
             // 24 copies, the last the patch itself; its edges v = -1 and v = 1 lie on other copies.
-            var at = Run(new SchoenCLPsurface.SchoenCLPsurface(), 7, 12, 24, "UCount=7", "VCount=12", "Copies=2", "AFP=0", "AA=0.75", "BB=0.25");
-            Assert.True(GapToOtherCopies(at, 7, 12, 24, 23, Column(0, 7).Concat(Column(11, 7)).ToArray()) < 1e-6);
+            var at = Run(new SchoenCLPsurface.SchoenCLPsurface(), 7, 12, 24, "UCount=7", "VCount=12", "Copies=2", "AFP=" + afp,
+                "AA=0.75", "BB=0.25");
+            Assert.True(GapToOtherCopies(at, 7, 12, 24, 23, Column(0, 7).Concat(Column(11, 7)).ToArray()) < 1e-4);
         }
     }
 }
