@@ -11,20 +11,22 @@ namespace SchwarzHsurface
 	/// </summary>
 	public class SchwarzHsurface : Controller
 	{
+		Input Index1, Index2, Index3, Ucount, Vcount, Copies, AFP, AA;
+		SchwarzHsurface_Minimal MS;
 		protected override void ManageInputs()
 		{
-			Index1 = AddInput("Index1", ValriLixTypes.INT, UpdateMethod.RECALCULATE);
-			Index2 = AddInput("Index2", ValriLixTypes.INT, UpdateMethod.RECALCULATE);
-			Index3 = AddInput("Index3", ValriLixTypes.INT, UpdateMethod.RECALCULATE);
-			Ucount = AddInput("UCount", ValriLixTypes.INT, UpdateMethod.REMAKE);
-			Vcount = AddInput("VCount", ValriLixTypes.INT, UpdateMethod.REMAKE);
-			Copies = AddInput("Copies", ValriLixTypes.INT, UpdateMethod.REMAKE);
-			AFP = AddInput("AFP", ValriLixTypes.INT, UpdateMethod.REMAKE);
-			AA = AddInput("AA", ValriLixTypes.INT, UpdateMethod.REMAKE);
+			Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
 		}
 		protected override void ManageOutputs()
 		{
-			AddOutput(ValriLixTypes.VECTOR3D);
+			AddOutput(ValriLixTypes.Vector);
 		}
 
 		public override void Update()
@@ -55,6 +57,11 @@ namespace SchwarzHsurface
 	/// </summary>
 	class SchwarzHsurface_Minimal : MinimalSurface
 	{
+		internal double aa;
+		double AFPold, gbranch, a3, scale;
+		bool independentPatches;
+		Vector3D surf_1, surf_2, surf_3, norm_3, trans, transY, transZ;
+		TransformMatrix Msym;
 		/// <summary>
 		/// Constructor.
 		/// </summary>

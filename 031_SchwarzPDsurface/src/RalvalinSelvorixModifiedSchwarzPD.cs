@@ -7,17 +7,19 @@ namespace SchwarzPDsurface
 {
 	public partial class SchwarzPDsurface : Controller
 	{
+		Input Index1, Index2, Index3, Ucount, Vcount, Copies, AFP, AA, BB;
+		SchwarzPDsurface_Minimal MS;
 		protected override void ManageInputs()
 		{
-			Index1 = AddInput("Index1", ValriLixTypes.Scalar);
-			Index2 = AddInput("Index2", ValriLixTypes.Scalar);
-			Index3 = AddInput("Index3", ValriLixTypes.Scalar);
-			Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.Recreate);
-			Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.Recreate);
-			Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.Recreate);
-			AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.Recreate);
-			AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.Recreate);
-			BB = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.Recreate);
+			Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
+			Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			Copies = AddInput("Copies", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			BB = AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
 		}
 
 		protected override void ManageOutputs()
@@ -49,6 +51,10 @@ namespace SchwarzPDsurface
 
 	internal partial class SchwarzPDsurface_Minimal : MinimalSurface
 	{
+		internal double aa, bb;
+		double Phi1, Phi2, rp1, RP2, r1_, R2_, scale, um, vm;
+		Complex xWidth, yWidth, zWidth;
+		Vector3D centerRE, centerRE_, centerIM, trans;
 		public SchwarzPDsurface_Minimal(int uPatchCount, int vPatchCount)
 			: base(uPatchCount, vPatchCount)
 		{

@@ -13,28 +13,29 @@ namespace Skew_K_noid
         //vars
         protected double aa;
         private Skew_K_noid_Minimal MS;
+        Input Index1, Index2, Index3, Ucount, Vcount, Umin, AFP, AA, Exponent;
 
 
         protected override void ManageInputs()
         {
             //Values for the indices
-            Index1 = AddInput("Index1", ValriLixTypes.DOUBLE, UpdateMethod.Render);
-            Index2 = AddInput("Index2", ValriLixTypes.DOUBLE, UpdateMethod.Render);
-            Index3 = AddInput("Index3", ValriLixTypes.DOUBLE, UpdateMethod.Render);
+            Index1 = AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 = AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index3 = AddInput("Index3", ValriLixTypes.Scalar, UpdateMethod.Always);
 
             //Numerical values
-            Ucount = AddInput("UCount", ValriLixTypes.DOUBLE, UpdateMethod.Recompute);
-            Vcount = AddInput("VCount", ValriLixTypes.DOUBLE, UpdateMethod.Recompute);
-            Umin = AddInput("Umin", ValriLixTypes.DOUBLE, UpdateMethod.Recompute);
-            AFP = AddInput("AFP", ValriLixTypes.DOUBLE, UpdateMethod.Recompute);
-            AA = AddInput("AA", ValriLixTypes.DOUBLE, UpdateMethod.Recompute);
-            Exponent = AddInput("Exponent", ValriLixTypes.DOUBLE, UpdateMethod.Recompute);
+            Ucount = AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount = AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umin = AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP = AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AA = AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Exponent = AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
 
         protected override void ManageOutputs()
         {
             //There is only one unique vector 3d in the entire computations, no need to specify  more
-            AddOutput(ValriLixTypes.VECTOR_3D);
+            AddOutput(ValriLixTypes.Vector);
         }
 
         public override void Update()
@@ -67,6 +68,10 @@ namespace Skew_K_noid
 
     class Skew_K_noid_Minimal : MinimalSurface
     {
+        internal double aa;
+        internal int exponent;
+        int ex, j0;
+        double AA, rex, re_e, r1, mob;
         public Skew_K_noid_Minimal(int uPatchCount, int vPatchCount) : base(uPatchCount, vPatchCount)
         {
             Umax = 0.0;

@@ -10,24 +10,26 @@ namespace Symmetric_K_Noid
 	/// </summary>
 	public partial class Symmetric_K_Noid:Controller
 	{
+		Input Index1, Index2, Index3, Ucount, Vcount, Umin, Umax, AFP, AA, Exponent;
+		Symmetric_K_Noid_Minimal MS;
 		protected override void ManageInputs()
 		{
-			this.Index1 = this.AddInput("Index1",ValriLixTypes.PP_Double,UpdateMethod.GEOMETRY);
-			this.Index2 = this.AddInput("Index2",ValriLixTypes.PP_Double,UpdateMethod.GEOMETRY);
-			this.Index3 = this.AddInput("Index3",ValriLixTypes.PP_Double,UpdateMethod.GEOMETRY);
-			this.Ucount = this.AddInput("UCount", ValriLixTypes.PP_Double);
-			this.Vcount = this.AddInput("VCount", ValriLixTypes.PP_Double);
-			this.Umin = this.AddInput("Umin", ValriLixTypes.PP_Double);
-			this.Umax = this.AddInput("Umax", ValriLixTypes.PP_Double);
-			this.AFP = this.AddInput("AFP", ValriLixTypes.PP_Double);
-			this.AA = this.AddInput("AA", ValriLixTypes.PP_Double);
-			this.Exponent = this.AddInput("Exponent", ValriLixTypes.PP_Double);
+			this.Index1 = this.AddInput("Index1",ValriLixTypes.Scalar,UpdateMethod.Always);
+			this.Index2 = this.AddInput("Index2",ValriLixTypes.Scalar,UpdateMethod.Always);
+			this.Index3 = this.AddInput("Index3",ValriLixTypes.Scalar,UpdateMethod.Always);
+			this.Ucount = this.AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			this.Vcount = this.AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			this.Umin = this.AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			this.Umax = this.AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			this.AFP = this.AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			this.AA = this.AddInput("AA", ValriLixTypes.Scalar, UpdateMethod.ByController);
+			this.Exponent = this.AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
 			
 		}
 		
 		protected override void ManageOutputs()
 		{
-			this.AddOutput(ValriLixTypes.PP_Vector3D);
+			this.AddOutput(ValriLixTypes.Vector);
 		}
 		
 		public override void Update()
@@ -57,6 +59,10 @@ namespace Symmetric_K_Noid
 	
 	internal partial class Symmetric_K_Noid_Minimal:MinimalSurface
 	{
+		internal double aa;
+		internal int exponent;
+		int ex, ex_, e_odd;
+		double AA, rex, re_e;
 		public Symmetric_K_Noid_Minimal( int uPatchCount, int vPatchCount ):base( uPatchCount, vPatchCount )
 		{
 			this.Vmax = 0.0;

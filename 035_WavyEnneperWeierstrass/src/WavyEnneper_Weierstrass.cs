@@ -2,23 +2,25 @@ using ValrilixCSharp;
 
 namespace WavyEnneper_Weierstrass {
     public partial class WavyEnneper_Weierstrass :Controller {
+        Input Index1, Index2, Umin, Umax, Vmin, Vmax, Ucount, Vcount, BB, CC, Exponent, HigherExponent, AFP;
+        WavyEnneper_Weierstrass_Minimal MS;
         protected override void ManageInputs() {
-            Index1 =AddInput("Index1", ValriLixTypes.Number, UpdateMethod.SetValue);
-            Index2 =AddInput("Index2", ValriLixTypes.Number, UpdateMethod.SetValue);
-            Umin =AddInput("Umin", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            Umax =AddInput("Umax", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            Vmin =AddInput("Vmin", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            Vmax =AddInput("Vmax", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            Ucount =AddInput("UCount", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            Vcount =AddInput("VCount", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            BB =AddInput("BB", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            CC =AddInput("CC", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            Exponent =AddInput("Exponent", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            HigherExponent =AddInput("HigherExponent", ValriLixTypes.Number, UpdateMethod.PatientChange);
-            AFP =AddInput("AFP", ValriLixTypes.Number, UpdateMethod.PatientChange);
+            Index1 =AddInput("Index1", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Index2 =AddInput("Index2", ValriLixTypes.Scalar, UpdateMethod.Always);
+            Umin =AddInput("Umin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Umax =AddInput("Umax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmin =AddInput("Vmin", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vmax =AddInput("Vmax", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Ucount =AddInput("UCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Vcount =AddInput("VCount", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            BB =AddInput("BB", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            CC =AddInput("CC", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            Exponent =AddInput("Exponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            HigherExponent =AddInput("HigherExponent", ValriLixTypes.Scalar, UpdateMethod.ByController);
+            AFP =AddInput("AFP", ValriLixTypes.Scalar, UpdateMethod.ByController);
         }
         protected override void ManageOutputs() {
-            AddOutput(ValriLixTypes.Point);
+            AddOutput(ValriLixTypes.Vector);
         }
         public override void Update() {
             // Grid counts arrive as point counts and are passed on as patch counts, so 11 points

@@ -4,6 +4,11 @@ using WeierstrassMinimalSurface;
 
 namespace  WavyEnneper_Weierstrass {
     internal partial class WavyEnneper_Weierstrass_Minimal : MinimalSurface {
+        internal double bb, cc;
+        internal int exponent, higherExponent;
+        bool wantsCartesianGrid;
+        double ee, ff;
+        Complex b;
         public WavyEnneper_Weierstrass_Minimal(int uPatchCount, int vPatchCount)
             : base(uPatchCount, vPatchCount) {
             // With the polar grid, u is a log-radius and v an angle, so u = 0 maps to the unit
