@@ -59,7 +59,9 @@ namespace SchwarzHsurface
 	{
 		internal double aa;
 		double AFPold, gbranch, a3, scale;
-		bool independentPatches;
+		// Only the surface and its conjugate have copies that join; any other associate angle
+		// lays the patches out independently.
+		bool independentPatches { get { return !flag0 && !flag05; } }
 		Vector3D surf_1, surf_2, surf_3, norm_3, trans, transY, transZ;
 		TransformMatrix Msym;
 		/// <summary>
