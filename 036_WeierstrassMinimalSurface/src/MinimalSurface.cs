@@ -155,6 +155,7 @@ namespace WeierstrassMinimalSurface {
 			}
 			// Components are h'g, h'/g and 2h'; with wantsToSeeDomain all become 1 so the integral
 			// maps the domain itself.
+			if (!this.wantsToSeeDomain) return new ComplexVector3D(GaussTimesHPrime(z), GaussInverseTimesHPrime(z), h1 * 2);
 			ComplexVector3D result = new ComplexVector3D(h1 * zplus, h1 / zplus, h1 * 2);//order is +, -, 0 which is alphabetical anyhow
 			return result;
 		}
