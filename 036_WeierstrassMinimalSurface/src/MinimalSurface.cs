@@ -151,11 +151,10 @@ namespace WeierstrassMinimalSurface {
 				h1 = new Complex(ONE_C);
 			}
 			else {
-				zplus = this.Gauss(z); h1 = this.HPrime(z);
+				return new ComplexVector3D(GaussTimesHPrime(z), GaussInverseTimesHPrime(z), component3(z));
 			}
 			// Components are h'g, h'/g and 2h'; with wantsToSeeDomain all become 1 so the integral
 			// maps the domain itself.
-			if (!this.wantsToSeeDomain) return new ComplexVector3D(GaussTimesHPrime(z), GaussInverseTimesHPrime(z), h1 * 2);
 			ComplexVector3D result = new ComplexVector3D(h1 * zplus, h1 / zplus, h1 * 2);//order is +, -, 0 which is alphabetical anyhow
 			return result;
 		}
