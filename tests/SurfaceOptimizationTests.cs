@@ -115,7 +115,12 @@ namespace Tests
             s.subObject = 2;
             s.action_1 = 1;
             for (int e = 0; e < s.GetCount(); e++)
+            {
                 Assert.Equal(2.0 / 3, s.ScalarOutPut(e, s.GetCount(), 0, 0, 0), 5);
+                int[] ends = m.getVertsUsingEdge(e);
+                Point3 middle = (m.GetVertPos(ends[0]) + m.GetVertPos(ends[1])) / 2;
+                Assert.True(middle.IsEqual(s.VectorOutPut(e, s.GetCount(), 0.5f, 0, 0)));
+            }
             s.subObject = 1;
             s.action_1 = 5;
             for (int v = 0; v < s.GetCount(); v++)

@@ -8,7 +8,7 @@ namespace Tests
 {
     public class WeierstrassControllers1Tests
     {
-        const string Pi = "3.141592653589793", TwoPi = "6.283185307179586";
+        const string Pi = "3.141592653589793", TwoPi = "6.283185307179586", HalfPi = "1.5707963267948966";
 
         // Drives the controller over the whole grid and every copy (Index3, where it has one); p(i, j, k) is grid point i, j of copy k.
         static Func<int, int, int, double[]> Run(Controller c, int n, int m, int copies, params string[] settings)
@@ -43,6 +43,10 @@ namespace Tests
                 if (v < pl) Same(p(0, j, 0), p(0, j, 3), 1e-6);
                 else Same(p(4, j, 1), p(0, j, 3), 1e-6);
             }
+            // AFP = pi/2: the u = -pi column below PL is a straight line; the flag05 copy turns about it.
+            p = Run(new Catenoid_fence.Catenoid_fence(), 5, 5, 2, "Umin=-" + Pi, "Umax=" + Pi, "Vmin=-0.9", "Vmax=0.3",
+                "UCount=5", "VCount=5", "AA=0", "Copies=1", "AFP=" + HalfPi);
+            for (int j = 0; j < 2; j++) Same(p(0, j, 0), p(0, j, 1), 1e-6);
         }
 
         [Fact]
@@ -135,6 +139,10 @@ namespace Tests
                     Assert.Equal(p(0, j, 7)[2], p(i, j, 7)[2], 1e-9);
                 }
             for (int i = 0; i < 5; i++) Same(p(i, 4, 3), p(i, 4, 7), 0.02);
+            // AFP = pi/2: the row v = -pi/2 is a straight line; copy 3 turns about it.
+            p = Run(new DoublyPeriodicJD.DoublyPeriodicJD(), 5, 5, 8, "Umin=-1.5", "UCount=5", "VCount=5", "Copies=1",
+                "AA=0", "AFP=" + HalfPi);
+            for (int i = 0; i < 5; i++) Same(p(i, 0, 3), p(i, 0, 7), 1e-6);
         }
 
         [Fact]
@@ -152,6 +160,11 @@ namespace Tests
                 // u -> -u (z -> -z) mirrors the surface in a horizontal plane.
                 for (int j = 1; j < 4; j++) Same(s, Mirror(p(i, j, 3), p(4 - i, j, 3)), 1e-6);
             }
+            // AFP = pi/2: row 0 up to the branch point is a straight line; copy 1 turns about it. The centre is
+            // integrated up to the branch point, hence the loose match.
+            p = Run(new DoublyPeriodicJE.DoublyPeriodicJE(), 5, 5, 4, "Umin=" + umin, "UCount=5", "VCount=5",
+                "Copies=1", "AA=0", "AFP=" + HalfPi);
+            for (int i = 0; i < 2; i++) Same(p(i, 0, 1), p(i, 0, 3), 0.01);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SymmetricThreeNoidIsThreefoldSymmetric()
+        public void SymmetricKNoidIsSymmetricAndItsConjugateCopiesMeet()
         {
             // Exponent 3 (odd: Jorge-Meeks data), u from end to end: 2k copies.
             var p = Drive.Run(new Symmetric_K_Noid.Symmetric_K_Noid(), "UCount=7", "VCount=7", "Umin=-2", "Umax=2",
@@ -92,6 +92,10 @@ namespace Tests
                 double[] r = { co * q[0] - s * q[1], s * q[0] + co * q[1], q[2] };
                 Assert.Contains(p, t => Dist(t, r) < 1e-6);
             }
+            // Exponent 4 at AFP = pi/2: each half of the edge v = Vmax is a straight line another copy turns about.
+            p = Drive.Run(new Symmetric_K_Noid.Symmetric_K_Noid(), "UCount=7", "VCount=7", "Umin=-2", "Umax=2",
+                "AFP=1.5707963267948966", "AA=0.5", "Exponent=4", "Index1=1:7:7", "Index2=1:7:7", "Index3=1:4:4");
+            for (int i = 0; i < 7; i++) Assert.True(Shared(p, 4, 3, p[(i * 7 + 6) * 4 + 3], 1e-6), "node " + i);
         }
 
         [Fact]

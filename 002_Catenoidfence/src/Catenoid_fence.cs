@@ -87,7 +87,7 @@ namespace Catenoid_fence
                 }
                 if (flag05)
                 {
-                    tr[1] = new TransformMatrix().Scale(-1, 1, -1).Translate(0, 0, 2*halfPeriod.z.im);
+                    tr[1] = new TransformMatrix().Scale(-1, 1, -1).Translate(2*Math.Sin(AFP)*halfPeriod.x.im, 0, 2*Math.Sin(AFP)*halfPeriod.z.im);
                     AddGridTransform(tr[1]);
                 }
                 if (Copies==2 || Copies==3)

@@ -180,7 +180,7 @@ namespace DoublyPeriodicJD
             // applies.
             halfPeriod.Assign(ZERO_C, (halfPeriod.y + halfPeriod.x) * I_C, halfPeriod.z);
             halfPeriodII = new ComplexVector3D(HelperArray[Ucount - 1, Vcount - 1] * 2.0);
-            ComplexVector3D tempP2 = new ComplexVector3D(HelperArray[Ucount - 1, 0]);
+            ComplexVector3D tempP2 = new ComplexVector3D(HelperArray[Ucount - 1, 0] * 2.0);
             halfPeriodII.Assign(tempP2.y - tempP2.x, ZERO_C, halfPeriodII.z);
         }
         protected override Vector3D SurfacePoint(double u, double v)

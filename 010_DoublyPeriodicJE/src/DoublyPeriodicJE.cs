@@ -226,7 +226,7 @@ namespace DoublyPeriodicJE
                 C = C + ComplexVectorIntegrator(DomainGrid(Umin + iP * du, Vmin), a, 32);
                 ComplexVector3D D;
                 D = ComplexVectorIntegrator(a, b, 32);
-                D = D + ComplexVectorIntegrator(b, c, 32) * new Complex(0.5, -0.5);
+                D = (D + ComplexVectorIntegrator(b, c, 32)) * new Complex(0.5, -0.5);
                 return C + D;
                 }
             }

@@ -598,9 +598,8 @@ namespace SurfaceOptimization
             int[] Points = getVertsUsingEdge(edgeIndex);
             Point3 p0 = GetVertPos(Points[0]);
             Point3 p1 = GetVertPos(Points[1]);
-            // The offset is measured from p1. u=0.5 returns p1 itself, and u=1 lies half an edge
-            // beyond p1.
-            return p1 + (u - 0.5f) * (p1 - p0);
+            // u runs from p0 (u=0) through the midpoint (u=0.5) to p1 (u=1).
+            return p0 + u * (p1 - p0);
         }
 
         public double GetEdgeLength(int edgeIndex)

@@ -191,8 +191,9 @@ namespace Symmetric_K_Noid
 		protected override ComplexVector3D GetCenter()
 		{
 			ComplexVector3D c = new ComplexVector3D(this.HelperArray[(int)Math.Floor(this.Ucount/2.0),this.Vcount-1]);
-			// The centre z is the mean of the first and last columns on row 0.
-			c.z = ( this.HelperArray[ 0, 0 ].z + this.HelperArray[ this.Ucount-1, 0 ].z )*0.5;
+			// The centre z takes its real part from the mean of the first and last columns on row 0
+			// and keeps the imaginary part of the middle node.
+			c.z = new Complex((( this.HelperArray[ 0, 0 ].z + this.HelperArray[ this.Ucount-1, 0 ].z )*0.5).re, c.z.im);
 			return c;
 		}
 	}
