@@ -15,6 +15,21 @@ namespace Tests
                 .Select(l => l.Split(' ').Skip(1).Select(s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray())
                 .ToArray();
         }
+
+        // Drives the controller over the whole grid and every copy (Index3, where it has one); p(i, j, k) is grid point i, j of copy k.
+        public static Func<int, int, int, double[]> Grid(Controller c, int n, int m, int copies, params string[] settings)
+        {
+            string[] index = { "Index1=1:" + n + ":" + n, "Index2=1:" + m + ":" + m, "Index3=1:" + copies + ":" + copies };
+            double[][] p = Run(c, settings.Concat(index.Take(c.Inputs.Exists(x => x.Name == "Index3") ? 3 : 2)).ToArray());
+            Assert.Equal(n * m * copies, p.Length);
+            Assert.All(p, q => Assert.True(q.All(x => !double.IsNaN(x) && !double.IsInfinity(x))));
+            return (i, j, k) => p[(i * m + j) * copies + k];
+        }
+
+        public static double Dist(double[] a, double[] b)
+        {
+            return Math.Sqrt(a.Zip(b, (x, y) => (x - y) * (x - y)).Sum());
+        }
     }
 
     public class ControllerTests

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ValrilixCSharp;
 using Xunit;
 using C = System.Numerics.Complex;
 
@@ -9,16 +8,6 @@ namespace Tests
     public class WeierstrassControllers1Tests
     {
         const string Pi = "3.141592653589793", TwoPi = "6.283185307179586", HalfPi = "1.5707963267948966";
-
-        // Drives the controller over the whole grid and every copy (Index3, where it has one); p(i, j, k) is grid point i, j of copy k.
-        static Func<int, int, int, double[]> Run(Controller c, int n, int m, int copies, params string[] settings)
-        {
-            string[] index = { "Index1=1:" + n + ":" + n, "Index2=1:" + m + ":" + m, "Index3=1:" + copies + ":" + copies };
-            double[][] p = Drive.Run(c, settings.Concat(index.Take(c.Inputs.Exists(x => x.Name == "Index3") ? 3 : 2)).ToArray());
-            Assert.Equal(n * m * copies, p.Length);
-            Assert.All(p, q => Assert.True(q.All(x => !double.IsNaN(x) && !double.IsInfinity(x))));
-            return (i, j, k) => p[(i * m + j) * copies + k];
-        }
 
         static void Same(double[] a, double[] b, double tolerance)
         {
@@ -31,7 +20,7 @@ namespace Tests
         public void CatenoidFenceHeightIsLogDistanceToTheEndAndItsCopiesMeetIt()
         {
             // AA = 0: P = 1, R = sqrt 2; the circle v = PL = log(P / R) runs through the branch point 0.
-            var p = Run(new Catenoid_fence.Catenoid_fence(), 5, 5, 4, "Umin=-" + Pi, "Umax=" + Pi, "Vmin=-0.9", "Vmax=0.3",
+            var p = Drive.Grid(new Catenoid_fence.Catenoid_fence(), 5, 5, 4, "Umin=-" + Pi, "Umax=" + Pi, "Vmin=-0.9", "Vmax=0.3",
                 "UCount=5", "VCount=5", "AA=0", "Copies=2", "AFP=0");
             double pl = Math.Log(1 / Math.Sqrt(2));
             for (int j = 0; j < 5; j++)
@@ -44,7 +33,7 @@ namespace Tests
                 else Same(p(4, j, 1), p(0, j, 3), 1e-6);
             }
             // AFP = pi/2: the u = -pi column below PL is a straight line; the flag05 copy turns about it.
-            p = Run(new Catenoid_fence.Catenoid_fence(), 5, 5, 2, "Umin=-" + Pi, "Umax=" + Pi, "Vmin=-0.9", "Vmax=0.3",
+            p = Drive.Grid(new Catenoid_fence.Catenoid_fence(), 5, 5, 2, "Umin=-" + Pi, "Umax=" + Pi, "Vmin=-0.9", "Vmax=0.3",
                 "UCount=5", "VCount=5", "AA=0", "Copies=1", "AFP=" + HalfPi);
             for (int j = 0; j < 2; j++) Same(p(0, j, 0), p(0, j, 1), 1e-6);
         }
@@ -52,7 +41,7 @@ namespace Tests
         [Fact]
         public void CatenoidEnneperIsItsWeierstrassIntegral()
         {
-            var p = Run(new CatenoidEnneper.CatenoidEnneper(), 5, 9, 1, "Umin=-1", "Umax=1", "Vmin=0", "Vmax=" + TwoPi,
+            var p = Drive.Grid(new CatenoidEnneper.CatenoidEnneper(), 5, 9, 1, "Umin=-1", "Umax=1", "Vmin=0", "Vmax=" + TwoPi,
                 "UCount=5", "VCount=9", "AA=1", "Exponent=2", "AFP=0");
             // a = 1, ex = 2: g = r1 (z^2 - 2) / z, dh = r2 g dz; x = Re int r2 (1 - g^2), y = Re int i r2 (1 + g^2),
             // z = Re int 2 r2 g, from the centre z = -1 (u = 0, v = pi).
@@ -75,7 +64,7 @@ namespace Tests
         public void ChenGackstatterCopiesMeetAlongItsSeamAndItsStraightLines()
         {
             // Umin = -0.9: u = -0.9 + 0.09 i; rad < 1 (the seam on the real axis) for u < 0, straight lines for u > 0.
-            var p = Run(new ChenGackstatter.ChenGackstatter(), 21, 9, 6, "Umax=0.9", "UCount=21", "VCount=9",
+            var p = Drive.Grid(new ChenGackstatter.ChenGackstatter(), 21, 9, 6, "Umax=0.9", "UCount=21", "VCount=9",
                 "Exponent=3", "LRP=1", "AFP=0");
             // Copies: flower 1..5 (each a z mirror and a 60 degree turn of the last), then the surface itself.
             for (int i = 0; i <= 7; i++) Same(p(i, 0, 1), p(i, 8, 5), 1e-5);
@@ -85,7 +74,7 @@ namespace Tests
         [Fact]
         public void CostaHoffmanMeeksClosesWithItsLrpAndOnlyThen()
         {
-            Func<string, Func<int, int, int, double[]>> run = lrp => Run(new CostaHoffmanMeeks.CostaHoffmanMeeks(), 9, 9, 4,
+            Func<string, Func<int, int, int, double[]>> run = lrp => Drive.Grid(new CostaHoffmanMeeks.CostaHoffmanMeeks(), 9, 9, 4,
                 "Umin=-1", "Umax=1", "UCount=9", "VCount=9", "Exponent=2", "LRP=" + lrp, "AFP=0");
             // Turn of the boundary row j about the z axis: zero when the row's straight part (u > 0) meets the axis.
             Func<Func<int, int, int, double[]>, int, double> miss = (q, j) =>
@@ -109,7 +98,7 @@ namespace Tests
         [Fact]
         public void DoubleEnneperIsClosedAndMirrorSymmetric()
         {
-            var p = Run(new DoubleEnneper.DoubleEnneper(), 5, 9, 1, "Umin=0", "Umax=0", "Vmin=0", "Vmax=" + TwoPi,
+            var p = Drive.Grid(new DoubleEnneper.DoubleEnneper(), 5, 9, 1, "Umin=0", "Umax=0", "Vmin=0", "Vmax=" + TwoPi,
                 "UCount=5", "VCount=9", "AA=1.5", "BB=0", "Exponent=2", "AFP=0");
             double[] s = Mirror(p(0, 0, 0), p(4, 0, 0));
             for (int i = 0; i < 5; i++)
@@ -128,7 +117,7 @@ namespace Tests
         [Fact]
         public void DoublyPeriodicJDHasStraightEdgesItsCopiesTurnAbout()
         {
-            var p = Run(new DoublyPeriodicJD.DoublyPeriodicJD(), 5, 5, 8, "Umin=-1.5", "UCount=5", "VCount=5", "Copies=1",
+            var p = Drive.Grid(new DoublyPeriodicJD.DoublyPeriodicJD(), 5, 5, 8, "Umin=-1.5", "UCount=5", "VCount=5", "Copies=1",
                 "AA=0", "AFP=0");
             // v = -pi/2 and pi/2 map onto the imaginary axis: lines along x. Copy 3 turns about the line v = pi/2;
             // the surface's centre is integrated up to a branch point, hence the loose match.
@@ -140,7 +129,7 @@ namespace Tests
                 }
             for (int i = 0; i < 5; i++) Same(p(i, 4, 3), p(i, 4, 7), 0.02);
             // AFP = pi/2: the row v = -pi/2 is a straight line; copy 3 turns about it.
-            p = Run(new DoublyPeriodicJD.DoublyPeriodicJD(), 5, 5, 8, "Umin=-1.5", "UCount=5", "VCount=5", "Copies=1",
+            p = Drive.Grid(new DoublyPeriodicJD.DoublyPeriodicJD(), 5, 5, 8, "Umin=-1.5", "UCount=5", "VCount=5", "Copies=1",
                 "AA=0", "AFP=" + HalfPi);
             for (int i = 0; i < 5; i++) Same(p(i, 0, 3), p(i, 0, 7), 1e-6);
         }
@@ -150,7 +139,7 @@ namespace Tests
         {
             // AA = 0: PL = pi/4; Umin = 2 log tan(PL/2) puts the column of the branch point cP on a grid node.
             string umin = (2 * Math.Log(Math.Tan(Math.PI / 8))).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
-            var p = Run(new DoublyPeriodicJE.DoublyPeriodicJE(), 5, 5, 4, "Umin=" + umin, "UCount=5", "VCount=5",
+            var p = Drive.Grid(new DoublyPeriodicJE.DoublyPeriodicJE(), 5, 5, 4, "Umin=" + umin, "UCount=5", "VCount=5",
                 "Copies=1", "AA=0", "AFP=0");
             double[] s = Mirror(p(0, 1, 3), p(4, 1, 3));
             for (int i = 0; i < 5; i++)
@@ -162,7 +151,7 @@ namespace Tests
             }
             // AFP = pi/2: row 0 up to the branch point is a straight line; copy 1 turns about it. The centre is
             // integrated up to the branch point, hence the loose match.
-            p = Run(new DoublyPeriodicJE.DoublyPeriodicJE(), 5, 5, 4, "Umin=" + umin, "UCount=5", "VCount=5",
+            p = Drive.Grid(new DoublyPeriodicJE.DoublyPeriodicJE(), 5, 5, 4, "Umin=" + umin, "UCount=5", "VCount=5",
                 "Copies=1", "AA=0", "AFP=" + HalfPi);
             for (int i = 0; i < 2; i++) Same(p(i, 0, 1), p(i, 0, 3), 0.01);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ValrilixCSharp;
 using Xunit;
 
 namespace Tests
@@ -9,28 +8,13 @@ namespace Tests
     {
         const string HalfPi = "1.5707963267948966";
 
-        // Drives the controller over Index1 = 1..nu, Index2 = 1..nv, Index3 = 1..copies; at(i, j, k).
-        static Func<int, int, int, double[]> Run(Controller c, int nu, int nv, int copies, params string[] settings)
-        {
-            var ranges = new[] { "Index1=1:" + nu + ":" + nu, "Index2=1:" + nv + ":" + nv, "Index3=1:" + copies + ":" + copies };
-            double[][] p = Drive.Run(c, settings.Concat(ranges.Take(copies > 1 ? 3 : 2)).ToArray());
-            Assert.Equal(nu * nv * copies, p.Length);
-            Assert.All(p, q => Assert.True(q.All(x => !double.IsNaN(x) && !double.IsInfinity(x))));
-            return (i, j, k) => p[(i * nv + j) * copies + k];
-        }
-
-        static double Dist(double[] a, double[] b)
-        {
-            return Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1]) + (a[2] - b[2]) * (a[2] - b[2]));
-        }
-
         // Largest distance from a point (i, j) of copy k, over the given points, to the grid edges of the other copies.
         static double GapToOtherCopies(Func<int, int, int, double[]> at, int nu, int nv, int copies, int k, params int[][] ij)
         {
             var edges = Enumerable.Range(0, copies).Where(c => c != k).SelectMany(c => Enumerable.Range(0, nu)
                 .SelectMany(i => Enumerable.Range(0, nv).Where(j => i == 0 || j == 0 || i == nu - 1 || j == nv - 1)
                 .Select(j => at(i, j, c)))).ToArray();
-            return ij.Max(q => edges.Min(e => Dist(at(q[0], q[1], k), e)));
+            return ij.Max(q => edges.Min(e => Drive.Dist(at(q[0], q[1], k), e)));
         }
 
         static int[][] Row(int i, int nv) { return Enumerable.Range(0, nv).Select(j => new[] { i, j }).ToArray(); }
@@ -40,7 +24,7 @@ namespace Tests
         public void LidinoidTilesMeetAlongTheEdgesOfTheSector()
         {
             // 30 copies; the last is the patch itself. Its radial edges and its rim lie on edges of other tiles.
-            var at = Run(new LidinoidHfamily.LidinoidHfamily(), 13, 13, 30, "UCount=13", "VCount=13", "Copies=2", "AFP=0", "AA=0.5353");
+            var at = Drive.Grid(new LidinoidHfamily.LidinoidHfamily(), 13, 13, 30, "UCount=13", "VCount=13", "Copies=2", "AFP=0", "AA=0.5353");
             Assert.True(GapToOtherCopies(at, 13, 13, 30, 29, Column(0, 13).Concat(Column(12, 13)).Concat(Row(12, 13)).ToArray()) < 0.03);
         }
 
@@ -49,11 +33,11 @@ namespace Tests
         {
             // u = -1.5 .. 1.5. The edges v = -1 and v = 1 are one curve for u < 0 and the straight line x = z = 0 for
             // u > 0, about which copy 0 (a half-turn about the y axis) meets the patch (copy 1).
-            var at = Run(new LopezRosNoGo.LopezRosNoGo(), 7, 7, 2, "Umin=-1.5", "Umax=1.5", "UCount=7", "VCount=7", "AFP=0", "LRP=0", "Pos=10");
+            var at = Drive.Grid(new LopezRosNoGo.LopezRosNoGo(), 7, 7, 2, "Umin=-1.5", "Umax=1.5", "UCount=7", "VCount=7", "AFP=0", "LRP=0", "Pos=10");
             for (int i = 0; i < 7; i++)
             {
-                if (i < 3) Assert.True(Dist(at(i, 0, 1), at(i, 6, 1)) < 1e-6);
-                if (i > 3) Assert.True(Dist(at(i, 0, 1), at(i, 0, 0)) < 1e-6 && Dist(at(i, 6, 1), at(i, 6, 0)) < 1e-6);
+                if (i < 3) Assert.True(Drive.Dist(at(i, 0, 1), at(i, 6, 1)) < 1e-6);
+                if (i > 3) Assert.True(Drive.Dist(at(i, 0, 1), at(i, 0, 0)) < 1e-6 && Drive.Dist(at(i, 6, 1), at(i, 6, 0)) < 1e-6);
             }
         }
 
@@ -61,7 +45,7 @@ namespace Tests
         public void PlanarEnneperIsItsWeierstrassIntegral()
         {
             // g = z^3, dh = dz on z = e^(u + iv): x3 = Re 2z and x1 + i x2 = conj(-1/(2 z^2)) - z^4 / 4, up to a translation.
-            var at = Run(new PlanarEnneper.PlanarEnneper(), 3, 9, 1, "Umin=-0.5", "Umax=0.5", "Vmin=0", "Vmax=6.283185307179586",
+            var at = Drive.Grid(new PlanarEnneper.PlanarEnneper(), 3, 9, 1, "Umin=-0.5", "Umax=0.5", "Vmin=0", "Vmax=6.283185307179586",
                 "UCount=3", "VCount=9", "Only3=3", "Exponent=2", "AFP=0");
             Func<int, int, double[]> expected = (i, j) =>
             {
@@ -80,13 +64,13 @@ namespace Tests
         {
             // z -> -1/z maps (u, v) to (pi - u, -v): a half-turn about the line through the middle point parallel to y,
             // the line the translated copies are built on.
-            var at = Run(new Riemann.Riemann(), 7, 13, 4, "Vmax=3", "UCount=7", "VCount=13", "Copies=1", "AFP=0", "AA=1");
+            var at = Drive.Grid(new Riemann.Riemann(), 7, 13, 4, "Vmax=3", "UCount=7", "VCount=13", "Copies=1", "AFP=0", "AA=1");
             double[] m = at(3, 6, 3);
             for (int i = 0; i < 7; i++)
                 for (int j = 0; j < 13; j++)
                 {
                     double[] p = at(i, j, 3), q = at(6 - i, 12 - j, 3);
-                    Assert.True(Dist(new[] { 2 * m[0] - p[0], p[1], 2 * m[2] - p[2] }, q) < 1e-3);
+                    Assert.True(Drive.Dist(new[] { 2 * m[0] - p[0], p[1], 2 * m[2] - p[2] }, q) < 1e-3);
                 }
         }
 
@@ -96,7 +80,7 @@ namespace Tests
         public void ScherkCopiesMeetAlongTheEdges(string afp)
         {
             // 16 copies, the last the patch itself; its edges on the unit circle and at v = -pi/2 lie on other copies.
-            var at = Run(new Scherk_Weierstrass.Scherk_Weierstrass(), 5, 7, 16, "Umin=-3", "UCount=5", "VCount=7", "Copies=2",
+            var at = Drive.Grid(new Scherk_Weierstrass.Scherk_Weierstrass(), 5, 7, 16, "Umin=-3", "UCount=5", "VCount=7", "Copies=2",
                 "AFP=" + afp, "AA=0.25", "Exponent=2");
             Assert.True(GapToOtherCopies(at, 5, 7, 16, 15, Row(4, 7).Concat(Column(0, 5)).ToArray()) < 1e-6);
         }
@@ -107,7 +91,7 @@ namespace Tests
         public void SchoenCLPCopiesMeetAlongTheEdges(string afp)
         {
             // 24 copies, the last the patch itself; its edges v = -1 and v = 1 lie on other copies.
-            var at = Run(new SchoenCLPsurface.SchoenCLPsurface(), 7, 12, 24, "UCount=7", "VCount=12", "Copies=2", "AFP=" + afp,
+            var at = Drive.Grid(new SchoenCLPsurface.SchoenCLPsurface(), 7, 12, 24, "UCount=7", "VCount=12", "Copies=2", "AFP=" + afp,
                 "AA=0.75", "BB=0.25");
             Assert.True(GapToOtherCopies(at, 7, 12, 24, 23, Column(0, 7).Concat(Column(11, 7)).ToArray()) < 1e-4);
         }

@@ -11,15 +11,10 @@ namespace Tests
     /// </summary>
     public class WeierstrassControllers3Tests
     {
-        static double Dist(double[] a, double[] b)
-        {
-            return Math.Sqrt(a.Zip(b, (x, y) => (x - y) * (x - y)).Sum());
-        }
-
         // Some point of a copy other than `copy` lies within tol of q.
         static bool Shared(double[][] p, int copies, int copy, double[] q, double tol)
         {
-            return p.Where((r, k) => k % copies != copy).Any(r => Dist(r, q) < tol);
+            return p.Where((r, k) => k % copies != copy).Any(r => Drive.Dist(r, q) < tol);
         }
 
         [Fact]
@@ -90,7 +85,7 @@ namespace Tests
             foreach (double[] q in p)
             {
                 double[] r = { co * q[0] - s * q[1], s * q[0] + co * q[1], q[2] };
-                Assert.Contains(p, t => Dist(t, r) < 1e-6);
+                Assert.Contains(p, t => Drive.Dist(t, r) < 1e-6);
             }
             // Exponent 4 at AFP = pi/2: each half of the edge v = Vmax is a straight line another copy turns about.
             p = Drive.Run(new Symmetric_K_Noid.Symmetric_K_Noid(), "UCount=7", "VCount=7", "Umin=-2", "Umax=2",
