@@ -157,6 +157,19 @@ namespace Tests
             Assert.Equal(0, graph.Eval(-5));
             Assert.Equal(1, graph.Eval(2));
             Assert.Equal(1, graph.Eval(7));
+
+            // Handles at a third of the X gap: x(t) has no cubic term (x = t, then x = 3 t²).
+            var line = new BezierGraph();
+            line.AddPoint(0, 0, 0, 0, 1 / 3.0, 1, true, false);
+            line.AddPoint(1, 0, -1 / 3.0, 1, 0, 0, true, false);
+            var square = new BezierGraph();
+            square.AddPoint(0, 0, 0, 0, 0, 0, true, false);
+            square.AddPoint(3, 3, -2, -2, 0, 0, true, false);
+            foreach (double x in new[] { 0.1, 0.5, 0.8 })
+            {
+                Assert.Equal(3 * x * (1 - x), line.Eval(x), 9);
+                Assert.Equal(x, square.Eval(x), 9);
+            }
         }
 
         [Theory]

@@ -81,7 +81,7 @@ namespace SysaVel.Bezier
         }
         /// <summary>
         /// Returns three roots of P[0]t^3+P[1]t^2+P[2]t+P[3], with any root outside [0,1] replaced
-        /// by -1. P[0] is the divisor, so the cubic term must be nonzero.
+        /// by -1. A zero P[0] leaves a quadratic, or a line when P[1] is zero too.
         /// </summary>
         private static double[] cubicRoots(double[] P)
         {
@@ -100,7 +100,16 @@ namespace SysaVel.Bezier
             R = (9 * A * B - 27 * C - 2 * System.Math.Pow(A, 3)) / 54;
             double D = System.Math.Pow(Q, 3) + System.Math.Pow(R, 2);    // polynomial discriminant
             double[] rslt = new double[3];
-            if (D >= 0)                                 // complex or duplicate roots
+            if (a == 0)                                 // no cubic term: A, B and C are not finite
+            {
+                // The roots of b t^2 + c t + d in the form that holds as b goes to zero: the first is
+                // then infinite and the second is the line's root -d/c.
+                double q = -0.5 * (c + sgn(c) * System.Math.Sqrt(c * c - 4 * b * d));
+                rslt[0] = q / b;
+                rslt[1] = d / q;
+                rslt[2] = -1;
+            }
+            else if (D >= 0)                            // complex or duplicate roots
             {
                 // ********************** One Real Root ***************** //
                 double S = sgn(R + System.Math.Sqrt(D)) * System.Math.Pow(System.Math.Abs(R + System.Math.Sqrt(D)), (1d / 3));
