@@ -123,12 +123,18 @@ namespace Tests
                 Assert.Equal(new[] { 0, 0.25, 0.5, 1 }, figure.PointsOnCurve.Select(p => p.X));
                 Assert.Equal(4, figure.IsBezier.Length);
 
-                // A right click on the new point offers Delete.
+                // With the last point selected, a right click on the new point offers Delete; the
+                // selection stays on the last point.
+                figure.Mouse("move", MouseButtons.None, 199, 100);
+                figure.Mouse("down", MouseButtons.Left, 199, 100);
+                figure.Mouse("up", MouseButtons.Left, 199, 100);
                 figure.Mouse("move", MouseButtons.None, 50, 100);
                 figure.PickInMenu("Delete");
                 figure.Mouse("click", MouseButtons.Right, 50, 100);
                 Assert.Equal(new[] { 0, 0.5, 1 }, figure.PointsOnCurve.Select(p => p.X));
                 Assert.Equal(3, figure.OutGoingVectors.Length);
+                figure.SetPointPosition(1, 0.3);
+                Assert.Equal(new[] { 0, 0, 0.3 }, figure.PointsOnCurve.Select(p => p.Y));
 
                 figure.Mouse("move", MouseButtons.None, 100, 100);
                 figure.Mouse("down", MouseButtons.Left, 100, 100);

@@ -467,6 +467,10 @@ namespace SysaVel.Bezier
                                 PointsOnCurve = PointsOnCurve.Where((item, idx) => idx != (focusedIndex)).ToArray();
                                 OutGoingVectors = OutGoingVectors.Where((item, idx) => idx != (focusedIndex)).ToArray();
                                 InComingVectors = InComingVectors.Where((item, idx) => idx != (focusedIndex)).ToArray();
+                                // The selection stays on its point: one past the deleted point moves
+                                // down with it, and the deleted point itself is no longer selected.
+                                if (_selectedIndex == focusedIndex) _selectedIndex = -1;
+                                else if (_selectedIndex > focusedIndex) _selectedIndex--;
                                 Invalidate();
                                 PointAddRemove?.Invoke(this, new EventArgs());
 
