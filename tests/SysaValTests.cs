@@ -147,6 +147,35 @@ namespace Tests
         }
 
         [Fact]
+        public void AZoomRectangleFillsThePanelAndOneWithoutExtentKeepsTheView()
+        {
+            // A flat graph on 200 x 200 pixels: world (x, y) sits at pixel (200 x, 100 - 100 y).
+            var graph = new BezierGraph();
+            graph.AddPoint(0, 0, 0, 0, 0.1, 0, true, false);
+            graph.AddPoint(1, 0, -0.1, 0, 0, 0, true, false);
+            var figure = new Figure { Size = new Size(200, 200), Zoom = true };
+            figure.SetPath(graph);
+            var corners = new List<double>();
+            figure.PointerPosition += (x, y) => corners.AddRange(new[] { x, y });
+            using (Show(figure))
+            {
+                // The rectangle from world (0.5, 0.5) to (1, -0.5), then the same view after a press
+                // and release without a move and after a drag with no width.
+                foreach (int[] drag in new[] { new[] { 100, 50, 200, 150 }, new[] { 30, 30, 30, 30 }, new[] { 50, 50, 50, 150 } })
+                {
+                    figure.Mouse("down", MouseButtons.Left, drag[0], drag[1]);
+                    if (drag[0] != drag[2] || drag[1] != drag[3])
+                        figure.Mouse("move", MouseButtons.Left, drag[2], drag[3]);
+                    figure.Mouse("up", MouseButtons.Left, drag[2], drag[3]);
+                    corners.Clear();
+                    figure.Mouse("move", MouseButtons.None, 0, 0);
+                    figure.Mouse("move", MouseButtons.None, 200, 200);
+                    Assert.Equal(new[] { 0.5, 0.5, 1, -0.5 }, corners);
+                }
+            }
+        }
+
+        [Fact]
         public void EvalFollowsTheSegmentBetweenPointsAndHoldsTheEndValuesOutside()
         {
             var graph = new BezierGraph();

@@ -618,11 +618,16 @@ namespace SysaVel.Bezier
                 var diff = PointEnd - PointSt;
                 // The zoom is chosen so that the dragged rectangle's width and height fill the
                 // panel. Both corners are converted with the old zoom and pan, before these lines
-                // replace them.
-                _zoomX = (_x1 - _x0) / Math.Abs(diff.X);
-                _zoomY = (_y1 - _y0) / Math.Abs(diff.Y);
-                _panX = (PointSt.X + PointEnd.X) / 2;
-                _panY = (PointSt.Y + PointEnd.Y) / 2;
+                // replace them. The pan puts the rectangle's centre at the panel's centre, which
+                // for X is the middle of [_x0, _x1]. A rectangle with no width or height keeps
+                // the view.
+                if (diff.X != 0 && diff.Y != 0)
+                {
+                    _zoomX = (_x1 - _x0) / Math.Abs(diff.X);
+                    _zoomY = (_y1 - _y0) / Math.Abs(diff.Y);
+                    _panX = (PointSt.X + PointEnd.X) / 2 - (_x0 + _x1) / 2 / _zoomX;
+                    _panY = (PointSt.Y + PointEnd.Y) / 2;
+                }
                 Invalidate();
             }
 
@@ -634,7 +639,8 @@ namespace SysaVel.Bezier
             // or handle, or starts panning on empty space.
             if (e.Button == MouseButtons.Left && Zoom)
             {
-                _startZoom = new Point(e.X, e.Y);
+                // The end corner starts on the start one, so a release without a move has no extent.
+                _startZoom = _endZoom = new Point(e.X, e.Y);
                 _zooming = true;
             }
             else if (e.Button == MouseButtons.Left)
