@@ -89,6 +89,30 @@ namespace Tests
         }
 
         [Fact]
+        public void RepaintingThePopupListReleasesThePicturesItDrew()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "sysavel-large.png");
+            using (var b = new Bitmap(1000, 1000))
+                b.Save(file);
+            var list = new ImageListBox(64, 64) { Size = new Size(200, 200) };
+            for (int i = 0; i < 3; i++)
+                list.Items.Add(new ComboItem(file));
+            using (Show(list))
+            {
+                // Each row reads a picture of 4 MB of pixels on every paint: fifteen kept ones
+                // would hold over 60 MB.
+                list.Refresh();
+                var process = System.Diagnostics.Process.GetCurrentProcess();
+                process.Refresh();
+                long before = process.WorkingSet64;
+                for (int i = 0; i < 5; i++)
+                    list.Refresh();
+                process.Refresh();
+                Assert.InRange(process.WorkingSet64 - before, long.MinValue, 40L << 20);
+            }
+        }
+
+        [Fact]
         public void AnIndexOutOfRangeKeepsThePictureShown()
         {
             var selector = new Selector();
