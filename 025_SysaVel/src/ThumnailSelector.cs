@@ -86,7 +86,10 @@ namespace SysaVel
                     {
                         var image = Image.FromFile(source);
                         label1.Visible = false;
+                        // The picture shown before is released once the new one replaces it.
+                        var previous = pictureBox.Image;
                         pictureBox.Image = image;
+                        previous?.Dispose();
                     }
                 }
             }

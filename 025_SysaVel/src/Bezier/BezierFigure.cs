@@ -134,15 +134,15 @@ namespace SysaVel.Bezier
             Points.AddRange(PointsOnCurve.ToList());
             Points.AddRange(InComingVectors.ToList());
             Points.AddRange(OutGoingVectors.ToList());
-            // Handle offsets are mixed in with the absolute point Y values here. When the spread
-            // is 1 or less, 1 / Diff exceeds 1 and zoomY stays at 1. A zero spread gives Infinity,
-            // which also falls back to 1.
+            // Handle offsets are mixed in with the absolute point Y values here. The Y pan centres
+            // the view on the middle of the values. When the spread is 1 or less, 1 / Diff exceeds
+            // 1 and zoomY stays at 1. A zero spread gives Infinity, which also falls back to 1.
             var max = Points.Max(item => item.Y);
             var min = Points.Min(item => item.Y);
             var Diff = max - min;
             ResetPaning();
-            Pan(0, Diff / 2);
-            // For example, Y values from -2 to 2 give Diff 4, zoomY 0.25 and a Y pan of 2.
+            Pan(0, (max + min) / 2);
+            // For example, Y values from -2 to 2 give Diff 4, zoomY 0.25 and a Y pan of 0.
             _zoomY = 1 / Diff;
             if (1 / Diff > 1) _zoomY = 1;
             _zoomX = 1;
@@ -294,6 +294,8 @@ namespace SysaVel.Bezier
         private bool _zoom = false;
         private Point _adjacentPoint;
         private Point _lastPan;
+        // The last context menu shown, released when the next one is made.
+        private ContextMenu _menu;
 
         #endregion
 
@@ -330,7 +332,8 @@ namespace SysaVel.Bezier
             {
                 if (_focusedIndex == -1 && !_adjacentPoint.IsEmpty)
                 {
-                    var contextMenu = new ContextMenu();
+                    _menu?.Dispose();
+                    var contextMenu = _menu = new ContextMenu();
                     contextMenu.MenuItems.Add(new MenuItem("Add", (g, p) =>
                     {
                         AddPoint(e);
@@ -372,7 +375,8 @@ namespace SysaVel.Bezier
                     var focusedIndex = _focusedIndex;
                     if (_selectionType == SelectionType.OnCurve)
                     {
-                        var menu = new ContextMenu();
+                        _menu?.Dispose();
+                        var menu = _menu = new ContextMenu();
 
                         var bezier = new MenuItem("Bezier", (g, o) =>
                         {
@@ -1259,7 +1263,7 @@ namespace SysaVel.Bezier
         private void DrawGrid(Graphics pGraphic)
         {
 
-            Pen p = new Pen(Color.LightGray);
+            Pen p = Pens.LightGray;
 
             double a = 0;
             double b = 0;
