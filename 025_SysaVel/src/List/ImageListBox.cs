@@ -46,15 +46,14 @@ namespace SysaVel.List
                 {
                     try
                     {
+                        var image = Image.FromFile(item.ImageSource);
+                        e.Graphics.DrawLine(Pens.LightGray, e.Bounds.X, e.Bounds.Y, e.Bounds.X + _itemWidth, e.Bounds.Y);
+                        // The image starts ItemMargin below the row top. At a height of 64 it is
+                        // drawn 62 px tall and _itemWidth wide, whatever the row width.
+                        var rect = new Rectangle(e.Bounds.X, e.Bounds.Y + ItemMargin, _itemWidth, ItemHeight - ItemMargin);
+                        e.Graphics.DrawImage(image, rect);
                         // The picture is read for this row's paint only and released after it.
-                        using (var image = Image.FromFile(item.ImageSource))
-                        {
-                            e.Graphics.DrawLine(Pens.LightGray, e.Bounds.X, e.Bounds.Y, e.Bounds.X + _itemWidth, e.Bounds.Y);
-                            // The image starts ItemMargin below the row top. At a height of 64 it is
-                            // drawn 62 px tall and _itemWidth wide, whatever the row width.
-                            var rect = new Rectangle(e.Bounds.X, e.Bounds.Y + ItemMargin, _itemWidth, ItemHeight - ItemMargin);
-                            e.Graphics.DrawImage(image, rect);
-                        }
+                        image.Dispose();
                     }
                     catch (Exception)
                     {
