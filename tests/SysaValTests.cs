@@ -89,6 +89,30 @@ namespace Tests
         }
 
         [Fact]
+        public void RepaintingThePopupListReleasesThePicturesItDrew()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "sysavel-large.png");
+            using (var b = new Bitmap(1000, 1000))
+                b.Save(file);
+            var list = new ImageListBox(64, 64) { Size = new Size(200, 200) };
+            for (int i = 0; i < 3; i++)
+                list.Items.Add(new ComboItem(file));
+            using (Show(list))
+            {
+                // Each row reads a picture of 4 MB of pixels on every paint: fifteen kept ones
+                // would hold over 60 MB.
+                list.Refresh();
+                var process = System.Diagnostics.Process.GetCurrentProcess();
+                process.Refresh();
+                long before = process.WorkingSet64;
+                for (int i = 0; i < 5; i++)
+                    list.Refresh();
+                process.Refresh();
+                Assert.InRange(process.WorkingSet64 - before, long.MinValue, 40L << 20);
+            }
+        }
+
+        [Fact]
         public void AnIndexOutOfRangeKeepsThePictureShown()
         {
             var selector = new Selector();
@@ -123,12 +147,18 @@ namespace Tests
                 Assert.Equal(new[] { 0, 0.25, 0.5, 1 }, figure.PointsOnCurve.Select(p => p.X));
                 Assert.Equal(4, figure.IsBezier.Length);
 
-                // A right click on the new point offers Delete.
+                // With the last point selected, a right click on the new point offers Delete; the
+                // selection stays on the last point.
+                figure.Mouse("move", MouseButtons.None, 199, 100);
+                figure.Mouse("down", MouseButtons.Left, 199, 100);
+                figure.Mouse("up", MouseButtons.Left, 199, 100);
                 figure.Mouse("move", MouseButtons.None, 50, 100);
                 figure.PickInMenu("Delete");
                 figure.Mouse("click", MouseButtons.Right, 50, 100);
                 Assert.Equal(new[] { 0, 0.5, 1 }, figure.PointsOnCurve.Select(p => p.X));
                 Assert.Equal(3, figure.OutGoingVectors.Length);
+                figure.SetPointPosition(1, 0.3);
+                Assert.Equal(new[] { 0, 0, 0.3 }, figure.PointsOnCurve.Select(p => p.Y));
 
                 figure.Mouse("move", MouseButtons.None, 100, 100);
                 figure.Mouse("down", MouseButtons.Left, 100, 100);
@@ -138,6 +168,35 @@ namespace Tests
                 Assert.Equal(0.4, graph.PointsOnCurve[1].Y, 9);
             }
             Assert.Equal(new[] { "count 4", "count 3", "move 1" }, events);
+        }
+
+        [Fact]
+        public void AZoomRectangleFillsThePanelAndOneWithoutExtentKeepsTheView()
+        {
+            // A flat graph on 200 x 200 pixels: world (x, y) sits at pixel (200 x, 100 - 100 y).
+            var graph = new BezierGraph();
+            graph.AddPoint(0, 0, 0, 0, 0.1, 0, true, false);
+            graph.AddPoint(1, 0, -0.1, 0, 0, 0, true, false);
+            var figure = new Figure { Size = new Size(200, 200), Zoom = true };
+            figure.SetPath(graph);
+            var corners = new List<double>();
+            figure.PointerPosition += (x, y) => corners.AddRange(new[] { x, y });
+            using (Show(figure))
+            {
+                // The rectangle from world (0.5, 0.5) to (1, -0.5), then the same view after a press
+                // and release without a move and after a drag with no width.
+                foreach (int[] drag in new[] { new[] { 100, 50, 200, 150 }, new[] { 30, 30, 30, 30 }, new[] { 50, 50, 50, 150 } })
+                {
+                    figure.Mouse("down", MouseButtons.Left, drag[0], drag[1]);
+                    if (drag[0] != drag[2] || drag[1] != drag[3])
+                        figure.Mouse("move", MouseButtons.Left, drag[2], drag[3]);
+                    figure.Mouse("up", MouseButtons.Left, drag[2], drag[3]);
+                    corners.Clear();
+                    figure.Mouse("move", MouseButtons.None, 0, 0);
+                    figure.Mouse("move", MouseButtons.None, 200, 200);
+                    Assert.Equal(new[] { 0.5, 0.5, 1, -0.5 }, corners);
+                }
+            }
         }
 
         [Fact]
@@ -157,6 +216,19 @@ namespace Tests
             Assert.Equal(0, graph.Eval(-5));
             Assert.Equal(1, graph.Eval(2));
             Assert.Equal(1, graph.Eval(7));
+
+            // Handles at a third of the X gap: x(t) has no cubic term (x = t, then x = 3 t²).
+            var line = new BezierGraph();
+            line.AddPoint(0, 0, 0, 0, 1 / 3.0, 1, true, false);
+            line.AddPoint(1, 0, -1 / 3.0, 1, 0, 0, true, false);
+            var square = new BezierGraph();
+            square.AddPoint(0, 0, 0, 0, 0, 0, true, false);
+            square.AddPoint(3, 3, -2, -2, 0, 0, true, false);
+            foreach (double x in new[] { 0.1, 0.5, 0.8 })
+            {
+                Assert.Equal(3 * x * (1 - x), line.Eval(x), 9);
+                Assert.Equal(x, square.Eval(x), 9);
+            }
         }
 
         [Theory]

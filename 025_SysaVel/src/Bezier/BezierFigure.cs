@@ -134,15 +134,15 @@ namespace SysaVel.Bezier
             Points.AddRange(PointsOnCurve.ToList());
             Points.AddRange(InComingVectors.ToList());
             Points.AddRange(OutGoingVectors.ToList());
-            // Handle offsets are mixed in with the absolute point Y values here. When the spread
-            // is 1 or less, 1 / Diff exceeds 1 and zoomY stays at 1. A zero spread gives Infinity,
-            // which also falls back to 1.
+            // Handle offsets are mixed in with the absolute point Y values here. The Y pan centres
+            // the view on the middle of the values. When the spread is 1 or less, 1 / Diff exceeds
+            // 1 and zoomY stays at 1. A zero spread gives Infinity, which also falls back to 1.
             var max = Points.Max(item => item.Y);
             var min = Points.Min(item => item.Y);
             var Diff = max - min;
             ResetPaning();
-            Pan(0, Diff / 2);
-            // For example, Y values from -2 to 2 give Diff 4, zoomY 0.25 and a Y pan of 2.
+            Pan(0, (max + min) / 2);
+            // For example, Y values from -2 to 2 give Diff 4, zoomY 0.25 and a Y pan of 0.
             _zoomY = 1 / Diff;
             if (1 / Diff > 1) _zoomY = 1;
             _zoomX = 1;
@@ -294,6 +294,8 @@ namespace SysaVel.Bezier
         private bool _zoom = false;
         private Point _adjacentPoint;
         private Point _lastPan;
+        // The last context menu shown, released when the next one is made.
+        private ContextMenu _menu;
 
         #endregion
 
@@ -330,7 +332,8 @@ namespace SysaVel.Bezier
             {
                 if (_focusedIndex == -1 && !_adjacentPoint.IsEmpty)
                 {
-                    var contextMenu = new ContextMenu();
+                    _menu?.Dispose();
+                    var contextMenu = _menu = new ContextMenu();
                     contextMenu.MenuItems.Add(new MenuItem("Add", (g, p) =>
                     {
                         AddPoint(e);
@@ -372,7 +375,8 @@ namespace SysaVel.Bezier
                     var focusedIndex = _focusedIndex;
                     if (_selectionType == SelectionType.OnCurve)
                     {
-                        var menu = new ContextMenu();
+                        _menu?.Dispose();
+                        var menu = _menu = new ContextMenu();
 
                         var bezier = new MenuItem("Bezier", (g, o) =>
                         {
@@ -467,6 +471,10 @@ namespace SysaVel.Bezier
                                 PointsOnCurve = PointsOnCurve.Where((item, idx) => idx != (focusedIndex)).ToArray();
                                 OutGoingVectors = OutGoingVectors.Where((item, idx) => idx != (focusedIndex)).ToArray();
                                 InComingVectors = InComingVectors.Where((item, idx) => idx != (focusedIndex)).ToArray();
+                                // The selection stays on its point: one past the deleted point moves
+                                // down with it, and the deleted point itself is no longer selected.
+                                if (_selectedIndex == focusedIndex) _selectedIndex = -1;
+                                else if (_selectedIndex > focusedIndex) _selectedIndex--;
                                 Invalidate();
                                 PointAddRemove?.Invoke(this, new EventArgs());
 
@@ -614,11 +622,16 @@ namespace SysaVel.Bezier
                 var diff = PointEnd - PointSt;
                 // The zoom is chosen so that the dragged rectangle's width and height fill the
                 // panel. Both corners are converted with the old zoom and pan, before these lines
-                // replace them.
-                _zoomX = (_x1 - _x0) / Math.Abs(diff.X);
-                _zoomY = (_y1 - _y0) / Math.Abs(diff.Y);
-                _panX = (PointSt.X + PointEnd.X) / 2;
-                _panY = (PointSt.Y + PointEnd.Y) / 2;
+                // replace them. The pan puts the rectangle's centre at the panel's centre, which
+                // for X is the middle of [_x0, _x1]. A rectangle with no width or height keeps
+                // the view.
+                if (diff.X != 0 && diff.Y != 0)
+                {
+                    _zoomX = (_x1 - _x0) / Math.Abs(diff.X);
+                    _zoomY = (_y1 - _y0) / Math.Abs(diff.Y);
+                    _panX = (PointSt.X + PointEnd.X) / 2 - (_x0 + _x1) / 2 / _zoomX;
+                    _panY = (PointSt.Y + PointEnd.Y) / 2;
+                }
                 Invalidate();
             }
 
@@ -630,7 +643,8 @@ namespace SysaVel.Bezier
             // or handle, or starts panning on empty space.
             if (e.Button == MouseButtons.Left && Zoom)
             {
-                _startZoom = new Point(e.X, e.Y);
+                // The end corner starts on the start one, so a release without a move has no extent.
+                _startZoom = _endZoom = new Point(e.X, e.Y);
                 _zooming = true;
             }
             else if (e.Button == MouseButtons.Left)
@@ -1249,7 +1263,7 @@ namespace SysaVel.Bezier
         private void DrawGrid(Graphics pGraphic)
         {
 
-            Pen p = new Pen(Color.LightGray);
+            Pen p = Pens.LightGray;
 
             double a = 0;
             double b = 0;

@@ -52,6 +52,8 @@ namespace SysaVel.List
                         // drawn 62 px tall and _itemWidth wide, whatever the row width.
                         var rect = new Rectangle(e.Bounds.X, e.Bounds.Y + ItemMargin, _itemWidth, ItemHeight - ItemMargin);
                         e.Graphics.DrawImage(image, rect);
+                        // The picture is read for this row's paint only and released after it.
+                        image.Dispose();
                     }
                     catch (Exception)
                     {
