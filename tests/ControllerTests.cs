@@ -72,6 +72,18 @@ namespace Tests
                     Assert.Equal(-a[2], b[2], 6);
                 }
         }
+
+        [Fact]
+        public void NullObjectAndTextInputsReadAsEmptyText()
+        {
+            var o = new Input("O", (int)ValriLixTypes.Objetc, null, UpdateMethod.Always);
+            Assert.Equal("", o.GetDefaultAsString());
+            Assert.Equal("", o.ToString());
+            var t = new Input("T", (int)ValriLixTypes.Text, "a", UpdateMethod.Always);
+            t.SetText(null);
+            Assert.Equal("", t.ToString());
+            Assert.Equal("a", t.GetDefaultAsString());
+        }
     }
 
     public class FunctionCreatorTests

@@ -139,7 +139,7 @@ namespace ValrilixCSharp
         }
 
         /// <summary>
-        /// For Object and Text a null Val throws in the default branch.
+        /// For Object and Text a null Val reads as an empty string.
         /// </summary>
         public override string ToString()
         {
@@ -154,14 +154,14 @@ namespace ValrilixCSharp
                 case (int)ValriLixTypes.Boolean:
                     return (((bool)Val) == true) ? "True" : "False";
                 default:
-                    return Val.ToString();
+                    return Val == null ? "" : Val.ToString();
             }
         }
 
 
         public string GetDefaultAsString()
         {
-            return DefaultVal.ToString();
+            return DefaultVal == null ? "" : DefaultVal.ToString();
         }
 
         public void SetDouble(double d)
