@@ -39,10 +39,17 @@ namespace packing{
                         start = i - _numNeighbours;
                         end = i;
                     }
+                    else
+                    {
+                        // Too few circles on either side: the last _numNeighbours + 1, less this one.
+                        start = Math.Max(numCircles - _numNeighbours - 1, 0);
+                        end = numCircles;
+                    }
                 }
                 for (int n = start; n < end; n++)
                 {
-                    circles[i].AddNeighbour(circles[n]);
+                    if (n != i)
+                        circles[i].AddNeighbour(circles[n]);
                 }
             }//end for circles
 
