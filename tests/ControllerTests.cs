@@ -99,6 +99,11 @@ namespace Tests
             var bad = new FunctionCreator("public static double Function(double a) { return a * ; }");
             Assert.Null(bad.definition);
             Assert.Contains("Error", bad.Errors);
+
+            // A warning (an unused local) does not stop the function.
+            var warned = new FunctionCreator("public static double Function(double a) { double x; return a; }");
+            Assert.Equal("", warned.Errors);
+            Assert.Equal(2.0, (double)warned.definition.Invoke(null, new object[] { 2.0 }));
         }
     }
 }

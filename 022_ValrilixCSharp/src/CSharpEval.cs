@@ -74,7 +74,7 @@ namespace ValrilixCSharp
             cp.TempFiles = new TempFileCollection(tempFolder, false);
 
             CompilerResults cr = codeProvider.CompileAssemblyFromSource(cp, src);
-            if (cr.Errors.Count > 0)
+            if (cr.Errors.HasErrors)
             {
                 StringBuilder ret = new StringBuilder();
                 foreach (CompilerError err in cr.Errors)
