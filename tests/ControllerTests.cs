@@ -72,6 +72,18 @@ namespace Tests
                     Assert.Equal(-a[2], b[2], 6);
                 }
         }
+
+        [Fact]
+        public void NullObjectAndTextInputsReadAsEmptyText()
+        {
+            var o = new Input("O", (int)ValriLixTypes.Objetc, null, UpdateMethod.Always);
+            Assert.Equal("", o.GetDefaultAsString());
+            Assert.Equal("", o.ToString());
+            var t = new Input("T", (int)ValriLixTypes.Text, "a", UpdateMethod.Always);
+            t.SetText(null);
+            Assert.Equal("", t.ToString());
+            Assert.Equal("a", t.GetDefaultAsString());
+        }
     }
 
     public class FunctionCreatorTests
@@ -87,6 +99,11 @@ namespace Tests
             var bad = new FunctionCreator("public static double Function(double a) { return a * ; }");
             Assert.Null(bad.definition);
             Assert.Contains("Error", bad.Errors);
+
+            // A warning (an unused local) does not stop the function.
+            var warned = new FunctionCreator("public static double Function(double a) { double x; return a; }");
+            Assert.Equal("", warned.Errors);
+            Assert.Equal(2.0, (double)warned.definition.Invoke(null, new object[] { 2.0 }));
         }
     }
 }
