@@ -104,9 +104,18 @@ namespace Tests
             double l = Dot(x[2], n) / nn, m = Dot(x[3], n) / nn, k = Dot(x[4], n) / nn;
             Assert.Equal(1, (l * k - m * m) / (e * g - f * f), 1e-4);
 
-            // A Umax beyond the limit the curve allows is clamped to it, so the points stay finite.
-            var p = Drive.Run(new ConstCurvOneHelicoids.ConstCurvOneHelicoids(), "AA=1.5", "HH=0.3", "Umin=-1", "Umax=1", "UCount=10", "U=-0.2:0.2:5", "V=0.3");
-            Assert.All(p, q => Assert.DoesNotContain(q, double.IsNaN));
+            // A Umax or Umin beyond the limit the curve allows is clamped to it, so the points stay finite.
+            foreach (string umin in new[] { "Umin=-1", "Umin=-0.6" })
+                foreach (string umax in new[] { "Umax=1", "Umax=0.3" })
+                {
+                    var p = Drive.Run(new ConstCurvOneHelicoids.ConstCurvOneHelicoids(), "AA=1.5", "HH=0.3", umin, umax, "UCount=10", "U=-0.15:0.09:5", "V=0.3");
+                    Assert.All(p, q => Assert.DoesNotContain(q, double.IsNaN));
+                }
+
+            // A U beyond Umax (u = 0.15 pi > 0.3) is integrated from the last stored point, as it would be from a wider range.
+            Func<string, double[]> at = range => Drive.Run(new ConstCurvOneHelicoids.ConstCurvOneHelicoids(), "AA=1.5", "HH=0.3",
+                "Umin=-" + range, "Umax=" + range, "UCount=10", "U=0.15", "V=0.3")[0];
+            Assert.Equal(0, Drive.Dist(at("0.5"), at("0.3")), 4);
         }
 
         [Fact]

@@ -127,13 +127,12 @@ namespace ConstCurvOneHelicoids
         private Vector3D nZylinder(double x, double y)
         {
             double temp = (x * x + y * y);
-            temp = Math.Sqrt(temp + HH * HH);
+            temp = Math.Sqrt(temp);
             Vector3D result = new Vector3D(0, 0, 0);
             double tempScale;
 
-            // This is zero only when the point is on the axis and HH is 0. Otherwise, a point on
-            // the axis with HH nonzero reaches the division below with temp = 0, giving an
-            // infinite tempScale.
+            // temp is the distance from the axis. On the axis the division below would be by
+            // zero, so the zero vector is returned there, as in nRadial.
             if (temp > 0)
             {
 
@@ -160,9 +159,10 @@ namespace ConstCurvOneHelicoids
         {
             Vector3D result = new Vector3D();
 
-            // The index is rounded to the nearest grid point, so u outside [Umin, Umax] gives an
-            // index outside TransversCurve and the lookup throws.
+            // The index is rounded to the nearest grid point and kept inside TransversCurve, so u
+            // outside [Umin, Umax] starts from the end point.
             int uIndex = (int)Math.Round((u - Umin) / DU);
+            uIndex = Math.Max(0, Math.Min(uIndex, tr - 1));
 
             double uVal = Umin + DU * uIndex;
             // if u coincides w/ u-value of tranverse curve we have the generating curve,
@@ -174,8 +174,8 @@ namespace ConstCurvOneHelicoids
             else
             {
                 // Off-grid u is integrated from the nearest stored point, so at most half a DU
-                // away. That keeps the work per call small, and it is why DU must stay positive
-                // and Umin must match the stored array.
+                // away when u lies in [Umin, Umax]. That keeps the work per call small, and it is
+                // why DU must stay positive and Umin must match the stored array.
                 result = midpointODEstep(uVal, u, TransversCurve[uIndex], 8);
             }
 
@@ -288,17 +288,20 @@ namespace ConstCurvOneHelicoids
             Umax = (double)umax.GetValueAsDouble();
             Umin = umin.GetValueAsDouble();
 
-            Ucount = (int)ucount.GetValueAsDouble();
+            Ucount = Math.Max(1, (int)ucount.GetValueAsDouble());
             double theHCCCurveMaxT;
 
             theHCCCurveMaxT = findUmax();
 
-            // When the requested Umax is beyond the curve limit, the range is narrowed to the
-            // symmetric interval [-limit, limit], and the Umin input is discarded.
+            // An end of the requested range beyond the curve limit is moved to the limit, Umax to
+            // limit and Umin to -limit; an end within [-limit, limit] is kept.
             if (Umax > theHCCCurveMaxT)
             {
                 Umax = theHCCCurveMaxT;
-                Umin = -Umax;
+            }
+            if (Umin < -theHCCCurveMaxT)
+            {
+                Umin = -theHCCCurveMaxT;
             }
 
             double radValueAt0 = helRad(0);
