@@ -39,6 +39,18 @@ namespace Tests
         }
 
         [Fact]
+        public void RunBeforeAnyFormulaMeshesTheDefaultSphere()
+        {
+            // As in a fresh process: nothing compiled yet.
+            typeof(ImplicitSurface).GetField("xyz", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var s = new ImplicitSurface();
+            s.Run();
+            Assert.Equal("", s.ErrorLog);
+            Assert.All(s.vert_array, v => Assert.InRange(v.Length(), 2 - 1e-3, 2 + 1e-3));
+            AssertFacesIndexVertices(s);
+        }
+
+        [Fact]
         public void BadFormulaLeavesItsErrorsAndKeepsThePreviousFunction()
         {
             var s = Surface("x*x+y*y+z*z-1", 1.5, 4);

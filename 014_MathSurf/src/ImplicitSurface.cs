@@ -41,7 +41,7 @@ namespace MathSurf
         List<implicit_point> boxNodes;
         List<implicit_point> partitionNodes;
 
-        private string formula = "X^2+y^2+z^2-4";
+        private string formula = "x*x+y*y+z*z-4";
 
         public double[] parameters = new double[19];
         private string functionPreTemplate = "public static double Function (double x,double y,double z, double[] parameters) {\n return (\n";
@@ -629,6 +629,9 @@ namespace MathSurf
         }
         public void Run()
         {
+            // When no formula has compiled yet, as on a new instance before Formula is set, this
+            // instance's formula (the default unless assigned) is compiled here.
+            if (xyz == null) this.Formula = this.formula;
             this.vert_array = new List<Vector3D>();
             this.face_array = new List<Vector3D>();
             boxNodes = new List<implicit_point>();
