@@ -23,6 +23,24 @@ namespace Tests
                            (n(a) * (c[0] - b[0]) + n(b) * (a[0] - c[0]) + n(c) * (b[0] - a[0])) / d };
         }
 
+        class Square : WeierstrassMinimalSurface.Grid3D
+        {
+            public Square() : base(2, 2) { Umax = Vmax = 1; }
+            protected override ValrilixMath.Vector3D SurfacePoint(double u, double v) { return new ValrilixMath.Vector3D(u, v, 0); }
+        }
+
+        [Fact]
+        public void Grid3DRunTwiceKeepsOneCopyPerTransformAndTheIdentity()
+        {
+            var g = new Square();
+            g.AddGridTransform(new ValrilixMath.TransformMatrix().Scale(-1, 1, 1));
+            g.Run();
+            g.Run();
+            Assert.Equal(2, g.Copies);
+            Assert.Equal(-1, g.Result(2, 2, 0).x);
+            Assert.Equal(1, g.Result(2, 2, 1).x);
+        }
+
         [Fact]
         public void AtAfpZeroTheHelperArrayGivesAHelicoid()
         {

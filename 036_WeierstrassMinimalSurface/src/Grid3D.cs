@@ -56,9 +56,9 @@ namespace WeierstrassMinimalSurface {
 		public void ApplyTransform() {
 			Copies = 1;
 			if (this.transforms != null) {
-				// Each call appends another identity, so calling this twice leaves two identities
-				// in the list and one more copy.
-				if (useIdentityTransform == true) this.transforms.Add(new TransformMatrix());	//identity
+				// transformedData is null from AddGridTransform until this call allocates it, so the
+				// identity is appended once and a second Run adds no copy.
+				if (useIdentityTransform == true && this.transformedData == null) this.transforms.Add(new TransformMatrix());	//identity
 				Copies = this.transforms.Count;
 			} else return;		//Copies = 1 not good enough
 			// Length of a 3D array counts all elements, not the copy count, so this test differs
