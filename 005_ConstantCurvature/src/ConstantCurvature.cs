@@ -89,7 +89,7 @@ namespace ConstantCurvature
             B = initialVal[3];
 
             double t = tInitial;
-            double m = (1 + Math.Abs(tFinal - tInitial)) * numSubdivision;
+            double m = Math.Floor((1 + Math.Abs(tFinal - tInitial)) * numSubdivision);
             double k = (tFinal - tInitial) / m;
 
             Vector3D A1 = new Vector3D(T);
@@ -103,7 +103,7 @@ namespace ConstantCurvature
                 A2 = N + T * (-kappa * k / 2) + B * (tau(t) * k / 2);
                 A3 = B + N * (-tau(t) * k / 2);
 
-                P = P + T + A1 * 4 * (k / 6);
+                P = P + T * (k / 6) + A1 * 4 * (k / 6);
                 t += k / 2;
                 T += A2 * kappa * k;
                 N = N + A1 * (-kappa * k) + A3 * (tau(t) * k);
