@@ -40,8 +40,7 @@ namespace Skew_K_noid
 
         public override void Update()
         {
-            // The host counts from 1, so both counts are shifted to zero-based values before they
-            // reach the surface.
+            // Point counts become patch counts: n grid points span n - 1 patches.
             int uIndex = (int)Ucount.GetValueAsDouble() - 1;
             int vIndex = (int)Vcount.GetValueAsDouble() - 1;
 
