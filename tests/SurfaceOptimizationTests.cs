@@ -185,6 +185,14 @@ namespace Tests
             list.SetValue(0, Point3.Zero);
             Assert.Equal(3, list.Count);
             Assert.Same(Point3.Zero, list[0]);
+
+            // A mesh begun empty grows with each face added.
+            var mesh = new PolyGonMesh();
+            bool exist;
+            var quad = new[] { new Point3(0, 0, 0), new Point3(1, 0, 0), new Point3(1, 1, 0), new Point3(0, 1, 0) }
+                .Select(q => mesh.SetVertex(q, out exist)).ToList();
+            mesh.SetFace(quad);
+            Assert.True(mesh.GetFaceNormal(0).IsEqual(Point3.Z_Axis));
         }
 
         [Fact]

@@ -218,8 +218,8 @@ namespace SurfaceOptimization
                 polyList.Add(polyobject);
                 numFaces = faceIndex + 1;
                 // The normal is computed straight away, so the vertex positions must already be
-                // set. faceIndex must also lie within the QuadVertices array that was sized when
-                // the mesh was built.
+                // set. QuadVertices grows when a face goes past the size the mesh was built with.
+                if (faceIndex >= QuadVertices.Length) Array.Resize(ref QuadVertices, 2 * numFaces);
                 faceNormals.Add(CalculateFaceNormal(faceIndex));
             }
         }
