@@ -57,6 +57,19 @@ namespace Tests
                 Assert.Equal(0, s.poly.GetVertPos(i).z, 9);
                 if (Math.Abs(m.GetVertPos(i).y) == 1) Assert.True(m.GetVertPos(i).IsEqual(s.poly.GetVertPos(i)));
             }
+
+            // The same grid built point by point after a point that no face uses, so vertex 0
+            // lies on no edge; it stays and the lines still even out.
+            var built = new PolyGonMesh();
+            bool exist;
+            built.SetVertex(new Point3(5, 5, 5), out exist);
+            for (int i = 0; i < m.numVerts; i++) built.SetVertex(m.GetVertPos(i), out exist);
+            foreach (int[] f in Program.GridQuads(6, 6)) built.SetFace(f.Select(k => k + 1).ToList());
+            Surface1D b = built.CreateSurface1D(1, 1, 1, 1, 3);
+            b.OptimizeEdgeLength(20);
+            Assert.True(b.poly.GetVertPos(0).IsEqual(new Point3(5, 5, 5)));
+            lengths = Enumerable.Range(0, built.numEdges).Select(e => b.poly.GetEdgeLength(e)).ToList();
+            Assert.True(lengths.Max() < 1.05 * lengths.Min());
         }
 
         [Fact]

@@ -221,7 +221,8 @@ namespace SurfaceOptimization
                 //collecting PolyLines
                 if (_iteration == 1)
                 {
-                    // Indexed by vertex; a vertex that lies on no edge leaves a null entry here.
+                    // Indexed by vertex; a vertex that lies on no edge leaves a null entry here, which the
+                    // loops below skip.
                     knots = new Knot[_poly.numVerts];
                     _edges = new List<int>();
                     for (int i = 0; i < _poly.numEdges; i++) _edges.Add(i);
@@ -234,6 +235,7 @@ namespace SurfaceOptimization
                     // previous step's values must not carry over.
                     foreach (var k in knots)
                     {
+                        if (k == null) continue;
                         k.displacement = Point3.Zero;
                     }
                     RefreshPolyLinesInPolyObject();
@@ -242,6 +244,7 @@ namespace SurfaceOptimization
                 OptimizePolyLines();
                 foreach (var k in knots)
                 {
+                    if (k == null) continue;
                     var i = k.Index;
                     // Only half of the displacement is applied per iteration to damp the movement
                     // between repeated passes.
