@@ -39,6 +39,22 @@ namespace Tests
             s2.SetSpacing(1, 1, 0.5f, 0.5f, false, false, true, true);
             s2.OptimizePlanarity(6, 6, 1e-4, 10, 1, 1, false);
             Assert.True(Unplanarity(s2.Poly) < 0.5 * Unplanarity(m));
+
+            // Grids closed in V (a tube) and in both directions (a torus) share their seam points.
+            Func<double, double> r = t => 2 + Math.Cos(Math.PI * t);
+            var closed = new Dictionary<int, Func<double, double, Point3>>
+            {
+                { 30, (x, y) => new Point3(3 * x, Math.Cos(Math.PI * y), Math.Sin(Math.PI * y)) },
+                { 25, (x, y) => new Point3(r(y) * Math.Cos(Math.PI * x), r(y) * Math.Sin(Math.PI * x), Math.Sin(Math.PI * y)) },
+            };
+            foreach (var c in closed)
+            {
+                Surface2D t = Grid(6, c.Value).CreateSurface2D(1, 1, 1, 1, 1, 3, 3, 2);
+                t.SetSpacing(1, 1, 0.5f, 0.5f, false, false, true, true);
+                t.OptimizePlanarity(6, 6, 1e-4, 10, 1, 1, false);
+                Assert.Equal(c.Key, t.Poly.numVerts);
+                Assert.All(Enumerable.Range(0, c.Key), i => Assert.NotNull(t.Poly.GetVertPos(i)));
+            }
         }
 
         [Fact]

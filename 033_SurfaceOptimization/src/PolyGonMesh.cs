@@ -1054,7 +1054,8 @@ namespace SurfaceOptimization
             // The counts below are for an open u by v grid. For u=3, v=4 that is 17 edges, 6 faces
             // and 12 vertices. Welding U joins the last column to the first, which removes v
             // vertices and v-1 edges (12 to 8 vertices and 17 to 14 edges here). Welding V removes
-            // u vertices and u-1 edges in the same way.
+            // u vertices and u-1 edges in the same way. Welding both removes the shared corner
+            // only once.
             numEdges = (2 * u * v) - (u + v);
             numFaces = (u - 1) * (v - 1);
             numVerts = u * v;
@@ -1068,7 +1069,18 @@ namespace SurfaceOptimization
                 numEdges -= (u - 1);
                 numVerts -= u;
             }
+            if (weldU && weldV) numVerts++;
             initializeArrays(numFaces, numEdges, numVerts);
+
+            // A weld leaves gaps in the grid's vertex numbers, so they are renumbered in order of
+            // first use to run from 0 to numVerts - 1; welded twins keep sharing one number.
+            var newIndex = new Dictionary<int, int>();
+            foreach (List<Vertex> column in surf.vertexList)
+                foreach (Vertex vert in column)
+                {
+                    if (!newIndex.ContainsKey(vert.Index)) newIndex[vert.Index] = newIndex.Count;
+                    vert.Index = newIndex[vert.Index];
+                }
 
 
             int fIndex = 0;
