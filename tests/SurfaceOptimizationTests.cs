@@ -203,6 +203,13 @@ namespace Tests
             Assert.True(Point3.AreParallel(l.Direction, new Point3(0, 1, 0)));
             Assert.Equal(0, l.Point.x, 12);
             Assert.Equal(3, l.Point.z, 12);
+            // Nearly parallel planes do not meet either.
+            Assert.Null(Plane.Intersect(new Plane(a, Point3.Z_Axis), new Plane(z, new Point3(1e-7, 0, 1).Normalize())));
+
+            // A triangle in z = -2 whose normal points up: the plane lies below the origin.
+            var below = new Plane(new Triangle(new Point3(0, 0, -2), new Point3(1, 0, -2), new Point3(0, 1, -2)));
+            Assert.Equal(-2, below.H, 12);
+            Assert.Equal(0, below.DistanceFromPoint(new Point3(5, 7, -2)), 12);
         }
 
         [Fact]

@@ -190,9 +190,9 @@ namespace SurfaceOptimization
                 Plane pb2 = Plane.Bisector(origin, v2Pos);
                 
                 Line intersectBisectorPlane = Plane.Intersect(pb1, pb2);
-                // If the bisector planes are parallel, Plane.Intersect returns null. That null is
-                // passed on to p0.Intersect unchecked.
-                return p0.Intersect(intersectBisectorPlane, this.epsilon);
+                // If the bisector planes are parallel, Plane.Intersect returns null, and so does the
+                // corner.
+                return (intersectBisectorPlane == null) ? null : p0.Intersect(intersectBisectorPlane, this.epsilon);
             }
         }
         
@@ -492,9 +492,9 @@ namespace SurfaceOptimization
         public Plane(Triangle t)
         {
             this.Normal = t.Normal();
-            // H is the distance from the world origin to the triangle's plane, taken as a length.
-            // This makes it never negative.
-            this.H = t.ProjectPoint(new Point3(0,0,0)).Length();
+            // H is the signed distance from the world origin to the triangle's plane along the
+            // normal, so that Origin lies on the plane on either side of the origin.
+            this.H = Point3.Dot(t.ProjectPoint(new Point3(0,0,0)), Normal);
             this.Origin = (H * Normal);
         }
         
@@ -528,12 +528,11 @@ namespace SurfaceOptimization
         /// </summary>
         public static Line Intersect(Plane A, Plane B)
         {
-            // dir is the direction of the intersection line. A zero cross product means the planes
-            // are parallel, and so does |A·B| == 1 when the normals are unit length.
+            // dir is the direction of the intersection line. Normals parallel to within 1e-6 (the
+            // sine of their angle) count as parallel, since 1 - c² below then nearly vanishes.
             Point3 dir = (Point3.Cross(A.Normal, B.Normal)).Normalize();
             double analogy = Point3.Dot(A.Normal, B.Normal);
-            if (((object.ReferenceEquals(dir, Point3.Zero) 
-                        || (System.Math.Abs(analogy) == 1))))
+            if (Point3.AreParallel(A.Normal, B.Normal))
             {
                 return null;
             }
