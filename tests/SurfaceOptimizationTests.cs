@@ -127,6 +127,11 @@ namespace Tests
                     if (i > 0) Assert.True(p[i - 1, j].IsEqual(0.5 * (p[i - 2, j] + p[i, j])));
                     if (j > 0) Assert.True(p[i, j - 1].IsEqual(0.5 * (p[i, j - 2] + p[i, j])));
                 }
+
+            // Two rows (y = 0, 1) of three x nodes each, of f = x + 10 y.
+            double[][] rows = { new double[] { 0, 1, 2 }, new double[] { 10, 11, 12 } };
+            Assert.Equal(6.5, _Interpolation.Interpolate_2D(rows, new double[] { 0, 1, 2 }, new double[] { 0, 1 }, 1.5, 0.5,
+                _Interpolation.lagrangePolynomialInterpolation), 12);
         }
 
         [Fact]

@@ -106,8 +106,8 @@ namespace SurfaceOptimization
         /// <returns>An interpolated object of type T at the point ('x', 'y').</returns>
         public static T Interpolate_2D<T>(T[][] ArrayOfValues, double[] ArrayOfXIndexies, double[] ArrayOfYIndexies, double x, double y, lagrangeFunc<T> func)
         {
-            T[] arrayOfValuesDIMS = new T[ArrayOfXIndexies.Length];
-            for (int i = 0; i < ArrayOfXIndexies.Length; i++)
+            T[] arrayOfValuesDIMS = new T[ArrayOfYIndexies.Length];
+            for (int i = 0; i < ArrayOfYIndexies.Length; i++)
             {
                 T temp = func(ArrayOfValues[i], ArrayOfXIndexies, x);
 
