@@ -91,8 +91,8 @@ namespace SurfaceOptimization
             {
                 _error = _currentUnPlanarity;
                 // Snapshots the statics when the args are built; for example _f = 50 and _fini =
-                // 100 give 99.5.
-                _percentage = (float) (100 - _f/_fini);
+                // 100 give 50. A mesh that starts with no error is already done.
+                _percentage = (float) (_fini == 0 ? 100 : 100*(1 - _f/_fini));
             }
 
             public float GetError()
