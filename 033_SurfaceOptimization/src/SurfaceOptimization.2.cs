@@ -257,9 +257,9 @@ namespace SurfaceOptimization
                // calculate the vertex associated at the hexagon corner
                int idVert = this.SetVertex(pos, out exist);
                                     
-               // j==0 records the first corner, which is needed later to close the fan back to its
-               // start.
-               if ((j == 0))
+               // The first corner that exists is recorded, which is needed later to close the fan
+               // back to its start.
+               if ((firstVert == -1))
                {
                    firstVert =idVert;
                }
@@ -288,7 +288,7 @@ namespace SurfaceOptimization
                 int petalsnum = petals.Count;
                 Plane P0 = new Plane(_tri.GetVertPos(i), _tri.GetVertNormal(i));
                 int firstVert = -1;
-                int tmpVert = 0;
+                int tmpVert = -1;
                 List<int> tmpVerts = new List<int>();
 
                 // create the first triangle 
@@ -316,7 +316,7 @@ namespace SurfaceOptimization
                 }
                 else
                 {
-                    this.AddCornerVertex(i,petals[0], P0, ind_center, tmpVert);                    
+                    if (tmpVert != -1) this.AddCornerVertex(i,petals[0], P0, ind_center, tmpVert);
                     // The second cap uses the last corner still held in tmpVerts and goes back to
                     // the centre.
                     this.AddCornerVertex(i, petals[(petalsnum - 1)], P0, tmpVerts[(tmpVerts.Count - 1)], ind_center);
