@@ -802,23 +802,24 @@ namespace SurfaceOptimization
             double n_len;
             int n = 0;
             double X_n0 = initialValue;
+            double X_best = X_n0;
             double dv = (this.Grad(X_n0));
             double min_dif = double.PositiveInfinity;
             do
             {
                 n_len = this.GetTotalLength(X_n0);
                 double diff_len = System.Math.Abs((n_len - l));
-                // If the error grows, the last estimate is kept and n is set past the limit to
-                // leave the loop.
+                // If the error grows, the previous, better estimate is kept and n is set past the
+                // limit to leave the loop.
                 if ((diff_len > min_dif))
                 {
-                    // returnt wose value
-                    X = X_n0;
+                    X = X_best;
                     n = 21;
                 }
                 else
                 {
                     min_dif = diff_len;
+                    X_best = X_n0;
                     // The step is divided by 2·dv, so each iteration moves half of a full Newton
                     // step. This trades speed for stability.
                     X = (X_n0 - (((n_len - l)
