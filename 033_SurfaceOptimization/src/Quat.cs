@@ -13,10 +13,7 @@ namespace SurfaceOptimization
         public Point3 axis;
         public double angle;
 
-        /// <summary>
-        /// The setter casts to float, so w loses precision on assignment.
-        /// </summary>
-        public double w { get { return angle; } set { angle = (float)value; } }
+        public double w { get { return angle; } set { angle = value; } }
         public double x { get { return axis.x; } set { axis.x = value; } }
         public double y { get { return axis.y; } set { axis.y = value; } }
         public double z { get { return axis.z; } set { axis.z = value; } }
