@@ -501,14 +501,14 @@ namespace SurfaceOptimization
         /// </summary>
         private List<Point3> GetQuadVerts (List<Point3> verts)
         {
-            // Keeps at most the first four points.
+            // Keeps at most the first four points; a triangle repeats its first point as the fourth.
             if (verts.Count > 4)
             {
                 verts.RemoveRange(4, verts.Count - 4);
             }
             else if (verts.Count == 3)
             {
-                verts.Add(verts[3]);
+                verts.Add(verts[0]);
             }
             return verts;
         }
