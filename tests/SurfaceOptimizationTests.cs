@@ -39,6 +39,22 @@ namespace Tests
             s2.SetSpacing(1, 1, 0.5f, 0.5f, false, false, true, true);
             s2.OptimizePlanarity(6, 6, 1e-4, 10, 1, 1, false);
             Assert.True(Unplanarity(s2.Poly) < 0.5 * Unplanarity(m));
+
+            // Grids closed in V (a tube) and in both directions (a torus) share their seam points.
+            Func<double, double> r = t => 2 + Math.Cos(Math.PI * t);
+            var closed = new Dictionary<int, Func<double, double, Point3>>
+            {
+                { 30, (x, y) => new Point3(3 * x, Math.Cos(Math.PI * y), Math.Sin(Math.PI * y)) },
+                { 25, (x, y) => new Point3(r(y) * Math.Cos(Math.PI * x), r(y) * Math.Sin(Math.PI * x), Math.Sin(Math.PI * y)) },
+            };
+            foreach (var c in closed)
+            {
+                Surface2D t = Grid(6, c.Value).CreateSurface2D(1, 1, 1, 1, 1, 3, 3, 2);
+                t.SetSpacing(1, 1, 0.5f, 0.5f, false, false, true, true);
+                t.OptimizePlanarity(6, 6, 1e-4, 10, 1, 1, false);
+                Assert.Equal(c.Key, t.Poly.numVerts);
+                Assert.All(Enumerable.Range(0, c.Key), i => Assert.NotNull(t.Poly.GetVertPos(i)));
+            }
         }
 
         [Fact]
@@ -57,6 +73,19 @@ namespace Tests
                 Assert.Equal(0, s.poly.GetVertPos(i).z, 9);
                 if (Math.Abs(m.GetVertPos(i).y) == 1) Assert.True(m.GetVertPos(i).IsEqual(s.poly.GetVertPos(i)));
             }
+
+            // The same grid built point by point after a point that no face uses, so vertex 0
+            // lies on no edge; it stays and the lines still even out.
+            var built = new PolyGonMesh();
+            bool exist;
+            built.SetVertex(new Point3(5, 5, 5), out exist);
+            for (int i = 0; i < m.numVerts; i++) built.SetVertex(m.GetVertPos(i), out exist);
+            foreach (int[] f in Program.GridQuads(6, 6)) built.SetFace(f.Select(k => k + 1).ToList());
+            Surface1D b = built.CreateSurface1D(1, 1, 1, 1, 3);
+            b.OptimizeEdgeLength(20);
+            Assert.True(b.poly.GetVertPos(0).IsEqual(new Point3(5, 5, 5)));
+            lengths = Enumerable.Range(0, built.numEdges).Select(e => b.poly.GetEdgeLength(e)).ToList();
+            Assert.True(lengths.Max() < 1.05 * lengths.Min());
         }
 
         [Fact]
@@ -98,6 +127,11 @@ namespace Tests
                     if (i > 0) Assert.True(p[i - 1, j].IsEqual(0.5 * (p[i - 2, j] + p[i, j])));
                     if (j > 0) Assert.True(p[i, j - 1].IsEqual(0.5 * (p[i, j - 2] + p[i, j])));
                 }
+
+            // Two rows (y = 0, 1) of three x nodes each, of f = x + 10 y.
+            double[][] rows = { new double[] { 0, 1, 2 }, new double[] { 10, 11, 12 } };
+            Assert.Equal(6.5, _Interpolation.Interpolate_2D(rows, new double[] { 0, 1, 2 }, new double[] { 0, 1 }, 1.5, 0.5,
+                _Interpolation.lagrangePolynomialInterpolation), 12);
         }
 
         [Fact]
@@ -174,6 +208,13 @@ namespace Tests
             Assert.True(Point3.AreParallel(l.Direction, new Point3(0, 1, 0)));
             Assert.Equal(0, l.Point.x, 12);
             Assert.Equal(3, l.Point.z, 12);
+            // Nearly parallel planes do not meet either.
+            Assert.Null(Plane.Intersect(new Plane(a, Point3.Z_Axis), new Plane(z, new Point3(1e-7, 0, 1).Normalize())));
+
+            // A triangle in z = -2 whose normal points up: the plane lies below the origin.
+            var below = new Plane(new Triangle(new Point3(0, 0, -2), new Point3(1, 0, -2), new Point3(0, 1, -2)));
+            Assert.Equal(-2, below.H, 12);
+            Assert.Equal(0, below.DistanceFromPoint(new Point3(5, 7, -2)), 12);
         }
 
         [Fact]
@@ -185,6 +226,14 @@ namespace Tests
             list.SetValue(0, Point3.Zero);
             Assert.Equal(3, list.Count);
             Assert.Same(Point3.Zero, list[0]);
+
+            // A mesh begun empty grows with each face added.
+            var mesh = new PolyGonMesh();
+            bool exist;
+            var quad = new[] { new Point3(0, 0, 0), new Point3(1, 0, 0), new Point3(1, 1, 0), new Point3(0, 1, 0) }
+                .Select(q => mesh.SetVertex(q, out exist)).ToList();
+            mesh.SetFace(quad);
+            Assert.True(mesh.GetFaceNormal(0).IsEqual(Point3.Z_Axis));
         }
 
         [Fact]

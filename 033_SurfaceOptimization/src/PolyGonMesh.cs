@@ -218,8 +218,8 @@ namespace SurfaceOptimization
                 polyList.Add(polyobject);
                 numFaces = faceIndex + 1;
                 // The normal is computed straight away, so the vertex positions must already be
-                // set. faceIndex must also lie within the QuadVertices array that was sized when
-                // the mesh was built.
+                // set. QuadVertices grows when a face goes past the size the mesh was built with.
+                if (faceIndex >= QuadVertices.Length) Array.Resize(ref QuadVertices, 2 * numFaces);
                 faceNormals.Add(CalculateFaceNormal(faceIndex));
             }
         }
@@ -501,14 +501,14 @@ namespace SurfaceOptimization
         /// </summary>
         private List<Point3> GetQuadVerts (List<Point3> verts)
         {
-            // Keeps at most the first four points.
+            // Keeps at most the first four points; a triangle repeats its first point as the fourth.
             if (verts.Count > 4)
             {
                 verts.RemoveRange(4, verts.Count - 4);
             }
             else if (verts.Count == 3)
             {
-                verts.Add(verts[3]);
+                verts.Add(verts[0]);
             }
             return verts;
         }
@@ -1054,7 +1054,8 @@ namespace SurfaceOptimization
             // The counts below are for an open u by v grid. For u=3, v=4 that is 17 edges, 6 faces
             // and 12 vertices. Welding U joins the last column to the first, which removes v
             // vertices and v-1 edges (12 to 8 vertices and 17 to 14 edges here). Welding V removes
-            // u vertices and u-1 edges in the same way.
+            // u vertices and u-1 edges in the same way. Welding both removes the shared corner
+            // only once.
             numEdges = (2 * u * v) - (u + v);
             numFaces = (u - 1) * (v - 1);
             numVerts = u * v;
@@ -1068,7 +1069,18 @@ namespace SurfaceOptimization
                 numEdges -= (u - 1);
                 numVerts -= u;
             }
+            if (weldU && weldV) numVerts++;
             initializeArrays(numFaces, numEdges, numVerts);
+
+            // A weld leaves gaps in the grid's vertex numbers, so they are renumbered in order of
+            // first use to run from 0 to numVerts - 1; welded twins keep sharing one number.
+            var newIndex = new Dictionary<int, int>();
+            foreach (List<Vertex> column in surf.vertexList)
+                foreach (Vertex vert in column)
+                {
+                    if (!newIndex.ContainsKey(vert.Index)) newIndex[vert.Index] = newIndex.Count;
+                    vert.Index = newIndex[vert.Index];
+                }
 
 
             int fIndex = 0;

@@ -190,9 +190,9 @@ namespace SurfaceOptimization
                 Plane pb2 = Plane.Bisector(origin, v2Pos);
                 
                 Line intersectBisectorPlane = Plane.Intersect(pb1, pb2);
-                // If the bisector planes are parallel, Plane.Intersect returns null. That null is
-                // passed on to p0.Intersect unchecked.
-                return p0.Intersect(intersectBisectorPlane, this.epsilon);
+                // If the bisector planes are parallel, Plane.Intersect returns null, and so does the
+                // corner.
+                return (intersectBisectorPlane == null) ? null : p0.Intersect(intersectBisectorPlane, this.epsilon);
             }
         }
         
@@ -257,9 +257,9 @@ namespace SurfaceOptimization
                // calculate the vertex associated at the hexagon corner
                int idVert = this.SetVertex(pos, out exist);
                                     
-               // j==0 records the first corner, which is needed later to close the fan back to its
-               // start.
-               if ((j == 0))
+               // The first corner that exists is recorded, which is needed later to close the fan
+               // back to its start.
+               if ((firstVert == -1))
                {
                    firstVert =idVert;
                }
@@ -288,7 +288,7 @@ namespace SurfaceOptimization
                 int petalsnum = petals.Count;
                 Plane P0 = new Plane(_tri.GetVertPos(i), _tri.GetVertNormal(i));
                 int firstVert = -1;
-                int tmpVert = 0;
+                int tmpVert = -1;
                 List<int> tmpVerts = new List<int>();
 
                 // create the first triangle 
@@ -316,7 +316,7 @@ namespace SurfaceOptimization
                 }
                 else
                 {
-                    this.AddCornerVertex(i,petals[0], P0, ind_center, tmpVert);                    
+                    if (tmpVert != -1) this.AddCornerVertex(i,petals[0], P0, ind_center, tmpVert);
                     // The second cap uses the last corner still held in tmpVerts and goes back to
                     // the centre.
                     this.AddCornerVertex(i, petals[(petalsnum - 1)], P0, tmpVerts[(tmpVerts.Count - 1)], ind_center);
@@ -492,9 +492,9 @@ namespace SurfaceOptimization
         public Plane(Triangle t)
         {
             this.Normal = t.Normal();
-            // H is the distance from the world origin to the triangle's plane, taken as a length.
-            // This makes it never negative.
-            this.H = t.ProjectPoint(new Point3(0,0,0)).Length();
+            // H is the signed distance from the world origin to the triangle's plane along the
+            // normal, so that Origin lies on the plane on either side of the origin.
+            this.H = Point3.Dot(t.ProjectPoint(new Point3(0,0,0)), Normal);
             this.Origin = (H * Normal);
         }
         
@@ -528,12 +528,11 @@ namespace SurfaceOptimization
         /// </summary>
         public static Line Intersect(Plane A, Plane B)
         {
-            // dir is the direction of the intersection line. A zero cross product means the planes
-            // are parallel, and so does |A·B| == 1 when the normals are unit length.
+            // dir is the direction of the intersection line. Normals parallel to within 1e-6 (the
+            // sine of their angle) count as parallel, since 1 - c² below then nearly vanishes.
             Point3 dir = (Point3.Cross(A.Normal, B.Normal)).Normalize();
             double analogy = Point3.Dot(A.Normal, B.Normal);
-            if (((object.ReferenceEquals(dir, Point3.Zero) 
-                        || (System.Math.Abs(analogy) == 1))))
+            if (Point3.AreParallel(A.Normal, B.Normal))
             {
                 return null;
             }
@@ -803,23 +802,24 @@ namespace SurfaceOptimization
             double n_len;
             int n = 0;
             double X_n0 = initialValue;
+            double X_best = X_n0;
             double dv = (this.Grad(X_n0));
             double min_dif = double.PositiveInfinity;
             do
             {
                 n_len = this.GetTotalLength(X_n0);
                 double diff_len = System.Math.Abs((n_len - l));
-                // If the error grows, the last estimate is kept and n is set past the limit to
-                // leave the loop.
+                // If the error grows, the previous, better estimate is kept and n is set past the
+                // limit to leave the loop.
                 if ((diff_len > min_dif))
                 {
-                    // returnt wose value
-                    X = X_n0;
+                    X = X_best;
                     n = 21;
                 }
                 else
                 {
                     min_dif = diff_len;
+                    X_best = X_n0;
                     // The step is divided by 2·dv, so each iteration moves half of a full Newton
                     // step. This trades speed for stability.
                     X = (X_n0 - (((n_len - l)
