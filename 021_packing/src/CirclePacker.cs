@@ -92,11 +92,11 @@ namespace packing
         /// </summary>
         internal void Collide(List<Circle> circleList)
         {
-            var count_people = circleList.Count;
+            var count = circleList.Count;
 
-            for (var a = 0; a < count_people - 1; a++)
+            for (var a = 0; a < count - 1; a++)
             {
-                for (var b = a + 1; b < count_people; b++)
+                for (var b = a + 1; b < count; b++)
                 {
                     if (a == b)
                         continue;
