@@ -64,14 +64,14 @@ namespace packing{
         }
         void CalculateForce(Circle c, Force f)
         {
-            double minF = 1, minR = 1;
+            double scaledForce = 1, scaledRadius = 1;
 
             // Strength and size are each rescaled relative to their range, and the pull is
             // strongest when they match. With maxForce 10, a difference of 0 gives 10, and a
             // difference of 1 gives 10 / 2 = 5.
-            if (maxForce > 0) minF = (f.amount - minForce) / maxForce;
-            if (maxRadius > 0) minR = (c.Radius - minRadius) / maxRadius;
-            double finalForce = maxForce / (1 + Math.Pow(minF - minR, 2));
+            if (maxForce > 0) scaledForce = (f.amount - minForce) / maxForce;
+            if (maxRadius > 0) scaledRadius = (c.Radius - minRadius) / maxRadius;
+            double finalForce = maxForce / (1 + Math.Pow(scaledForce - scaledRadius, 2));
 
             c.AddForce(f.origin, finalForce);
         }
