@@ -12,7 +12,7 @@ namespace ConstantCurvature
         bool needsNewArray;
         Vector3D startPoint, P, T, N, B;
         Vector3D[] initialFrenet, repere, pointSet, helperFrame;
-        Vector3D dT1, dN1, dB1, dT2, dN2, dB2, dT3, dN3, dB3, dT4, dN4, dB4, Vvv;
+        Vector3D dT1, dN1, dB1, dT2, dN2, dB2, dT3, dN3, dB3, dT4, dN4, dB4, scratch;
 
         protected override void ManageInputs()
         {
@@ -62,7 +62,7 @@ namespace ConstantCurvature
             dT4 = new Vector3D(0, 0, 0);
             dN4 = new Vector3D(0, 0, 0);
             dB4 = new Vector3D(0, 0, 0);
-            Vvv = new Vector3D(0, 0, 0);
+            scratch = new Vector3D(0, 0, 0);
 
             // Any input change invalidates the cached frames, so they are rebuilt at the next
             // query.
@@ -152,33 +152,33 @@ namespace ConstantCurvature
                     t += k / 2;
                     dT2.AssignSumTimes(N, dN1, kappa * k);
                     dN2.AssignSumTimes(T, dT1, -kappa * k);
-                    // Vvv is shared scratch space. Each use must be consumed by the next
+                    // scratch is shared scratch space. Each use must be consumed by the next
                     // AssignPlus or += before it is overwritten.
-                    Vvv.AssignSumTimes(B, dB1, tau(t) * k);
-                    dN2.AssignPlus(Vvv);
+                    scratch.AssignSumTimes(B, dB1, tau(t) * k);
+                    dN2.AssignPlus(scratch);
                     dB2.AssignSumTimes(N, dN1, -tau(t) * k);
                     dT3.AssignLinComb(kappa * k, N, kappa * k / 2, dN2);
                     dN3.AssignLinComb(-kappa * k, T, -kappa * k / 2, dT2);
-                    Vvv.AssignLinComb(tau(t) * k, B, tau(t) * k / 2, dB2);
-                    dN3.AssignPlus(Vvv);
+                    scratch.AssignLinComb(tau(t) * k, B, tau(t) * k / 2, dB2);
+                    dN3.AssignPlus(scratch);
                     dB3.AssignLinComb(-tau(t) * k, N, -tau(t) * k / 2, dN2);
                     t += k / 2;
                     dT4.AssignSumTimes(N, dN3, kappa * k / 2);
                     dN4.AssignSumTimes(T, dT3, -kappa * k / 2);
-                    Vvv.AssignSumTimes(B, dB3, tau(t) * k / 2);
-                    dN4.AssignPlus(Vvv);
+                    scratch.AssignSumTimes(B, dB3, tau(t) * k / 2);
+                    dN4.AssignPlus(scratch);
                     dB4.AssignSumTimes(N, dN3, -tau(t) * k / 2);
                     // P is advanced by Simpson's rule over the outer step of width 2k. With i = 1
                     // and then i = 2, this adds k/3 of the starting T and 4k/3 of the midpoint T.
                     // Line 157 adds the remaining k/3 of the final T, giving weights of 1, 4 and
                     // 1.
                     P += T * (k * i * i / 3);
-                    Vvv.AssignSumTimes(dT1, dT2, dT3, dT4, 1.0 / 3);
-                    T += Vvv;
-                    Vvv.AssignSumTimes(dN1, dN2, dN3, dN4, 1.0 / 3);
-                    N += Vvv;
-                    Vvv.AssignSumTimes(dB1, dB2, dB3, dB4, 1.0 / 3);
-                    B += Vvv;
+                    scratch.AssignSumTimes(dT1, dT2, dT3, dT4, 1.0 / 3);
+                    T += scratch;
+                    scratch.AssignSumTimes(dN1, dN2, dN3, dN4, 1.0 / 3);
+                    N += scratch;
+                    scratch.AssignSumTimes(dB1, dB2, dB3, dB4, 1.0 / 3);
+                    B += scratch;
                 }
                 P.AssignLinComb(1, k / 3, T);
             }
