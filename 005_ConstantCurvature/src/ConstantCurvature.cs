@@ -198,7 +198,7 @@ namespace ConstantCurvature
                 sumY += pointSet[i].y;
                 sumZ += pointSet[i].z;
             }
-            Vector3D center = new Vector3D(sumX / (double)numPoints, sumY / (double)numPoints, sumZ / (double)numPoints);
+            Vector3D center = new Vector3D(sumX / numPoints, sumY / numPoints, sumZ / numPoints);
             return center;
         }
 
@@ -206,7 +206,7 @@ namespace ConstantCurvature
         {
             // The curve has tr + 1 nodes, spaced evenly from tmin to tmax. A tr of 0 or below
             // leaves no valid spacing.
-            double stepSize = (tmax - tmin) / (double)tr;
+            double stepSize = (tmax - tmin) / tr;
             double tCursor = tmin;
             helperFrame = new Vector3D[4 * (tr + 1)];
             pointSet = new Vector3D[tr + 1];
