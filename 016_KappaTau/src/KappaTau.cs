@@ -104,7 +104,7 @@ namespace KappaTau
 			dT2 = new Vector3D(0,0,0); dN2 = new Vector3D(0,0,0); dB2 = new Vector3D(0,0,0);
 			dT3 = new Vector3D(0,0,0); dN3 = new Vector3D(0,0,0); dB3 = new Vector3D(0,0,0);
 			dT4 = new Vector3D(0,0,0); dN4 = new Vector3D(0,0,0); dB4 = new Vector3D(0,0,0);
-			Vvv = new Vector3D(0,0,0);
+			scratch = new Vector3D(0,0,0);
 			
 			// The inputs may have changed, so the sampled frame array is rebuilt on the next
 			// query.
@@ -117,7 +117,7 @@ namespace KappaTau
 		Vector3D[] repere;
 		Vector3D[] pointSet;
 		Vector3D[] helperFrame;
-		Vector3D dT1,dN1,dB1,dT2,dN2,dB2,dT3,dN3,dB3,dT4,dN4,dB4,Vvv;
+		Vector3D dT1,dN1,dB1,dT2,dN2,dB2,dT3,dN3,dB3,dT4,dN4,dB4,scratch;
 		
 		protected Vector3D[] frenetODEstep2(double tInitial, double tFinal, Vector3D[] initialVal, int numSubdivision){
 			P = initialVal[0]; 
@@ -180,34 +180,34 @@ namespace KappaTau
 
 					dT2.AssignSumTimes(N,dN1,kappa(a,b,ti)*h);
 					dN2.AssignSumTimes(T,dT1,-kappa(a,b,ti)*h);
-					// Vvv is shared scratch, so it must be added into dN2 before it is
+					// scratch is shared, so it must be added into dN2 before it is
 					// overwritten.
-					Vvv.AssignSumTimes(B,dB1,tau(c,d,ti)*h);
-					dN2.AssignPlus(Vvv);
+					scratch.AssignSumTimes(B,dB1,tau(c,d,ti)*h);
+					dN2.AssignPlus(scratch);
 					dB2.AssignSumTimes(N,dN1,-tau(c,d,ti)*h);
 
 					dT3.AssignLinComb(kappa(a,b,ti)*h,N,kappa(a,b,ti)*h/2,dN2);
 					dN3.AssignLinComb(-kappa(a,b,ti)*h,T,-kappa(a,b,ti)*h/2,dT2);
-					Vvv.AssignLinComb(tau(c,d,ti)*h,B,tau(c,d,ti)*h/2,dB2);
-					dN3.AssignPlus(Vvv);
+					scratch.AssignLinComb(tau(c,d,ti)*h,B,tau(c,d,ti)*h/2,dB2);
+					dN3.AssignPlus(scratch);
 					dB3.AssignLinComb(-tau(c,d,ti)*h,N,-tau(c,d,ti)*h/2,dN2);
 					ti += h/2;
 
 					dT4.AssignSumTimes(N,dN3,kappa(a,b,ti)*h/2);
 					dN4.AssignSumTimes(T,dT3,-kappa(a,b,ti)*h/2);
-					Vvv.AssignSumTimes(B,dB3,tau(c,d,ti)*h/2);
-					dN4.AssignPlus(Vvv);
+					scratch.AssignSumTimes(B,dB3,tau(c,d,ti)*h/2);
+					dN4.AssignPlus(scratch);
 					dB4.AssignSumTimes(N,dN3,-tau(c,d,ti)*h/2);
 
 					// Simpson weights over 2h: rk=1 adds h/3·T at the start and rk=2 adds 4h/3·T
 					// at the midpoint. The h/3·T at the end is added after the inner loop.
 					P += T*(h*rk*rk/3);
-					Vvv.AssignSumTimes(dT1,dT2,dT3,dT4,1.0/3);
-					T += Vvv;
-					Vvv.AssignSumTimes(dN1,dN2,dN3,dN4,1.0/3);
-					N += Vvv;
-					Vvv.AssignSumTimes(dB1,dB2,dB3,dB4,1.0/3);
-					B += Vvv;
+					scratch.AssignSumTimes(dT1,dT2,dT3,dT4,1.0/3);
+					T += scratch;
+					scratch.AssignSumTimes(dN1,dN2,dN3,dN4,1.0/3);
+					N += scratch;
+					scratch.AssignSumTimes(dB1,dB2,dB3,dB4,1.0/3);
+					B += scratch;
 				}
 				P.AssignLinComb(1,h/3,T);
 			}
