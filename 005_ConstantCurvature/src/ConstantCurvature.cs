@@ -152,7 +152,7 @@ namespace ConstantCurvature
                     t += k / 2;
                     dT2.AssignSumTimes(N, dN1, kappa * k);
                     dN2.AssignSumTimes(T, dT1, -kappa * k);
-                    // scratch is shared scratch space. Each use must be consumed by the next
+                    // scratch is shared space. Each use must be consumed by the next
                     // AssignPlus or += before it is overwritten.
                     scratch.AssignSumTimes(B, dB1, tau(t) * k);
                     dN2.AssignPlus(scratch);
