@@ -203,7 +203,7 @@ namespace ConstCurvOneHelicoids
             // divides by zero.
             numberSteps = (int)Math.Round(1 + Math.Abs(tFinal - tInitial)) * numSubdivision;
             // stepSize == (tFinal - tInitial)/number of steps
-            double stepSize = (tFinal - tInitial) / (double)numberSteps;
+            double stepSize = (tFinal - tInitial) / numberSteps;
 
             k2 = new Vector3D(initialVal);
 
@@ -279,13 +279,13 @@ namespace ConstCurvOneHelicoids
         {
             // limit |HH| to |AA|
             AA = aa.GetValueAsDouble();
-            double temp = (double)hh.GetValueAsDouble();
+            double temp = hh.GetValueAsDouble();
             // HH is divided by max(1, |HH/AA|), which clamps |HH| to |AA| and keeps the sign. For
             // example, AA = 2 and HH = 5 give HH = 2. AA = 0 makes the ratio infinite and HH
             // becomes 0 or NaN.
             HH = temp / Math.Max(1, Math.Abs(temp/AA));
 
-            Umax = (double)umax.GetValueAsDouble();
+            Umax = umax.GetValueAsDouble();
             Umin = umin.GetValueAsDouble();
 
             Ucount = Math.Max(1, (int)ucount.GetValueAsDouble());
