@@ -35,9 +35,9 @@ namespace Catenoid_fence
         {
 
             // Counts are turned into patch counts, since N grid points span N - 1 patches.
-            int palette = (int)UCount.GetValueAsDouble() - 1;
-            int brush = (int)VCount.GetValueAsDouble() - 1;
-            MS = new Catenoid_fence_Minimal(palette, brush);
+            int uPatchCount = (int)UCount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)VCount.GetValueAsDouble() - 1;
+            MS = new Catenoid_fence_Minimal(uPatchCount, vPatchCount);
 
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = Umax.GetValueAsDouble();
