@@ -31,11 +31,11 @@ namespace CatenoidEnneper
         {
             // Inputs count grid points, so one less gives the patch count the base class is built
             // with; a UCount of 10 gives 9 patches.
-            int a = (int)UCount.GetValueAsDouble() - 1;
-            int b = (int)VCount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)UCount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)VCount.GetValueAsDouble() - 1;
             // The surface is rebuilt on each thread-safe update, so every parameter is set again
             // before Run.
-            MS = new CatenoidEnneper_Minimal(a, b);
+            MS = new CatenoidEnneper_Minimal(uPatchCount, vPatchCount);
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = Umax.GetValueAsDouble();
             MS.Vmin = Vmin.GetValueAsDouble();
