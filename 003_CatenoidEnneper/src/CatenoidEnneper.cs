@@ -77,7 +77,7 @@ namespace CatenoidEnneper
         {
 
             Complex ans = new Complex(a * z.re, a * z.im);
-            ans.AssignPow(ans, (double)ex);
+            ans.AssignPow(ans, ex);
             ans += q1 ;
             ans *= r1 ;
             // Dividing by z is defined because DomainGrid never yields zero, as exp(u) is always
@@ -108,8 +108,7 @@ namespace CatenoidEnneper
         {
             
             // The centre is the grid entry at half of each count, rounded down.
-            ComplexVector3D center = new ComplexVector3D(HelperArray[(int)Math.Floor(Ucount/2.0),(int)Math.Floor(Vcount/2.0)]);
-            return center;
+            return new ComplexVector3D(HelperArray[(int)Math.Floor(Ucount/2.0),(int)Math.Floor(Vcount/2.0)]);
         }
         protected override void RedoConstants()
         {
@@ -118,7 +117,7 @@ namespace CatenoidEnneper
             a = aa;
             r1 = 1 / (3.0 + a * a);
             // With aa of 1 and exponent 2, this gives 0.4 / 2 = 0.2.
-            r2 = .4 / ((1.0 + a * a * (double)ex / 2.0));
+            r2 = .4 / ((1.0 + a * a * ex / 2.0));
             q1 = new Complex(-3.0 + a, 0);
         }
 
