@@ -43,14 +43,14 @@ namespace CostaHoffmanMeeks
             //  Weierstrass 
             //***********************************
 
-            int vpc = (int)Ucount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
             // Counts are points per direction, so patches are one fewer: UCount 21 gives 20
             // patches.
-            int hpc = (int)Vcount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
 
             // A new surface object is built on every update, so no state carries over between
             // runs.
-            MS = new CostaHoffmanMeeks_Minimal(vpc, hpc);
+            MS = new CostaHoffmanMeeks_Minimal(uPatchCount, vPatchCount);
 
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = Umax.GetValueAsDouble();
