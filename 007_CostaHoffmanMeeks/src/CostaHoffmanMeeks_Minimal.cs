@@ -73,14 +73,14 @@ namespace CostaHoffmanMeeks
 
         protected void p_Index()
         {
-            Complex center;
+            Complex z;
 
             // Only every sixth U line is tested; iP ends as the last tested line whose Vmin point
             // lies on the real axis.
             for (int n = 0; n < Ucount; n += 6)
             {
-                center = DomainGrid( Umin + n * du, Vmin);
-                if (Math.Abs(center.im) < 0.0001) iP = n;
+                z = DomainGrid( Umin + n * du, Vmin);
+                if (Math.Abs(z.im) < 0.0001) iP = n;
             }
         }
 
