@@ -70,7 +70,7 @@ namespace CostaHoffmanMeeks
             //  Weierstrass 
             //***********************************
 
-            return (Vector3D)MS.Result((int)Index1.GetValueAsDouble() - 1, (int)Index2.GetValueAsDouble() - 1, (int)Index3.GetValueAsDouble() - 1);
+            return MS.Result((int)Index1.GetValueAsDouble() - 1, (int)Index2.GetValueAsDouble() - 1, (int)Index3.GetValueAsDouble() - 1);
         }
 
     }
