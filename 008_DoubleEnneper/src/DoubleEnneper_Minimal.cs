@@ -22,7 +22,7 @@ namespace DoubleEnneper
 					_exponent = value;
 					// U range shrinks as the exponent grows; exponent 8 gives 2 - 0.5 = 1.5, so U
 					// spans -1.5 to 1.5.
-					uminmax = 2.0 - (double)value / 16.0;
+					uminmax = 2.0 - value / 16.0;
 
 					Umin = -uminmax;
 					Umax = uminmax; 
@@ -89,16 +89,16 @@ namespace DoubleEnneper
 
 			ee = exponent;
 
-			BE = 2.0 * Math.PI * bb / (double)ee;
+			BE = 2.0 * Math.PI * bb / ee;
 			// AA is held at 1.1 or more, so AA values below that all give the same surface.
 			AA = Math.Max(1.1, aa);            //make sure AA is at least 1.1. Convex corners when AA = 1.
 
 			// Eq 15
 			q1 = new Complex(Math.Sqrt(AA) * Math.Cos(BE / 2.0), Math.Sqrt(AA) * Math.Sin(BE / 2.0));
 			q1 = q1.integerPower(ee);
-			q2 = (Complex)q1.inverse();
+			q2 = q1.inverse();
 
-			q1q2 = (Complex)q1.integerPower(2) + (Complex)q2.integerPower(2);
+			q1q2 = q1.integerPower(2) + q2.integerPower(2);
 
 			// Eq 16
 			double d = Math.Exp(2 * ee * Math.Log(AA));
@@ -107,7 +107,7 @@ namespace DoubleEnneper
 
 			q3 = new Complex(Math.Cos(ee * BE), d * Math.Sin(ee * BE));
 
-			q3 *= Math.Sqrt(AA*AA + 1.0 / AA / AA)*Math.Exp((double)ee)*(double)(ee + 1)/(5.5+1.0/(double)(ee))*Math.Sqrt(ee);
+			q3 *= Math.Sqrt(AA*AA + 1.0 / AA / AA)*Math.Exp(ee)*(ee + 1)/(5.5+1.0/ee)*Math.Sqrt(ee);
 			         
 		}
 
