@@ -35,9 +35,9 @@ namespace DoublyPeriodicJD
         {
             // Counts are read as point counts and passed on less one as patch counts, so 11 points
             // give 10 patches.
-            int ucount = (int)Ucount.GetValueAsDouble() - 1;
-            int vcount = (int)Vcount.GetValueAsDouble() - 1;
-            MS = new DoublyPeriodicJD_Minimal(ucount, vcount);
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
+            MS = new DoublyPeriodicJD_Minimal(uPatchCount, vPatchCount);
             MS.Umin = Umin.GetValueAsDouble();
             MS.aa = AA.GetValueAsDouble();
             MS.AFP = AFP.GetValueAsDouble();
