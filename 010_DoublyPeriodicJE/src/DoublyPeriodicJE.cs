@@ -356,9 +356,9 @@ namespace DoublyPeriodicJE
             {
             // The inputs give point counts, and the surface takes patch counts, which are one
             // less.
-            int a = (int)Ucount.GetValueAsDouble() - 1;
-            int b = (int)Vcount.GetValueAsDouble() - 1;
-            MS = new DoublyPeriodicJE_Minimal(a, b);
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
+            MS = new DoublyPeriodicJE_Minimal(uPatchCount, vPatchCount);
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = -MS.Umin;
             MS.aa = AA.GetValueAsDouble();
