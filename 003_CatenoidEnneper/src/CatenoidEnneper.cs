@@ -31,11 +31,11 @@ namespace CatenoidEnneper
         {
             // Inputs count grid points, so one less gives the patch count the base class is built
             // with; a UCount of 10 gives 9 patches.
-            int a = (int)UCount.GetValueAsDouble() - 1;
-            int b = (int)VCount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)UCount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)VCount.GetValueAsDouble() - 1;
             // The surface is rebuilt on each thread-safe update, so every parameter is set again
             // before Run.
-            MS = new CatenoidEnneper_Minimal(a, b);
+            MS = new CatenoidEnneper_Minimal(uPatchCount, vPatchCount);
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = Umax.GetValueAsDouble();
             MS.Vmin = Vmin.GetValueAsDouble();
@@ -77,7 +77,7 @@ namespace CatenoidEnneper
         {
 
             Complex ans = new Complex(a * z.re, a * z.im);
-            ans.AssignPow(ans, (double)ex);
+            ans.AssignPow(ans, ex);
             ans += q1 ;
             ans *= r1 ;
             // Dividing by z is defined because DomainGrid never yields zero, as exp(u) is always
@@ -108,8 +108,7 @@ namespace CatenoidEnneper
         {
             
             // The centre is the grid entry at half of each count, rounded down.
-            ComplexVector3D center = new ComplexVector3D(HelperArray[(int)Math.Floor(Ucount/2.0),(int)Math.Floor(Vcount/2.0)]);
-            return center;
+            return new ComplexVector3D(HelperArray[(int)Math.Floor(Ucount/2.0),(int)Math.Floor(Vcount/2.0)]);
         }
         protected override void RedoConstants()
         {
@@ -118,7 +117,7 @@ namespace CatenoidEnneper
             a = aa;
             r1 = 1 / (3.0 + a * a);
             // With aa of 1 and exponent 2, this gives 0.4 / 2 = 0.2.
-            r2 = .4 / ((1.0 + a * a * (double)ex / 2.0));
+            r2 = .4 / ((1.0 + a * a * ex / 2.0));
             q1 = new Complex(-3.0 + a, 0);
         }
 
