@@ -31,11 +31,11 @@ namespace Helicoid_Weierstrass
         {
             // Point counts become patch counts: n grid points span n - 1 patches, so UCount = 10
             // gives 9 patches. The cast truncates toward zero.
-            int uCount = (int)Ucount.GetValueAsDouble() - 1;
-            int vCount = (int)Vcount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
             // A fresh surface is built on every update, so Result always reads the grid from the
             // latest Run.
-            MS = new Helicoid_Weierstrass_Minimal(uCount, vCount);
+            MS = new Helicoid_Weierstrass_Minimal(uPatchCount, vPatchCount);
             MS.Umin = Umin.GetValueAsDouble();MS.Umax = Umax.GetValueAsDouble();
             MS.Vmin = Vmin.GetValueAsDouble();MS.Vmax = Vmax.GetValueAsDouble();
             MS.AFP = AFP.GetValueAsDouble();
