@@ -29,9 +29,9 @@ namespace LidinoidHfamily
         public override void Update()
         {
             // The inputs are point counts; one fewer gives the patch count passed to the surface.
-            int ucount = (int)Ucount.GetValueAsDouble() - 1;
-            int vcount = (int)Vcount.GetValueAsDouble() - 1;
-            MS = new LidinoidHfamily_Minimal(ucount, vcount);
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
+            MS = new LidinoidHfamily_Minimal(uPatchCount, vPatchCount);
             MS.AFP = AFP.GetValueAsDouble();
             MS.aa = aa.GetValueAsDouble();
             MS.Copies = (int)Copies.GetValueAsDouble();
