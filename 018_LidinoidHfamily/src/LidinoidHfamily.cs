@@ -180,10 +180,10 @@ namespace LidinoidHfamily
         }
         protected Complex mu(Complex z)
         {
-            // Despite the name, this holds z³.
-            Complex zSq = new Complex(z.integerPower(3));
-            Complex z_squareInvert = zSq.inverse();
-            Complex prod = zSq + z_squareInvert;
+            // This holds z³.
+            Complex zCube = new Complex(z.integerPower(3));
+            Complex zCubeInverse = zCube.inverse();
+            Complex prod = zCube + zCubeInverse;
             prod.re = -prod.re + a3;
             prod.im = -prod.im;
             prod.AssignInvert();
