@@ -136,15 +136,15 @@ namespace LidinoidHfamily
         }
         public static double paramRescaleEnd(double x)
         {
-            return Math.Sin(1.5707963267948966 * x);
+            return Math.Sin(Math.PI / 2 * x);
         }
         public static double paramRescaleStart(double x)
         {
-            return 1 - Math.Cos(1.5707963267948966 * x);
+            return 1 - Math.Cos(Math.PI / 2 * x);
         }
         public static double paramRescaleBoth(double x)
         {
-            return (1 - Math.Cos(1.5707963267948966 * x)) / 2; ;
+            return (1 - Math.Cos(Math.PI / 2 * x)) / 2;
         }
         protected override Complex DomainGrid(double u, double v)
         {
@@ -159,17 +159,17 @@ namespace LidinoidHfamily
                 if (u <= 1)
                     x = gbranch + (1 - gbranch) * paramRescaleStart(3 * u - 2);
             // v in [0, 2] covers the angle 0..2π/3, since paramRescaleBoth(2) = (1 - cos π)/2 = 1.
-            t = 2.0943951023931953d * paramRescaleBoth(v); ;
+            t = 2 * Math.PI / 3 * paramRescaleBoth(v);
             // At radius gbranch with angle 0 or 2π/3, z³ equals gbranch³ and mu's denominator
             // vanishes. Here the angle is pulled about small/2 inward, so v = 0 samples at
             // paramRescaleBoth(small/2) and not at the pole.
             if (Math.Abs(u - 2d / 3d) < small)
             {
                 if (v <= 2 * small)
-                    t = 2.0943951023931953 * paramRescaleBoth(small - 0.5 * (small - v));
+                    t = 2 * Math.PI / 3 * paramRescaleBoth(small - 0.5 * (small - v));
                 else
                     if (2 - v <= 2 * small)
-                    t = 2.0943951023931953 * paramRescaleBoth(2 - small + 0.5 * (small - (2 - v)));
+                    t = 2 * Math.PI / 3 * paramRescaleBoth(2 - small + 0.5 * (small - (2 - v)));
             }
             return new Complex(x * Math.Cos(t), x * Math.Sin(t));
         }
@@ -264,8 +264,8 @@ namespace LidinoidHfamily
             // plane through the origin normal to norm_3, provided norm_3 has unit length.
             trans = new Vector3D(surf_3.x - a * norm_3.x, surf_3.y - a * norm_3.y, surf_3.z - a * norm_3.z);
             trans *= 2;
-            double cos = Math.Cos(2.0943951023931953d);
-            double sin = Math.Sin(2.0943951023931953d);
+            double cos = Math.Cos(2 * Math.PI / 3);
+            double sin = Math.Sin(2 * Math.PI / 3);
             // This is a rotation by 2π/3 combined with a mirror in x–y, then z is negated and the
             // result is shifted by trans.
             Msym = TransformMatrix.SetTransformMatrix(cos, sin, 0, trans.x, sin, -cos, 0, trans.y, 0, 0, -1, trans.z, false);
