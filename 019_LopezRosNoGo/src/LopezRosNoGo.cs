@@ -39,15 +39,15 @@ namespace LopezRosNoGo
 
         public override void Update()
         {
-            int n, m;
+            int uPatchCount, vPatchCount;
             // Counts are point counts and the base class takes patch counts, so UCount 11 gives 10
             // patches. A count of 0 gives -1.
-            n = ((int)Ucount.GetValueAsDouble()) - 1;
-            m = ((int)Vcount.GetValueAsDouble()) - 1;
+            uPatchCount = ((int)Ucount.GetValueAsDouble()) - 1;
+            vPatchCount = ((int)Vcount.GetValueAsDouble()) - 1;
 
             // The surface is rebuilt on every Update, so constants and HelperArray always match
             // the current inputs.
-            MS = new LopezRosNoGo_Minimal(n, m);
+            MS = new LopezRosNoGo_Minimal(uPatchCount, vPatchCount);
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = Umax.GetValueAsDouble();
             MS.AFP = AFP.GetValueAsDouble();
