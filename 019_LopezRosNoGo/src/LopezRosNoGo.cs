@@ -192,15 +192,15 @@ namespace LopezRosNoGo
             // so the center of the domain grid is calculated differently.
             if (wantsToSeeDomain)
             {
-                int i = (int)Math.Floor((double)((Ucount - 1.0) / 2.0));
-                int j = (int)Math.Floor((double)((Vcount - 1.0) / 2.0));
+                int i = (int)Math.Floor((Ucount - 1.0) / 2.0);
+                int j = (int)Math.Floor((Vcount - 1.0) / 2.0);
                 return new ComplexVector3D(HelperArray[i, j]);
             }
             else
             {
                 // The centre is the midpoint of the two end points of the last u column.
-                ComplexVector3D end = new ComplexVector3D(HelperArray[(int)Ucount - 1, (int)Vcount - 1]);
-                return (end + HelperArray[(int)Ucount - 1, 0]) * 0.5;
+                ComplexVector3D end = new ComplexVector3D(HelperArray[Ucount - 1, Vcount - 1]);
+                return (end + HelperArray[Ucount - 1, 0]) * 0.5;
             }
         }
 
