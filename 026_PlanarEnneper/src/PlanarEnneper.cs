@@ -33,11 +33,11 @@ namespace PlanarEnneper
         {
             // UCount and VCount are point counts, so one is subtracted to pass patch counts; the
             // surface then samples 1 + 6 * patches points per side.
-            int U = (int)(Ucount.GetValueAsDouble()) - 1;
-            int V = (int)(Vcount.GetValueAsDouble()) - 1;
+            int uPatchCount = (int)(Ucount.GetValueAsDouble()) - 1;
+            int vPatchCount = (int)(Vcount.GetValueAsDouble()) - 1;
             // Every call builds and runs a fresh surface, so changing any input, even just an
             // index, recomputes the whole grid.
-            MS = new PlanarEnneper_Minimal(U, V);
+            MS = new PlanarEnneper_Minimal(uPatchCount, vPatchCount);
             MS.Umin = Umin.GetValueAsDouble();
             MS.Umax = Umax.GetValueAsDouble();
             MS.Vmin = Vmin.GetValueAsDouble();
