@@ -49,8 +49,8 @@ namespace PlanarEnneper
         {
             base.RedoConstants();
 
-            kW = 1 + (int)exponent;
-            d3 = (int)only3;
+            kW = 1 + exponent;
+            d3 = only3;
             r1 = 1.0;
 
             // Each patch spans six grid steps; for 2 patches this gives 13 points.
