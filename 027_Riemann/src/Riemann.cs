@@ -35,13 +35,13 @@ namespace Riemann
         {
             // The user enters point counts; the surface works in patch counts, one fewer than
             // points per direction.
-            int ucount = (int)Ucount.GetValueAsDouble()-1;
-            int vcount = (int)Vcount.GetValueAsDouble()-1;
+            int uPatchCount = (int)Ucount.GetValueAsDouble()-1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble()-1;
 
 
             // A fresh surface is built on every heavy update, so all parameters are set again
             // before Run.
-            MS = new Riemann_Minimal(ucount,vcount);
+            MS = new Riemann_Minimal(uPatchCount,vPatchCount);
             MS.Copies = (int)Copies.GetValueAsDouble();
             MS.Vmax = Vmax.GetValueAsDouble();
             MS.AFP = AFP.GetValueAsDouble();
