@@ -48,10 +48,10 @@ namespace Scherk_Weierstrass
         {
             // Counts are grid points, and the base class takes patch counts. A UCount of 10 gives
             // 9 patches.
-            int u = (int)Ucount.GetValueAsDouble() - 1;
-            int v = (int)Vcount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
 
-            MS = new Scherk_Weierstrass_Minimal(u, v);
+            MS = new Scherk_Weierstrass_Minimal(uPatchCount, vPatchCount);
 
             MS.Copies = (int)Copies.GetValueAsDouble();
             MS.Umin = Umin.GetValueAsDouble();
