@@ -298,20 +298,20 @@ namespace Scherk_Weierstrass
         protected override void ComputeHalfPeriod()
         {
             halfPeriod = new ComplexVector3D(HelperArray[Ucount - 1, 0]);
-            ComplexVector3D localTemp = new ComplexVector3D(HelperArray[Ucount - 1, Vcount - 1]);
+            ComplexVector3D farEnd = new ComplexVector3D(HelperArray[Ucount - 1, Vcount - 1]);
             // These mix x and y as y-x and i(y+x), the same combination SurfacePoint applies before
             // output.
             halfPeriod = new ComplexVector3D((halfPeriod.y - halfPeriod.x),
                                         (halfPeriod.y + halfPeriod.x) * I_C,
                                         halfPeriod.z * 2.0);
-            localTemp = new ComplexVector3D(localTemp.y - localTemp.x,
-                                (localTemp.y + localTemp.x) * I_C,
-                                localTemp.z * 2.0);
+            farEnd = new ComplexVector3D(farEnd.y - farEnd.x,
+                                (farEnd.y + farEnd.x) * I_C,
+                                farEnd.z * 2.0);
             halfPeriod.x.re = 0;
             halfPeriod.y.re = 0;
             // The real z period is the difference between the first and last columns. It is halved
             // because the stored value is a half-period.
-            halfPeriod.z.re = (halfPeriod.z.re - localTemp.z.re) / 2.0;	// Period is twice the half-period
+            halfPeriod.z.re = (halfPeriod.z.re - farEnd.z.re) / 2.0;	// Period is twice the half-period
         }
 
         protected override Vector3D SurfacePoint(double u, double v)
