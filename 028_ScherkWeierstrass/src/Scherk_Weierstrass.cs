@@ -325,22 +325,22 @@ namespace Scherk_Weierstrass
                                         DomainGrid(Umin + i1 * du, Vmin + j1 * dv),
                                         DomainGrid(u, v));
 
-            ComplexVector3D local2 = new ComplexVector3D(result.y - result.x, (result.y + result.x) * I_C, result.z);
+            ComplexVector3D minimalPoint = new ComplexVector3D(result.y - result.x, (result.y + result.x) * I_C, result.z);
             // On the last row, points whose j falls in the same block of 6 as j0 keep only z.
             // Dividing by 6.00 forces floating division before the floor.
             if ((i1 == Ucount - 1) && (Math.Floor(j1 / 6.00) == Math.Floor(j0 / 6.00)))     // if i1 is the last row and j1 lies in the same block of 6 as j0 then
-                local2 = new ComplexVector3D(ZERO_C, ZERO_C, local2.z);             // zero the real and imaginary parts of these values
+                minimalPoint = new ComplexVector3D(ZERO_C, ZERO_C, minimalPoint.z);             // zero the real and imaginary parts of these values
 														    // in order to smooth the surfaces where Im(h) = le, gt (multiples of pi)
             if (AFP == 0) 
             {
-                if (wantsToSeeDomain) return new Vector3D(local2.z.re, local2.z.im, 0.0);
-                else return local2.re();
+                if (wantsToSeeDomain) return new Vector3D(minimalPoint.z.re, minimalPoint.z.im, 0.0);
+                else return minimalPoint.re();
             }
             else
             {
                 // This is the associate-family blend: AFP is an angle in radians. AFP = 0 gives
                 // the real surface and π/2 gives the conjugate surface.
-                return (local2.re() * Math.Cos(AFP) + local2.im() * Math.Sin(AFP));
+                return (minimalPoint.re() * Math.Cos(AFP) + minimalPoint.im() * Math.Sin(AFP));
             }
         }
     }
