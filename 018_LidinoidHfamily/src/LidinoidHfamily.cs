@@ -188,8 +188,7 @@ namespace LidinoidHfamily
             prod.im = -prod.im;
             prod.AssignInvert();
             // Picking the root nearer 1 keeps the branch consistent between neighbouring samples.
-            Complex mu = prod.squareRootNearer(ONE_C);
-            return mu;
+            return prod.squareRootNearer(ONE_C);
         }
         protected override Complex HPrime(Complex z)
         {
