@@ -29,9 +29,9 @@ namespace LidinoidHfamily
         public override void Update()
         {
             // The inputs are point counts; one fewer gives the patch count passed to the surface.
-            int ucount = (int)Ucount.GetValueAsDouble() - 1;
-            int vcount = (int)Vcount.GetValueAsDouble() - 1;
-            MS = new LidinoidHfamily_Minimal(ucount, vcount);
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
+            MS = new LidinoidHfamily_Minimal(uPatchCount, vPatchCount);
             MS.AFP = AFP.GetValueAsDouble();
             MS.aa = aa.GetValueAsDouble();
             MS.Copies = (int)Copies.GetValueAsDouble();
@@ -136,15 +136,15 @@ namespace LidinoidHfamily
         }
         public static double paramRescaleEnd(double x)
         {
-            return Math.Sin(1.5707963267948966 * x);
+            return Math.Sin(Math.PI / 2 * x);
         }
         public static double paramRescaleStart(double x)
         {
-            return 1 - Math.Cos(1.5707963267948966 * x);
+            return 1 - Math.Cos(Math.PI / 2 * x);
         }
         public static double paramRescaleBoth(double x)
         {
-            return (1 - Math.Cos(1.5707963267948966 * x)) / 2; ;
+            return (1 - Math.Cos(Math.PI / 2 * x)) / 2;
         }
         protected override Complex DomainGrid(double u, double v)
         {
@@ -159,17 +159,17 @@ namespace LidinoidHfamily
                 if (u <= 1)
                     x = gbranch + (1 - gbranch) * paramRescaleStart(3 * u - 2);
             // v in [0, 2] covers the angle 0..2π/3, since paramRescaleBoth(2) = (1 - cos π)/2 = 1.
-            t = 2.0943951023931953d * paramRescaleBoth(v); ;
+            t = 2 * Math.PI / 3 * paramRescaleBoth(v);
             // At radius gbranch with angle 0 or 2π/3, z³ equals gbranch³ and mu's denominator
             // vanishes. Here the angle is pulled about small/2 inward, so v = 0 samples at
             // paramRescaleBoth(small/2) and not at the pole.
             if (Math.Abs(u - 2d / 3d) < small)
             {
                 if (v <= 2 * small)
-                    t = 2.0943951023931953 * paramRescaleBoth(small - 0.5 * (small - v));
+                    t = 2 * Math.PI / 3 * paramRescaleBoth(small - 0.5 * (small - v));
                 else
                     if (2 - v <= 2 * small)
-                    t = 2.0943951023931953 * paramRescaleBoth(2 - small + 0.5 * (small - (2 - v)));
+                    t = 2 * Math.PI / 3 * paramRescaleBoth(2 - small + 0.5 * (small - (2 - v)));
             }
             return new Complex(x * Math.Cos(t), x * Math.Sin(t));
         }
@@ -180,16 +180,15 @@ namespace LidinoidHfamily
         }
         protected Complex mu(Complex z)
         {
-            // Despite the name, this holds z³.
-            Complex zSq = new Complex(z.integerPower(3));
-            Complex z_squareInvert = zSq.inverse();
-            Complex prod = zSq + z_squareInvert;
+            // This holds z³.
+            Complex zCube = new Complex(z.integerPower(3));
+            Complex zCubeInverse = zCube.inverse();
+            Complex prod = zCube + zCubeInverse;
             prod.re = -prod.re + a3;
             prod.im = -prod.im;
             prod.AssignInvert();
             // Picking the root nearer 1 keeps the branch consistent between neighbouring samples.
-            Complex mu = prod.squareRootNearer(ONE_C);
-            return mu;
+            return prod.squareRootNearer(ONE_C);
         }
         protected override Complex HPrime(Complex z)
         {
@@ -264,8 +263,8 @@ namespace LidinoidHfamily
             // plane through the origin normal to norm_3, provided norm_3 has unit length.
             trans = new Vector3D(surf_3.x - a * norm_3.x, surf_3.y - a * norm_3.y, surf_3.z - a * norm_3.z);
             trans *= 2;
-            double cos = Math.Cos(2.0943951023931953d);
-            double sin = Math.Sin(2.0943951023931953d);
+            double cos = Math.Cos(2 * Math.PI / 3);
+            double sin = Math.Sin(2 * Math.PI / 3);
             // This is a rotation by 2π/3 combined with a mirror in x–y, then z is negated and the
             // result is shifted by trans.
             Msym = TransformMatrix.SetTransformMatrix(cos, sin, 0, trans.x, sin, -cos, 0, trans.y, 0, 0, -1, trans.z, false);

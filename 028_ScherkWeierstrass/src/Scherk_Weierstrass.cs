@@ -48,10 +48,10 @@ namespace Scherk_Weierstrass
         {
             // Counts are grid points, and the base class takes patch counts. A UCount of 10 gives
             // 9 patches.
-            int u = (int)Ucount.GetValueAsDouble() - 1;
-            int v = (int)Vcount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
 
-            MS = new Scherk_Weierstrass_Minimal(u, v);
+            MS = new Scherk_Weierstrass_Minimal(uPatchCount, vPatchCount);
 
             MS.Copies = (int)Copies.GetValueAsDouble();
             MS.Umin = Umin.GetValueAsDouble();
@@ -298,20 +298,20 @@ namespace Scherk_Weierstrass
         protected override void ComputeHalfPeriod()
         {
             halfPeriod = new ComplexVector3D(HelperArray[Ucount - 1, 0]);
-            ComplexVector3D localTemp = new ComplexVector3D(HelperArray[Ucount - 1, Vcount - 1]);
+            ComplexVector3D farEnd = new ComplexVector3D(HelperArray[Ucount - 1, Vcount - 1]);
             // These mix x and y as y-x and i(y+x), the same combination SurfacePoint applies before
             // output.
             halfPeriod = new ComplexVector3D((halfPeriod.y - halfPeriod.x),
                                         (halfPeriod.y + halfPeriod.x) * I_C,
                                         halfPeriod.z * 2.0);
-            localTemp = new ComplexVector3D(localTemp.y - localTemp.x,
-                                (localTemp.y + localTemp.x) * I_C,
-                                localTemp.z * 2.0);
+            farEnd = new ComplexVector3D(farEnd.y - farEnd.x,
+                                (farEnd.y + farEnd.x) * I_C,
+                                farEnd.z * 2.0);
             halfPeriod.x.re = 0;
             halfPeriod.y.re = 0;
             // The real z period is the difference between the first and last columns. It is halved
             // because the stored value is a half-period.
-            halfPeriod.z.re = (halfPeriod.z.re - localTemp.z.re) / 2.0;	// Period is twice the half-period
+            halfPeriod.z.re = (halfPeriod.z.re - farEnd.z.re) / 2.0;	// Period is twice the half-period
         }
 
         protected override Vector3D SurfacePoint(double u, double v)
@@ -325,22 +325,22 @@ namespace Scherk_Weierstrass
                                         DomainGrid(Umin + i1 * du, Vmin + j1 * dv),
                                         DomainGrid(u, v));
 
-            ComplexVector3D local2 = new ComplexVector3D(result.y - result.x, (result.y + result.x) * I_C, result.z);
+            ComplexVector3D minimalPoint = new ComplexVector3D(result.y - result.x, (result.y + result.x) * I_C, result.z);
             // On the last row, points whose j falls in the same block of 6 as j0 keep only z.
             // Dividing by 6.00 forces floating division before the floor.
             if ((i1 == Ucount - 1) && (Math.Floor(j1 / 6.00) == Math.Floor(j0 / 6.00)))     // if i1 is the last row and j1 lies in the same block of 6 as j0 then
-                local2 = new ComplexVector3D(ZERO_C, ZERO_C, local2.z);             // zero the real and imaginary parts of these values
+                minimalPoint = new ComplexVector3D(ZERO_C, ZERO_C, minimalPoint.z);             // zero the real and imaginary parts of these values
 														    // in order to smooth the surfaces where Im(h) = le, gt (multiples of pi)
             if (AFP == 0) 
             {
-                if (wantsToSeeDomain) return new Vector3D(local2.z.re, local2.z.im, 0.0);
-                else return local2.re();
+                if (wantsToSeeDomain) return new Vector3D(minimalPoint.z.re, minimalPoint.z.im, 0.0);
+                else return minimalPoint.re();
             }
             else
             {
                 // This is the associate-family blend: AFP is an angle in radians. AFP = 0 gives
                 // the real surface and π/2 gives the conjugate surface.
-                return (local2.re() * Math.Cos(AFP) + local2.im() * Math.Sin(AFP));
+                return (minimalPoint.re() * Math.Cos(AFP) + minimalPoint.im() * Math.Sin(AFP));
             }
         }
     }
