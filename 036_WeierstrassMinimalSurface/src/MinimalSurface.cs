@@ -14,9 +14,9 @@ namespace WeierstrassMinimalSurface {
 		public static Complex I3_C = new Complex(-Math.Sqrt(0.5), -Math.Sqrt(0.5));
 		public static Complex I4_C = new Complex(Math.Sqrt(0.5), -Math.Sqrt(0.5));
 		public static Complex del = new Complex(1E-8, 0);//offset used where the Gauss map vanishes
-		private static double weight1 = 0.35555555555555557;
-		private static double weight2 = 0.05;
-		private static double weight3 = 0.2722222222222222;//(1.0 - weight1 - weight2 * 2) / 2;
+		private static double midpointWeight = 0.35555555555555557;
+		private static double endpointWeight = 0.05;
+		private static double innerWeight = 0.2722222222222222;//(1.0 - midpointWeight - endpointWeight * 2) / 2;
 		private static double SqrtOf3Over28 = Math.Sqrt(0.10714285714285714);//3/ 28;
 		private static double almost0 = 5.9604644775390625E-08;
 		private double _afp = 0;
@@ -167,19 +167,19 @@ namespace WeierstrassMinimalSurface {
 				// the step, with weights 0.05, 0.2722 and 0.3556 summing to 1.
 				Complex zMid = zInitial + zFinal;				//5 point Gauss-Lobatto integration
 				zMid *= 0.5;
-				Complex zMidMinusRot30 = zSeq * SqrtOf3Over28;	//(3/28)^(1/2)
-				Complex zMidPlusArg30 = zMid - zMidMinusRot30;
-				zMidMinusRot30 += zMid;
+				Complex zMidPlusOffset = zSeq * SqrtOf3Over28;	//(3/28)^(1/2)
+				Complex zMidMinusOffset = zMid - zMidPlusOffset;
+				zMidPlusOffset += zMid;
 				result = ComplexVectorFunction(zMid);
-				result *= weight1;
-				ComplexVector3D sth = ComplexVectorFunction(zInitial);
-				sth += ComplexVectorFunction(zFinal);
-				sth *= weight2;
-				result += sth;
-				sth = ComplexVectorFunction(zMidPlusArg30);
-				sth += ComplexVectorFunction(zMidMinusRot30);
-				sth *= weight3;
-				result += sth;
+				result *= midpointWeight;
+				ComplexVector3D pairSum = ComplexVectorFunction(zInitial);
+				pairSum += ComplexVectorFunction(zFinal);
+				pairSum *= endpointWeight;
+				result += pairSum;
+				pairSum = ComplexVectorFunction(zMidMinusOffset);
+				pairSum += ComplexVectorFunction(zMidPlusOffset);
+				pairSum *= innerWeight;
+				result += pairSum;
 				result *= zSeq;
 			}
 			return result;
