@@ -160,14 +160,14 @@ namespace WeierstrassMinimalSurface {
 		}
 		public ComplexVector3D ComplexVectorOneStepIntegrator(Complex zInitial, Complex zFinal) {
 			ComplexVector3D result = new ComplexVector3D();
-			Complex zSeq = zFinal - zInitial;
+			Complex zStep = zFinal - zInitial;
 			// Steps shorter than almost0 in the L1 sense contribute zero.
-			if (System.Math.Abs(zSeq.re) + System.Math.Abs(zSeq.im) > almost0) {
+			if (System.Math.Abs(zStep.re) + System.Math.Abs(zStep.im) > almost0) {
 				// Nodes are both ends, the midpoint and midpoint plus or minus sqrt(3/28) times
 				// the step, with weights 0.05, 0.2722 and 0.3556 summing to 1.
 				Complex zMid = zInitial + zFinal;				//5 point Gauss-Lobatto integration
 				zMid *= 0.5;
-				Complex zMidPlusOffset = zSeq * SqrtOf3Over28;	//(3/28)^(1/2)
+				Complex zMidPlusOffset = zStep * SqrtOf3Over28;	//(3/28)^(1/2)
 				Complex zMidMinusOffset = zMid - zMidPlusOffset;
 				zMidPlusOffset += zMid;
 				result = ComplexVectorFunction(zMid);
@@ -180,21 +180,21 @@ namespace WeierstrassMinimalSurface {
 				pairSum += ComplexVectorFunction(zMidPlusOffset);
 				pairSum *= innerWeight;
 				result += pairSum;
-				result *= zSeq;
+				result *= zStep;
 			}
 			return result;
 		}
 		public ComplexVector3D ComplexVectorIntegrator(Complex zInitial, Complex zFinal, int numSteps) {
 			ComplexVector3D result = new ComplexVector3D();
-			Complex zSeq = zFinal - zInitial;
-			if (System.Math.Abs(zSeq.re) + System.Math.Abs(zSeq.im) > almost0) {
+			Complex zStep = zFinal - zInitial;
+			if (System.Math.Abs(zStep.re) + System.Math.Abs(zStep.im) > almost0) {
 				// Step count grows with path length: 10 steps per unit and a length 2 path gives
 				// floor(3 x 10) = 30 substeps.
-				int inumSteps = (int)(System.Math.Floor((1.0 + zSeq.r()) * numSteps));//(1 + zSeq.r()) * numSteps
-				zSeq *= 1.0 / inumSteps;
+				int inumSteps = (int)(System.Math.Floor((1.0 + zStep.r()) * numSteps));//(1 + zStep.r()) * numSteps
+				zStep *= 1.0 / inumSteps;
 				for (int i = 0; i < inumSteps; ++i) {
 					Complex midPoint = new Complex((zInitial * 1.0 * (double)(inumSteps - i) + zFinal * 1.0 * (double)i) * 1.0 / (double)(inumSteps));
-					result += ComplexVectorOneStepIntegrator(midPoint, midPoint + zSeq);
+					result += ComplexVectorOneStepIntegrator(midPoint, midPoint + zStep);
 				}
 			}
 			return result;
