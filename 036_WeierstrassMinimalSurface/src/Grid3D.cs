@@ -71,11 +71,11 @@ namespace WeierstrassMinimalSurface {
 			// Sizes and allocates the point array before sampling; every grid node, edges
 			// included, is evaluated once.
 			CreateData();
-			for (int i1 = 0; i1 < Ucount; ++i1) {
-				double ur = Umin + i1 * du;					//actual value
-				for (int j1 = 0; j1 < Vcount; ++j1) {
-					double vr = Vmin + j1 * dv;					//actual value
-					this.SetVertex(i1, j1, SurfacePoint(ur, vr));
+			for (int uIndex = 0; uIndex < Ucount; ++uIndex) {
+				double u = Umin + uIndex * du;					//actual value
+				for (int vIndex = 0; vIndex < Vcount; ++vIndex) {
+					double v = Vmin + vIndex * dv;					//actual value
+					this.SetVertex(uIndex, vIndex, SurfacePoint(u, v));
 				}
 			}
 			ApplyTransform();
