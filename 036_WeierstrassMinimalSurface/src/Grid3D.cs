@@ -45,7 +45,7 @@ namespace WeierstrassMinimalSurface {
 		public void AddGridTransform(TransformMatrix transform) {
 			// A null transform is ignored, so it never adds a copy.
 			if (transform == null) return;			//assume it's the identity
-			if (transforms == null) transforms = new List<TransformMatrix>(); ;
+			if (transforms == null) transforms = new List<TransformMatrix>();
 			transforms.Add(transform);
 			// Adding a transform invalidates the stored copies.
 			transformedData = null;					//triggers reallocation in ApplyTransform
