@@ -77,8 +77,8 @@ namespace WeierstrassMinimalSurface {
 		}
 		protected virtual ComplexVector3D GetCenter() {
 			// Middle helper node, floored when the count is even.
-			int uIndex = (int)(System.Math.Floor((double)(Ucount - 1) / 2.0));
-			int vIndex = (int)(System.Math.Floor((double)(Vcount - 1) / 2.0));
+			int uIndex = (int)(System.Math.Floor((Ucount - 1) / 2.0));
+			int vIndex = (int)(System.Math.Floor((Vcount - 1) / 2.0));
 			return new ComplexVector3D(this.HelperArray[uIndex, vIndex]);
 		}
 		protected Complex IntersectLines(Complex z1, Complex z2, Complex w1, Complex w2) {
@@ -193,7 +193,7 @@ namespace WeierstrassMinimalSurface {
 				int inumSteps = (int)(System.Math.Floor((1.0 + zStep.r()) * numSteps));//(1 + zStep.r()) * numSteps
 				zStep *= 1.0 / inumSteps;
 				for (int i = 0; i < inumSteps; ++i) {
-					Complex midPoint = new Complex((zInitial * 1.0 * (double)(inumSteps - i) + zFinal * 1.0 * (double)i) * 1.0 / (double)(inumSteps));
+					Complex midPoint = new Complex((zInitial * 1.0 * (inumSteps - i) + zFinal * 1.0 * i) * 1.0 / inumSteps);
 					result += ComplexVectorOneStepIntegrator(midPoint, midPoint + zStep);
 				}
 			}
