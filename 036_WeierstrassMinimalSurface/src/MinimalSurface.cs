@@ -193,8 +193,8 @@ namespace WeierstrassMinimalSurface {
 				int inumSteps = (int)(System.Math.Floor((1.0 + zStep.r()) * numSteps));//(1 + zStep.r()) * numSteps
 				zStep *= 1.0 / inumSteps;
 				for (int i = 0; i < inumSteps; ++i) {
-					Complex midPoint = new Complex((zInitial * 1.0 * (inumSteps - i) + zFinal * 1.0 * i) * 1.0 / inumSteps);
-					result += ComplexVectorOneStepIntegrator(midPoint, midPoint + zStep);
+					Complex subStepStart = new Complex((zInitial * 1.0 * (inumSteps - i) + zFinal * 1.0 * i) * 1.0 / inumSteps);
+					result += ComplexVectorOneStepIntegrator(subStepStart, subStepStart + zStep);
 				}
 			}
 			return result;
