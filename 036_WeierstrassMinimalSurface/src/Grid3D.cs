@@ -84,8 +84,7 @@ namespace WeierstrassMinimalSurface {
 			if (_uIndex >= 0 && _uIndex < this.Ucount && _vIndex >= 0 && _vIndex < this.Vcount && _copy >= 0 && _copy < this.Copies) {
 					// With no transforms only copy 0 passes the range check above.
 					if (this.transforms == null) return this.pointsOnSurface[_uIndex, _vIndex];
-					TransformMatrix transform = this.transforms[_copy];
-					return transform.Apply(this.pointsOnSurface[_uIndex, _vIndex]);
+					return this.transforms[_copy].Apply(this.pointsOnSurface[_uIndex, _vIndex]);
 				}
 			// Out-of-range indices yield a default vector rather than throwing.
 			return new Vector3D();

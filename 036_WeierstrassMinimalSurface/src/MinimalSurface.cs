@@ -155,8 +155,7 @@ namespace WeierstrassMinimalSurface {
 			}
 			// Components are h'g, h'/g and 2h'; with wantsToSeeDomain all become 1 so the integral
 			// maps the domain itself.
-			ComplexVector3D result = new ComplexVector3D(h1 * zplus, h1 / zplus, h1 * 2);//order is +, -, 0 which is alphabetical anyhow
-			return result;
+			return new ComplexVector3D(h1 * zplus, h1 / zplus, h1 * 2);//order is +, -, 0 which is alphabetical anyhow
 		}
 		public ComplexVector3D ComplexVectorOneStepIntegrator(Complex zInitial, Complex zFinal) {
 			ComplexVector3D result = new ComplexVector3D();
