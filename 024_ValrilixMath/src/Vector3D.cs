@@ -146,15 +146,15 @@ namespace ValrilixMath
             // A zero-length vector gives 1/Sqrt(0) = +Infinity, and a NaN component gives NaN.
             // Either case sets all three components to NaN rather than throwing. Example: (3,0,4)
             // has length 5, so the factor is 0.2 and the result is (0.6,0,0.8).
-            double magnitude = 1.0 / Math.Sqrt (x * x + y * y + z * z);
+            double inverseLength = 1.0 / Math.Sqrt (x * x + y * y + z * z);
 
-            if (double.IsNaN (magnitude) || double.IsInfinity (magnitude))
+            if (double.IsNaN (inverseLength) || double.IsInfinity (inverseLength))
                 z = y = x = double.NaN;
             else
             {
-                this.x *= magnitude;
-                this.y *= magnitude;
-                this.z *= magnitude;
+                this.x *= inverseLength;
+                this.y *= inverseLength;
+                this.z *= inverseLength;
             }
         }
         /// <summary>
