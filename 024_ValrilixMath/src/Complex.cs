@@ -117,14 +117,14 @@ namespace ValrilixMath {
 		}
 		/** @return the reciprocal of this, or NaN if this is zero */
 		public Complex inverse() {
-			Complex r;
+			Complex result;
 			
 			double sumsq = re*re + im*im;
 			if (sumsq == 0)
-				r = new Complex(Double.NaN, Double.NaN);
+				result = new Complex(Double.NaN, Double.NaN);
 			else
-				r = new Complex(re/sumsq, -im/sumsq);
-			return r;
+				result = new Complex(re/sumsq, -im/sumsq);
+			return result;
 		}
 		/** @return the principal natural logarithm of this */
 		public Complex log() {
