@@ -484,13 +484,13 @@ namespace ValrilixMath {
 		/// (0,0,-1) and 1 maps to (1,0,0).
 		/// </summary>
 		public double[] stereographicProjection() {
-			double x, sumsq;
+			double sumsq, denominator;
 			double[] d=new double[3];
-			x = re*re + im*im;
-			sumsq = x + 1;
-			d[0] = 2*re/sumsq;
-			d[1] = 2*im/sumsq;
-			d[2] = (x-1)/sumsq;
+			sumsq = re*re + im*im;
+			denominator = sumsq + 1;
+			d[0] = 2*re/denominator;
+			d[1] = 2*im/denominator;
+			d[2] = (sumsq-1)/denominator;
 			return d;
 		}
 		/** changes this coordinate */
