@@ -418,8 +418,7 @@ namespace ValrilixMath
             // otherwise the result is scaled. Example: v=(1,1,0), axis=UNIT_X gives dd=2 and the
             // result (1,−1,0).
             double dd = 2.0 * (axis.x * x + axis.y * y + axis.z * z);
-            Vector3D result = new Vector3D (dd * axis.x - x, dd * axis.y - y, dd * axis.z - z);
-            return result;
+            return new Vector3D (dd * axis.x - x, dd * axis.y - y, dd * axis.z - z);
         }
 
         /// <summary>
