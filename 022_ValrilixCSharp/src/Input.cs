@@ -64,7 +64,7 @@ namespace ValrilixCSharp
                     break;
                 case (int)ValriLixTypes.Matrix:
                     if (defaultValue is TransformMatrix)
-                        Val = DefaultVal = (TransformMatrix)defaultValue;
+                        Val = DefaultVal = defaultValue;
                     else//default to Identity matrix
                         Val =DefaultVal= new TransformMatrix();
                     break;
