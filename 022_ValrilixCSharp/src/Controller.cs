@@ -34,8 +34,7 @@ namespace ValrilixCSharp
                 // An empty assignment clears the log without raising an event.
                 if(_errorLog.Length>0)
                 {
-                    MessageArgs _args = new MessageArgs(value);
-                    OnError(_args);
+                    OnError(new MessageArgs(value));
                 }
             }
             get
@@ -297,8 +296,7 @@ namespace ValrilixCSharp
         /// </summary>
         public void Prompt(string message)
         {
-            MessageArgs _e = new MessageArgs(message);
-            OnPrompt(_e);
+            OnPrompt(new MessageArgs(message));
         }
         #endregion
 
