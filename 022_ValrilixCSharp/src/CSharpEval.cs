@@ -47,13 +47,13 @@ namespace ValrilixCSharp
         /// </summary>
         private void FindArguments(string code)
         {
-            int pos = code.IndexOf("(", 0);
-            if (pos <= 0)
+            int openPos = code.IndexOf("(", 0);
+            if (openPos <= 0)
                 return;
-            int pos2 = code.IndexOf(")", pos);
-            if (pos > pos2)
+            int closePos = code.IndexOf(")", openPos);
+            if (openPos > closePos)
                 return;
-            string argsString = code.Substring(pos, pos2 - pos + 1);
+            string argsString = code.Substring(openPos, closePos - openPos + 1);
             string[] sep = new string[] { "," };
             arguments = argsString.Split(sep,StringSplitOptions.RemoveEmptyEntries);
         }
