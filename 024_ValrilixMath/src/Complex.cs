@@ -117,14 +117,14 @@ namespace ValrilixMath {
 		}
 		/** @return the reciprocal of this, or NaN if this is zero */
 		public Complex inverse() {
-			Complex r;
+			Complex result;
 			
 			double sumsq = re*re + im*im;
 			if (sumsq == 0)
-				r = new Complex(Double.NaN, Double.NaN);
+				result = new Complex(Double.NaN, Double.NaN);
 			else
-				r = new Complex(re/sumsq, -im/sumsq);
-			return r;
+				result = new Complex(re/sumsq, -im/sumsq);
+			return result;
 		}
 		/** @return the principal natural logarithm of this */
 		public Complex log() {
@@ -484,13 +484,13 @@ namespace ValrilixMath {
 		/// (0,0,-1) and 1 maps to (1,0,0).
 		/// </summary>
 		public double[] stereographicProjection() {
-			double x, sumsq;
+			double sumsq, denominator;
 			double[] d=new double[3];
-			x = re*re + im*im;
-			sumsq = x + 1;
-			d[0] = 2*re/sumsq;
-			d[1] = 2*im/sumsq;
-			d[2] = (x-1)/sumsq;
+			sumsq = re*re + im*im;
+			denominator = sumsq + 1;
+			d[0] = 2*re/denominator;
+			d[1] = 2*im/denominator;
+			d[2] = (sumsq-1)/denominator;
 			return d;
 		}
 		/** changes this coordinate */

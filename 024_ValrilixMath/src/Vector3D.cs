@@ -146,15 +146,15 @@ namespace ValrilixMath
             // A zero-length vector gives 1/Sqrt(0) = +Infinity, and a NaN component gives NaN.
             // Either case sets all three components to NaN rather than throwing. Example: (3,0,4)
             // has length 5, so the factor is 0.2 and the result is (0.6,0,0.8).
-            double magnitude = 1.0 / Math.Sqrt (x * x + y * y + z * z);
+            double inverseLength = 1.0 / Math.Sqrt (x * x + y * y + z * z);
 
-            if (double.IsNaN (magnitude) || double.IsInfinity (magnitude))
+            if (double.IsNaN (inverseLength) || double.IsInfinity (inverseLength))
                 z = y = x = double.NaN;
             else
             {
-                this.x *= magnitude;
-                this.y *= magnitude;
-                this.z *= magnitude;
+                this.x *= inverseLength;
+                this.y *= inverseLength;
+                this.z *= inverseLength;
             }
         }
         /// <summary>
@@ -418,8 +418,7 @@ namespace ValrilixMath
             // otherwise the result is scaled. Example: v=(1,1,0), axis=UNIT_X gives dd=2 and the
             // result (1,−1,0).
             double dd = 2.0 * (axis.x * x + axis.y * y + axis.z * z);
-            Vector3D result = new Vector3D (dd * axis.x - x, dd * axis.y - y, dd * axis.z - z);
-            return result;
+            return new Vector3D (dd * axis.x - x, dd * axis.y - y, dd * axis.z - z);
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace WeierstrassMinimalSurface {
 		public void AddGridTransform(TransformMatrix transform) {
 			// A null transform is ignored, so it never adds a copy.
 			if (transform == null) return;			//assume it's the identity
-			if (transforms == null) transforms = new List<TransformMatrix>(); ;
+			if (transforms == null) transforms = new List<TransformMatrix>();
 			transforms.Add(transform);
 			// Adding a transform invalidates the stored copies.
 			transformedData = null;					//triggers reallocation in ApplyTransform
@@ -71,11 +71,11 @@ namespace WeierstrassMinimalSurface {
 			// Sizes and allocates the point array before sampling; every grid node, edges
 			// included, is evaluated once.
 			CreateData();
-			for (int i1 = 0; i1 < Ucount; ++i1) {
-				double ur = Umin + i1 * du;					//actual value
-				for (int j1 = 0; j1 < Vcount; ++j1) {
-					double vr = Vmin + j1 * dv;					//actual value
-					this.SetVertex(i1, j1, SurfacePoint(ur, vr));
+			for (int uIndex = 0; uIndex < Ucount; ++uIndex) {
+				double u = Umin + uIndex * du;					//actual value
+				for (int vIndex = 0; vIndex < Vcount; ++vIndex) {
+					double v = Vmin + vIndex * dv;					//actual value
+					this.SetVertex(uIndex, vIndex, SurfacePoint(u, v));
 				}
 			}
 			ApplyTransform();
@@ -84,8 +84,7 @@ namespace WeierstrassMinimalSurface {
 			if (_uIndex >= 0 && _uIndex < this.Ucount && _vIndex >= 0 && _vIndex < this.Vcount && _copy >= 0 && _copy < this.Copies) {
 					// With no transforms only copy 0 passes the range check above.
 					if (this.transforms == null) return this.pointsOnSurface[_uIndex, _vIndex];
-					TransformMatrix transform = this.transforms[_copy];
-					return transform.Apply(this.pointsOnSurface[_uIndex, _vIndex]);
+					return this.transforms[_copy].Apply(this.pointsOnSurface[_uIndex, _vIndex]);
 				}
 			// Out-of-range indices yield a default vector rather than throwing.
 			return new Vector3D();

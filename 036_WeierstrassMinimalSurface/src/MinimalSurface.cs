@@ -14,9 +14,9 @@ namespace WeierstrassMinimalSurface {
 		public static Complex I3_C = new Complex(-Math.Sqrt(0.5), -Math.Sqrt(0.5));
 		public static Complex I4_C = new Complex(Math.Sqrt(0.5), -Math.Sqrt(0.5));
 		public static Complex del = new Complex(1E-8, 0);//offset used where the Gauss map vanishes
-		private static double weight1 = 0.35555555555555557;
-		private static double weight2 = 0.05;
-		private static double weight3 = 0.2722222222222222;//(1.0 - weight1 - weight2 * 2) / 2;
+		private static double midpointWeight = 0.35555555555555557;
+		private static double endpointWeight = 0.05;
+		private static double innerWeight = 0.2722222222222222;//(1.0 - midpointWeight - endpointWeight * 2) / 2;
 		private static double SqrtOf3Over28 = Math.Sqrt(0.10714285714285714);//3/ 28;
 		private static double almost0 = 5.9604644775390625E-08;
 		private double _afp = 0;
@@ -77,8 +77,8 @@ namespace WeierstrassMinimalSurface {
 		}
 		protected virtual ComplexVector3D GetCenter() {
 			// Middle helper node, floored when the count is even.
-			int uIndex = (int)(System.Math.Floor((double)(Ucount - 1) / 2.0));
-			int vIndex = (int)(System.Math.Floor((double)(Vcount - 1) / 2.0));
+			int uIndex = (int)(System.Math.Floor((Ucount - 1) / 2.0));
+			int vIndex = (int)(System.Math.Floor((Vcount - 1) / 2.0));
 			return new ComplexVector3D(this.HelperArray[uIndex, vIndex]);
 		}
 		protected Complex IntersectLines(Complex z1, Complex z2, Complex w1, Complex w2) {
@@ -155,46 +155,45 @@ namespace WeierstrassMinimalSurface {
 			}
 			// Components are h'g, h'/g and 2h'; with wantsToSeeDomain all become 1 so the integral
 			// maps the domain itself.
-			ComplexVector3D result = new ComplexVector3D(h1 * zplus, h1 / zplus, h1 * 2);//order is +, -, 0 which is alphabetical anyhow
-			return result;
+			return new ComplexVector3D(h1 * zplus, h1 / zplus, h1 * 2);//order is +, -, 0 which is alphabetical anyhow
 		}
 		public ComplexVector3D ComplexVectorOneStepIntegrator(Complex zInitial, Complex zFinal) {
 			ComplexVector3D result = new ComplexVector3D();
-			Complex zSeq = zFinal - zInitial;
+			Complex zStep = zFinal - zInitial;
 			// Steps shorter than almost0 in the L1 sense contribute zero.
-			if (System.Math.Abs(zSeq.re) + System.Math.Abs(zSeq.im) > almost0) {
+			if (System.Math.Abs(zStep.re) + System.Math.Abs(zStep.im) > almost0) {
 				// Nodes are both ends, the midpoint and midpoint plus or minus sqrt(3/28) times
 				// the step, with weights 0.05, 0.2722 and 0.3556 summing to 1.
 				Complex zMid = zInitial + zFinal;				//5 point Gauss-Lobatto integration
 				zMid *= 0.5;
-				Complex zMidMinusRot30 = zSeq * SqrtOf3Over28;	//(3/28)^(1/2)
-				Complex zMidPlusArg30 = zMid - zMidMinusRot30;
-				zMidMinusRot30 += zMid;
+				Complex zMidPlusOffset = zStep * SqrtOf3Over28;	//(3/28)^(1/2)
+				Complex zMidMinusOffset = zMid - zMidPlusOffset;
+				zMidPlusOffset += zMid;
 				result = ComplexVectorFunction(zMid);
-				result *= weight1;
-				ComplexVector3D sth = ComplexVectorFunction(zInitial);
-				sth += ComplexVectorFunction(zFinal);
-				sth *= weight2;
-				result += sth;
-				sth = ComplexVectorFunction(zMidPlusArg30);
-				sth += ComplexVectorFunction(zMidMinusRot30);
-				sth *= weight3;
-				result += sth;
-				result *= zSeq;
+				result *= midpointWeight;
+				ComplexVector3D pairSum = ComplexVectorFunction(zInitial);
+				pairSum += ComplexVectorFunction(zFinal);
+				pairSum *= endpointWeight;
+				result += pairSum;
+				pairSum = ComplexVectorFunction(zMidMinusOffset);
+				pairSum += ComplexVectorFunction(zMidPlusOffset);
+				pairSum *= innerWeight;
+				result += pairSum;
+				result *= zStep;
 			}
 			return result;
 		}
 		public ComplexVector3D ComplexVectorIntegrator(Complex zInitial, Complex zFinal, int numSteps) {
 			ComplexVector3D result = new ComplexVector3D();
-			Complex zSeq = zFinal - zInitial;
-			if (System.Math.Abs(zSeq.re) + System.Math.Abs(zSeq.im) > almost0) {
+			Complex zStep = zFinal - zInitial;
+			if (System.Math.Abs(zStep.re) + System.Math.Abs(zStep.im) > almost0) {
 				// Step count grows with path length: 10 steps per unit and a length 2 path gives
 				// floor(3 x 10) = 30 substeps.
-				int inumSteps = (int)(System.Math.Floor((1.0 + zSeq.r()) * numSteps));//(1 + zSeq.r()) * numSteps
-				zSeq *= 1.0 / inumSteps;
+				int inumSteps = (int)(System.Math.Floor((1.0 + zStep.r()) * numSteps));//(1 + zStep.r()) * numSteps
+				zStep *= 1.0 / inumSteps;
 				for (int i = 0; i < inumSteps; ++i) {
-					Complex midPoint = new Complex((zInitial * 1.0 * (double)(inumSteps - i) + zFinal * 1.0 * (double)i) * 1.0 / (double)(inumSteps));
-					result += ComplexVectorOneStepIntegrator(midPoint, midPoint + zSeq);
+					Complex subStepStart = new Complex((zInitial * 1.0 * (inumSteps - i) + zFinal * 1.0 * i) * 1.0 / inumSteps);
+					result += ComplexVectorOneStepIntegrator(subStepStart, subStepStart + zStep);
 				}
 			}
 			return result;
