@@ -33,9 +33,9 @@ namespace SchwarzHsurface
 		{
 			// Ucount and Vcount are reduced by one before being passed to the base as patch
 			// counts.
-			int uplus1 = ((int)Ucount.GetValueAsDouble()) - 1;
-			int vplus1 = ((int)Vcount.GetValueAsDouble()) - 1;
-			MS = new SchwarzHsurface_Minimal(uplus1, vplus1);
+			int uPatchCount = ((int)Ucount.GetValueAsDouble()) - 1;
+			int vPatchCount = ((int)Vcount.GetValueAsDouble()) - 1;
+			MS = new SchwarzHsurface_Minimal(uPatchCount, vPatchCount);
 			MS.Copies = (int)Copies.GetValueAsDouble();
 			MS.aa = AA.GetValueAsDouble();
 			MS.AFP= AFP.GetValueAsDouble();
