@@ -221,7 +221,7 @@ namespace SchwarzHsurface
 		protected override Complex DomainGrid(double u, double v)
 		{
 			double epsilon = 0.5 / 1024;
-			double MM = 0.0; double r = 0.0;
+			double argz = 0.0; double r = 0.0;
 			// The radius runs from 0 to gbranch over the first two thirds of u, then from gbranch
 			// to 1 over the last third. This puts the branch circle at u = 2/3 on the grid. With
 			// the default Umax, r stops just short of 1.
@@ -229,16 +229,16 @@ namespace SchwarzHsurface
 			else if (u <= 1.0) r = gbranch + (1.0 - gbranch) * paramRescaleStart(3.0 * u - 2.0);
 			// paramRescaleBoth(v) maps v in [0,2] onto [0,1]. For example, v = 1 gives 0.5 and an
 			// angle of pi/3, so the patch covers one 120-degree sector.
-			MM = 2.0 * Math.PI / 3.0 * paramRescaleBoth(v);
+			argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(v);
 			// Next to the branch circle, the angles at the two v ends are pulled halfway toward v
 			// = epsilon or v = 2 - epsilon. That keeps grid points off the branch points at angle
 			// 0 and 2*pi/3.
 			if (Math.Abs(u - 2.0 / 3.0) < epsilon)
 			{
-				if (v <= 2.0 * epsilon) MM = 2.0 * Math.PI / 3.0 * paramRescaleBoth(epsilon - (epsilon - v) / 2.0);
-				else if ((2.0 - v) <= 2.0 * epsilon) MM = 2.0 * Math.PI / 3.0 * paramRescaleBoth(2.0 - epsilon + (epsilon - (2.0 - v)) / 2.0);
+				if (v <= 2.0 * epsilon) argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(epsilon - (epsilon - v) / 2.0);
+				else if ((2.0 - v) <= 2.0 * epsilon) argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(2.0 - epsilon + (epsilon - (2.0 - v)) / 2.0);
 			}
-			Complex gg = new Complex(r * Math.Cos(MM), r * Math.Sin(MM));
+			Complex gg = new Complex(r * Math.Cos(argz), r * Math.Sin(argz));
 			return gg;
 		}
 
