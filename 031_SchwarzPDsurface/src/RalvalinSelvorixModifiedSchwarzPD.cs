@@ -31,10 +31,10 @@ namespace SchwarzPDsurface
 		{
 			// Inputs count grid points, and the surface takes one fewer. Example: UCount 21 gives
 			// 20.
-			int UCount = (int)Ucount.GetValueAsDouble() - 1;
-			int VCount = (int)Vcount.GetValueAsDouble() - 1;
+			int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+			int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
 
-			MS = new SchwarzPDsurface_Minimal(UCount, VCount);
+			MS = new SchwarzPDsurface_Minimal(uPatchCount, vPatchCount);
 			MS.Copies = (int)Copies.GetValueAsDouble();
 			MS.aa = AA.GetValueAsDouble();
 			MS.bb = BB.GetValueAsDouble();
