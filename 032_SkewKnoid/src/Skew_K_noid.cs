@@ -41,10 +41,10 @@ namespace Skew_K_noid
         public override void Update()
         {
             // Point counts become patch counts: n grid points span n - 1 patches.
-            int uIndex = (int)Ucount.GetValueAsDouble() - 1;
-            int vIndex = (int)Vcount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
 
-            MS = new Skew_K_noid_Minimal(uIndex, vIndex);
+            MS = new Skew_K_noid_Minimal(uPatchCount, vPatchCount);
 
             MS.Umin = Umin.GetValueAsDouble();
             MS.aa = AA.GetValueAsDouble();
