@@ -36,10 +36,10 @@ namespace Symmetric_K_Noid
 		{
 			// UCount and VCount are point counts, so one is subtracted to get patch counts; UCount
 			// 21 gives 20 patches.
-			int U = (int)this.Ucount.GetValueAsDouble()-1;
-			int V = (int)this.Vcount.GetValueAsDouble()-1;
+			int uPatchCount = (int)this.Ucount.GetValueAsDouble()-1;
+			int vPatchCount = (int)this.Vcount.GetValueAsDouble()-1;
 			
-			this.MS = new Symmetric_K_Noid_Minimal(U, V);
+			this.MS = new Symmetric_K_Noid_Minimal(uPatchCount, vPatchCount);
 			this.MS.Umin = this.Umin.GetValueAsDouble();
 			this.MS.Umax = this.Umax.GetValueAsDouble();
 			
