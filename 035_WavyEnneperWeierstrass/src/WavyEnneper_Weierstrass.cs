@@ -25,11 +25,11 @@ namespace WavyEnneper_Weierstrass {
         public override void Update() {
             // Grid counts arrive as point counts and are passed on as patch counts, so 11 points
             // give 10 patches; a count below 1 gives a negative patch count.
-            var _ucount = (int)Ucount.GetValueAsDouble() - 1;
-            var _vcount = (int)Vcount.GetValueAsDouble() - 1;
+            var uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            var vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
             // A fresh surface is built on every update, so results from earlier inputs never carry
             // over.
-            MS =new WavyEnneper_Weierstrass_Minimal(_ucount, _vcount);
+            MS =new WavyEnneper_Weierstrass_Minimal(uPatchCount, vPatchCount);
             MS.Umin =Umin.GetValueAsDouble();
             MS.Umax =Umax.GetValueAsDouble();
             MS.Vmin =Vmin.GetValueAsDouble();
