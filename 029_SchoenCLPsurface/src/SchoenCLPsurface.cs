@@ -148,7 +148,7 @@ namespace SchoenCLPsurface
         {
             bool conjd = false;
             double argz = 0;
-            double z3d = paramRescaleEnd(u);
+            double r = paramRescaleEnd(u);
             // Negative v uses the mirror image of the positive half. This keeps the domain
             // symmetric about the real axis.
             if (v < 0)
@@ -166,7 +166,7 @@ namespace SchoenCLPsurface
             else
     if (v <= 1.0)
                 argz = alpha + (PI / 2.0 - alpha) * paramRescaleStart(3 * v - 2);
-            Complex z = new Complex(z3d * Cos(argz), z3d * Sin(argz));
+            Complex z = new Complex(r * Cos(argz), r * Sin(argz));
             if (conjd)
                 z = z.conj();
             return z.conj();
