@@ -34,14 +34,14 @@ namespace  WavyEnneper_Weierstrass {
         protected override Complex Gauss(Complex z) {
             Complex weightz = new Complex();
             Complex weightzff = new Complex();
-            Complex product = new Complex();
+            Complex sum = new Complex();
             // Gauss is z^ee + b*z^ff; HPrime returns the same value, so g*h' is its square and
             // h'/g is always 1.
             weightz.AssignPow(z, ee);
             weightzff.AssignPow(z, ff);
             weightzff.AssignTimes(b);
-            product.AssignPlus(weightz, weightzff);
-            return product;
+            sum.AssignPlus(weightz, weightzff);
+            return sum;
         }
 
         protected override Complex HPrime(Complex z) {
