@@ -315,37 +315,37 @@ namespace SchwarzPDsurface
 
 		protected override ComplexVector3D GetCenter()
 		{
-			var z = new ComplexVector3D(HelperArray[0, 0]);
+			var center = new ComplexVector3D(HelperArray[0, 0]);
 			// Midpoint of the first and last helper points in the first row.
-			z = (z + HelperArray[0, Vcount - 1]) * 0.5;
-			return z;
+			center = (center + HelperArray[0, Vcount - 1]) * 0.5;
+			return center;
 		}
 
 		public void computePeriodData()
 		{
-			ComplexVector3D z;
+			ComplexVector3D rimPoint;
 			if (flag0)
 			{
 				// Samples the boundary row at the middle of each angle third. Example: Vcount = 30
 				// gives columns 25, 15 and 5.
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
-				xWidth = z.x;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
-				zWidth = z.z;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
-				yWidth = z.y;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
+				xWidth = rimPoint.x;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
+				zWidth = rimPoint.z;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
+				yWidth = rimPoint.y;
 				// flag0 uses real parts, so the cell centre lies at minus twice each half-width.
 				centerRE = new Vector3D(-2.0 * xWidth.re, -2.0 * yWidth.re, -2.0 * zWidth.re);
 				centerRE_ = new Vector3D(2.0 * xWidth.re, 2.0 * yWidth.re, 2.0 * zWidth.re);
 			}
 			if (flag05)
 			{
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
-				zWidth = z.z;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
-				yWidth = z.y;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
-				xWidth = z.x;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
+				zWidth = rimPoint.z;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
+				yWidth = rimPoint.y;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
+				xWidth = rimPoint.x;
 				// flag05 builds its centre from imaginary parts, which is the conjugate surface.
 				centerIM = new Vector3D(2.0 * xWidth.im, 2.0 * yWidth.im, 2.0 * zWidth.im);
 			}
