@@ -139,10 +139,10 @@ namespace SchoenCLPsurface
         /// These functions map 0 to 1 onto 0 to 1 and change where the samples bunch up. End is
         /// steepest at 0, Start is steepest at 1, and Both is steepest in the middle.
         /// </summary>
-        public static double paramRescaleEnd(double x) { double b = Sin(PI / 2 * x); return b; }
-        public static double paramRescaleStart(double x) { double b = 1 - Cos(PI / 2 * x); return b; }
-        public static double paramRescaleBoth(double x) { double b = (1 - Cos(PI * x)) / 2; return b; }
-        public static double paramRescaleMiddle(double x) { double b = (1 + x * Abs(x)) / 2; return b; }
+        public static double paramRescaleEnd(double x) { return Sin(PI / 2 * x); }
+        public static double paramRescaleStart(double x) { return 1 - Cos(PI / 2 * x); }
+        public static double paramRescaleBoth(double x) { return (1 - Cos(PI * x)) / 2; }
+        public static double paramRescaleMiddle(double x) { return (1 + x * Abs(x)) / 2; }
 
         protected override Complex DomainGrid(double u, double v)
         {
