@@ -202,20 +202,17 @@ namespace SchwarzHsurface
 
 		public static double paramRescaleEnd(double x)
 		{
-			double y = Math.Sin(Math.PI*0.5*x);
-			return y;
+			return Math.Sin(Math.PI*0.5*x);
 		}
 
 		public static double paramRescaleStart(double x)
 		{
-			double y = 1.0 - Math.Cos(Math.PI * 0.5 * x);
-			return y;
+			return 1.0 - Math.Cos(Math.PI * 0.5 * x);
 		}
 
 		public static double paramRescaleBoth(double x)
 		{
-			double y = (1.0 - Math.Cos(Math.PI * 0.5 * x))/2.0;
-			return y;
+			return (1.0 - Math.Cos(Math.PI * 0.5 * x))/2.0;
 		}
 
 		protected override Complex DomainGrid(double u, double v)
@@ -238,8 +235,7 @@ namespace SchwarzHsurface
 				if (v <= 2.0 * epsilon) argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(epsilon - (epsilon - v) / 2.0);
 				else if ((2.0 - v) <= 2.0 * epsilon) argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(2.0 - epsilon + (epsilon - (2.0 - v)) / 2.0);
 			}
-			Complex gg = new Complex(r * Math.Cos(argz), r * Math.Sin(argz));
-			return gg;
+			return new Complex(r * Math.Cos(argz), r * Math.Sin(argz));
 		}
 
 		protected override Complex Gauss(Complex z)
@@ -287,7 +283,7 @@ namespace SchwarzHsurface
 			Complex ee = new Complex(dd * Math.Cos(5.0 * Math.PI / 12.0), dd * Math.Sin(5.0 * Math.PI / 12.0));
 			Vector3D v1;
 			ComplexVector3D helpcentre = new ComplexVector3D(HelperToMinimal(HelperArray[0, 0]));
-			ComplexVector3D helpfar = new ComplexVector3D(HelperToMinimal(HelperArray[0, (int)Math.Floor((double)Vcount/2.0)]));
+			ComplexVector3D helpfar = new ComplexVector3D(HelperToMinimal(HelperArray[0, (int)Math.Floor(Vcount/2.0)]));
 			ComplexVector3D delta = helpfar - helpcentre;
 			delta *= ee;
 			delta += helpcentre;
