@@ -235,7 +235,6 @@ namespace SchwarzPDsurface
 		protected override Complex DomainGrid(double u, double v)
 		{
 			var Phi = 0.0;
-			Complex result;
 			// Umax below 1 keeps |z| < 1, so 1 - z² in Gauss and z² - 1 in HPrime never vanish.
 			var rho = Math.Sin(Math.PI / 2.0 * u);
 			// The v range is split into thirds, and the angle runs from -PI to PI in three pieces
@@ -253,8 +252,7 @@ namespace SchwarzPDsurface
 			{
 				Phi = -Math.PI + Phi2 + (Math.PI - Phi2) * paramRescale(3.0 * v - 2.0);
 			}
-			result = new Complex(rho * Math.Cos(Phi), rho * Math.Sin(Phi));
-			return result;
+			return new Complex(rho * Math.Cos(Phi), rho * Math.Sin(Phi));
 		}
 
 		protected override Complex Gauss(Complex z)
@@ -277,8 +275,7 @@ namespace SchwarzPDsurface
 			t.re = t.re - 1;
 			h = t.squareRootNearer(g) - g;
 			h = h.squareRootNearer(MinimalSurface.I1_C);
-			g = h;
-			return g;
+			return h;
 		}
 
 		protected override Complex HPrime(Complex z)
