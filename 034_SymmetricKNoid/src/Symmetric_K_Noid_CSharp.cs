@@ -116,7 +116,7 @@ namespace Symmetric_K_Noid
 		{
 			Complex R, Q, Z;
 			// R = e^u(cos v + i sin v) is mapped to (1-R)/(1+R).
-			double b = global::System.Math.Exp(u);
+			double b = Math.Exp(u);
 			R = new Complex( b*Math.Cos(v),b*Math.Sin(v) );
 			Z = new Complex( -R.re+1.0, -R.im );
 			Q = new Complex( R.re+1.0, R.im );
