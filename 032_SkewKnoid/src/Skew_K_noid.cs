@@ -223,12 +223,12 @@ namespace Skew_K_noid
 
         protected override ComplexVector3D GetCenter()
         {
-            ComplexVector3D big = new ComplexVector3D(HelperArray[Ucount - 1, j0]);
-            big += ComplexVectorOneStepIntegrator(DomainGrid(Umax, Vmin + j0 * dv), del);
+            ComplexVector3D center = new ComplexVector3D(HelperArray[Ucount - 1, j0]);
+            center += ComplexVectorOneStepIntegrator(DomainGrid(Umax, Vmin + j0 * dv), del);
             // Z is taken from row Ucount-1, column 0 rather than from column j0, so only X and Y
             // come from the j0 step.
-            big.z = new Complex(HelperArray[Ucount - 1, 0].z);
-            return big;
+            center.z = new Complex(HelperArray[Ucount - 1, 0].z);
+            return center;
         }
 
         protected override Vector3D SurfacePoint(double u, double v)
