@@ -59,8 +59,8 @@ namespace  WavyEnneper_Weierstrass {
 
         protected override void RedoConstants() {
             base.RedoConstants();
-            ee = 1.0*exponent;
-            ff = 1.0*higherExponent;
+            ee = exponent;
+            ff = higherExponent;
 
             // b is the polar form bb*e^(i*cc); bb = 2, cc = 0 gives b = 2.
             b = new Complex(bb*Math.Cos(cc), bb*Math.Sin(cc));
