@@ -139,16 +139,16 @@ namespace SchoenCLPsurface
         /// These functions map 0 to 1 onto 0 to 1 and change where the samples bunch up. End is
         /// steepest at 0, Start is steepest at 1, and Both is steepest in the middle.
         /// </summary>
-        public static double paramRescaleEnd(double x) { double b = Sin(PI / 2 * x); return b; }
-        public static double paramRescaleStart(double x) { double b = 1 - Cos(PI / 2 * x); return b; }
-        public static double paramRescaleBoth(double x) { double b = (1 - Cos(PI * x)) / 2; return b; }
-        public static double paramRescaleMiddle(double x) { double b = (1 + x * Abs(x)) / 2; return b; }
+        public static double paramRescaleEnd(double x) { return Sin(PI / 2 * x); }
+        public static double paramRescaleStart(double x) { return 1 - Cos(PI / 2 * x); }
+        public static double paramRescaleBoth(double x) { return (1 - Cos(PI * x)) / 2; }
+        public static double paramRescaleMiddle(double x) { return (1 + x * Abs(x)) / 2; }
 
         protected override Complex DomainGrid(double u, double v)
         {
             bool conjd = false;
             double argz = 0;
-            double z3d = paramRescaleEnd(u);
+            double r = paramRescaleEnd(u);
             // Negative v uses the mirror image of the positive half. This keeps the domain
             // symmetric about the real axis.
             if (v < 0)
@@ -166,7 +166,7 @@ namespace SchoenCLPsurface
             else
     if (v <= 1.0)
                 argz = alpha + (PI / 2.0 - alpha) * paramRescaleStart(3 * v - 2);
-            Complex z = new Complex(z3d * Cos(argz), z3d * Sin(argz));
+            Complex z = new Complex(r * Cos(argz), r * Sin(argz));
             if (conjd)
                 z = z.conj();
             return z.conj();

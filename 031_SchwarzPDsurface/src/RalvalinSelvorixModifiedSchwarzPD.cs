@@ -31,10 +31,10 @@ namespace SchwarzPDsurface
 		{
 			// Inputs count grid points, and the surface takes one fewer. Example: UCount 21 gives
 			// 20.
-			int UCount = (int)Ucount.GetValueAsDouble() - 1;
-			int VCount = (int)Vcount.GetValueAsDouble() - 1;
+			int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+			int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
 
-			MS = new SchwarzPDsurface_Minimal(UCount, VCount);
+			MS = new SchwarzPDsurface_Minimal(uPatchCount, vPatchCount);
 			MS.Copies = (int)Copies.GetValueAsDouble();
 			MS.aa = AA.GetValueAsDouble();
 			MS.bb = BB.GetValueAsDouble();
@@ -235,7 +235,6 @@ namespace SchwarzPDsurface
 		protected override Complex DomainGrid(double u, double v)
 		{
 			var Phi = 0.0;
-			Complex result;
 			// Umax below 1 keeps |z| < 1, so 1 - z² in Gauss and z² - 1 in HPrime never vanish.
 			var rho = Math.Sin(Math.PI / 2.0 * u);
 			// The v range is split into thirds, and the angle runs from -PI to PI in three pieces
@@ -253,8 +252,7 @@ namespace SchwarzPDsurface
 			{
 				Phi = -Math.PI + Phi2 + (Math.PI - Phi2) * paramRescale(3.0 * v - 2.0);
 			}
-			result = new Complex(rho * Math.Cos(Phi), rho * Math.Sin(Phi));
-			return result;
+			return new Complex(rho * Math.Cos(Phi), rho * Math.Sin(Phi));
 		}
 
 		protected override Complex Gauss(Complex z)
@@ -277,8 +275,7 @@ namespace SchwarzPDsurface
 			t.re = t.re - 1;
 			h = t.squareRootNearer(g) - g;
 			h = h.squareRootNearer(MinimalSurface.I1_C);
-			g = h;
-			return g;
+			return h;
 		}
 
 		protected override Complex HPrime(Complex z)
@@ -315,37 +312,37 @@ namespace SchwarzPDsurface
 
 		protected override ComplexVector3D GetCenter()
 		{
-			var z = new ComplexVector3D(HelperArray[0, 0]);
+			var center = new ComplexVector3D(HelperArray[0, 0]);
 			// Midpoint of the first and last helper points in the first row.
-			z = (z + HelperArray[0, Vcount - 1]) * 0.5;
-			return z;
+			center = (center + HelperArray[0, Vcount - 1]) * 0.5;
+			return center;
 		}
 
 		public void computePeriodData()
 		{
-			ComplexVector3D z;
+			ComplexVector3D rimPoint;
 			if (flag0)
 			{
 				// Samples the boundary row at the middle of each angle third. Example: Vcount = 30
 				// gives columns 25, 15 and 5.
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
-				xWidth = z.x;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
-				zWidth = z.z;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
-				yWidth = z.y;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
+				xWidth = rimPoint.x;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
+				zWidth = rimPoint.z;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
+				yWidth = rimPoint.y;
 				// flag0 uses real parts, so the cell centre lies at minus twice each half-width.
 				centerRE = new Vector3D(-2.0 * xWidth.re, -2.0 * yWidth.re, -2.0 * zWidth.re);
 				centerRE_ = new Vector3D(2.0 * xWidth.re, 2.0 * yWidth.re, 2.0 * zWidth.re);
 			}
 			if (flag05)
 			{
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
-				zWidth = z.z;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
-				yWidth = z.y;
-				z = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
-				xWidth = z.x;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount * 5 / 6.0)]));
+				zWidth = rimPoint.z;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 2.0)]));
+				yWidth = rimPoint.y;
+				rimPoint = new ComplexVector3D(HelperToMinimal(HelperArray[Ucount - 1, (int)Math.Floor(Vcount / 6.0)]));
+				xWidth = rimPoint.x;
 				// flag05 builds its centre from imaginary parts, which is the conjugate surface.
 				centerIM = new Vector3D(2.0 * xWidth.im, 2.0 * yWidth.im, 2.0 * zWidth.im);
 			}

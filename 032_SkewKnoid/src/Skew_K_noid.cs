@@ -41,10 +41,10 @@ namespace Skew_K_noid
         public override void Update()
         {
             // Point counts become patch counts: n grid points span n - 1 patches.
-            int uIndex = (int)Ucount.GetValueAsDouble() - 1;
-            int vIndex = (int)Vcount.GetValueAsDouble() - 1;
+            int uPatchCount = (int)Ucount.GetValueAsDouble() - 1;
+            int vPatchCount = (int)Vcount.GetValueAsDouble() - 1;
 
-            MS = new Skew_K_noid_Minimal(uIndex, vIndex);
+            MS = new Skew_K_noid_Minimal(uPatchCount, vPatchCount);
 
             MS.Umin = Umin.GetValueAsDouble();
             MS.aa = AA.GetValueAsDouble();
@@ -223,12 +223,12 @@ namespace Skew_K_noid
 
         protected override ComplexVector3D GetCenter()
         {
-            ComplexVector3D big = new ComplexVector3D(HelperArray[Ucount - 1, j0]);
-            big += ComplexVectorOneStepIntegrator(DomainGrid(Umax, Vmin + j0 * dv), del);
+            ComplexVector3D center = new ComplexVector3D(HelperArray[Ucount - 1, j0]);
+            center += ComplexVectorOneStepIntegrator(DomainGrid(Umax, Vmin + j0 * dv), del);
             // Z is taken from row Ucount-1, column 0 rather than from column j0, so only X and Y
             // come from the j0 step.
-            big.z = new Complex(HelperArray[Ucount - 1, 0].z);
-            return big;
+            center.z = new Complex(HelperArray[Ucount - 1, 0].z);
+            return center;
         }
 
         protected override Vector3D SurfacePoint(double u, double v)

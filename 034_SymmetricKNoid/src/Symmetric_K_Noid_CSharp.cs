@@ -36,10 +36,10 @@ namespace Symmetric_K_Noid
 		{
 			// UCount and VCount are point counts, so one is subtracted to get patch counts; UCount
 			// 21 gives 20 patches.
-			int U = (int)this.Ucount.GetValueAsDouble()-1;
-			int V = (int)this.Vcount.GetValueAsDouble()-1;
+			int uPatchCount = (int)this.Ucount.GetValueAsDouble()-1;
+			int vPatchCount = (int)this.Vcount.GetValueAsDouble()-1;
 			
-			this.MS = new Symmetric_K_Noid_Minimal(U, V);
+			this.MS = new Symmetric_K_Noid_Minimal(uPatchCount, vPatchCount);
 			this.MS.Umin = this.Umin.GetValueAsDouble();
 			this.MS.Umax = this.Umax.GetValueAsDouble();
 			
@@ -116,7 +116,7 @@ namespace Symmetric_K_Noid
 		{
 			Complex R, Q, Z;
 			// R = e^u(cos v + i sin v) is mapped to (1-R)/(1+R).
-			double b = global::System.Math.Exp(u);
+			double b = Math.Exp(u);
 			R = new Complex( b*Math.Cos(v),b*Math.Sin(v) );
 			Z = new Complex( -R.re+1.0, -R.im );
 			Q = new Complex( R.re+1.0, R.im );

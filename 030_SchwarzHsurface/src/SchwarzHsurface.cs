@@ -33,9 +33,9 @@ namespace SchwarzHsurface
 		{
 			// Ucount and Vcount are reduced by one before being passed to the base as patch
 			// counts.
-			int uplus1 = ((int)Ucount.GetValueAsDouble()) - 1;
-			int vplus1 = ((int)Vcount.GetValueAsDouble()) - 1;
-			MS = new SchwarzHsurface_Minimal(uplus1, vplus1);
+			int uPatchCount = ((int)Ucount.GetValueAsDouble()) - 1;
+			int vPatchCount = ((int)Vcount.GetValueAsDouble()) - 1;
+			MS = new SchwarzHsurface_Minimal(uPatchCount, vPatchCount);
 			MS.Copies = (int)Copies.GetValueAsDouble();
 			MS.aa = AA.GetValueAsDouble();
 			MS.AFP= AFP.GetValueAsDouble();
@@ -202,26 +202,23 @@ namespace SchwarzHsurface
 
 		public static double paramRescaleEnd(double x)
 		{
-			double y = Math.Sin(Math.PI*0.5*x);
-			return y;
+			return Math.Sin(Math.PI*0.5*x);
 		}
 
 		public static double paramRescaleStart(double x)
 		{
-			double y = 1.0 - Math.Cos(Math.PI * 0.5 * x);
-			return y;
+			return 1.0 - Math.Cos(Math.PI * 0.5 * x);
 		}
 
 		public static double paramRescaleBoth(double x)
 		{
-			double y = (1.0 - Math.Cos(Math.PI * 0.5 * x))/2.0;
-			return y;
+			return (1.0 - Math.Cos(Math.PI * 0.5 * x))/2.0;
 		}
 
 		protected override Complex DomainGrid(double u, double v)
 		{
 			double epsilon = 0.5 / 1024;
-			double MM = 0.0; double r = 0.0;
+			double argz = 0.0; double r = 0.0;
 			// The radius runs from 0 to gbranch over the first two thirds of u, then from gbranch
 			// to 1 over the last third. This puts the branch circle at u = 2/3 on the grid. With
 			// the default Umax, r stops just short of 1.
@@ -229,17 +226,16 @@ namespace SchwarzHsurface
 			else if (u <= 1.0) r = gbranch + (1.0 - gbranch) * paramRescaleStart(3.0 * u - 2.0);
 			// paramRescaleBoth(v) maps v in [0,2] onto [0,1]. For example, v = 1 gives 0.5 and an
 			// angle of pi/3, so the patch covers one 120-degree sector.
-			MM = 2.0 * Math.PI / 3.0 * paramRescaleBoth(v);
+			argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(v);
 			// Next to the branch circle, the angles at the two v ends are pulled halfway toward v
 			// = epsilon or v = 2 - epsilon. That keeps grid points off the branch points at angle
 			// 0 and 2*pi/3.
 			if (Math.Abs(u - 2.0 / 3.0) < epsilon)
 			{
-				if (v <= 2.0 * epsilon) MM = 2.0 * Math.PI / 3.0 * paramRescaleBoth(epsilon - (epsilon - v) / 2.0);
-				else if ((2.0 - v) <= 2.0 * epsilon) MM = 2.0 * Math.PI / 3.0 * paramRescaleBoth(2.0 - epsilon + (epsilon - (2.0 - v)) / 2.0);
+				if (v <= 2.0 * epsilon) argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(epsilon - (epsilon - v) / 2.0);
+				else if ((2.0 - v) <= 2.0 * epsilon) argz = 2.0 * Math.PI / 3.0 * paramRescaleBoth(2.0 - epsilon + (epsilon - (2.0 - v)) / 2.0);
 			}
-			Complex gg = new Complex(r * Math.Cos(MM), r * Math.Sin(MM));
-			return gg;
+			return new Complex(r * Math.Cos(argz), r * Math.Sin(argz));
 		}
 
 		protected override Complex Gauss(Complex z)
@@ -287,7 +283,7 @@ namespace SchwarzHsurface
 			Complex ee = new Complex(dd * Math.Cos(5.0 * Math.PI / 12.0), dd * Math.Sin(5.0 * Math.PI / 12.0));
 			Vector3D v1;
 			ComplexVector3D helpcentre = new ComplexVector3D(HelperToMinimal(HelperArray[0, 0]));
-			ComplexVector3D helpfar = new ComplexVector3D(HelperToMinimal(HelperArray[0, (int)Math.Floor((double)Vcount/2.0)]));
+			ComplexVector3D helpfar = new ComplexVector3D(HelperToMinimal(HelperArray[0, (int)Math.Floor(Vcount/2.0)]));
 			ComplexVector3D delta = helpfar - helpcentre;
 			delta *= ee;
 			delta += helpcentre;
