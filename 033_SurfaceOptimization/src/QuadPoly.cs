@@ -82,11 +82,11 @@ namespace SurfaceOptimization
         /// </summary>
         public double Unplanarity()
         {
-            var p1Quad = new TwoPointsLine(_p1, _p3);
-            var p2Quad = new TwoPointsLine(_p2, _p4);
+            var diagonal1 = new TwoPointsLine(_p1, _p3);
+            var diagonal2 = new TwoPointsLine(_p2, _p4);
 
-            Point3 closestPoint1 = p1Quad.ClosestPoint(p2Quad);
-            Point3 closestPoint2 = p2Quad.ClosestPoint(p1Quad);
+            Point3 closestPoint1 = diagonal1.ClosestPoint(diagonal2);
+            Point3 closestPoint2 = diagonal2.ClosestPoint(diagonal1);
 
             if(closestPoint1 != null && closestPoint2 != null)
             {
