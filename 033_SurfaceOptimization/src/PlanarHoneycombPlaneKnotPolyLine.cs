@@ -531,15 +531,15 @@ namespace SurfaceOptimization
             // dir is the direction of the intersection line. Normals parallel to within 1e-6 (the
             // sine of their angle) count as parallel, since 1 - c² below then nearly vanishes.
             Point3 dir = (Point3.Cross(A.Normal, B.Normal)).Normalize();
-            double analogy = Point3.Dot(A.Normal, B.Normal);
+            double cosine = Point3.Dot(A.Normal, B.Normal);
             if (Point3.AreParallel(A.Normal, B.Normal))
             {
                 return null;
             }
             // This writes the line point as a·nA + b·nB and solves nA·p = hA and nB·p = hB for a
             // and b. With unit normals and c = nA·nB, a = (hA − hB·c)/(1−c²).
-            double new_h_a = ((A.H - (B.H * analogy)) / (1 - (analogy * analogy)));
-            double new_h_b = ((B.H - (A.H * analogy)) / (1 - (analogy * analogy)));
+            double new_h_a = ((A.H - (B.H * cosine)) / (1 - (cosine * cosine)));
+            double new_h_b = ((B.H - (A.H * cosine)) / (1 - (cosine * cosine)));
             Point3 vec1 = new_h_a * A.Normal;
             Point3 vec2 = new_h_b * B.Normal;
             return new Line((vec1 + vec2), dir);

@@ -13,15 +13,15 @@ namespace SurfaceOptimization
         /// </summary>
         public static Point3 Line_and_Plane(Point3 pointOnLine, Point3 directionOfLine, Point3 pointOnPlane, Point3 planeNormal)
         {
-            Point3 diff = directionOfLine.Normalize();
+            Point3 direction = directionOfLine.Normalize();
 
-            double dice = Point3.Dot(diff, planeNormal);
-            if (dice == 0)
+            double denominator = Point3.Dot(direction, planeNormal);
+            if (denominator == 0)
                 return null;
 
-            double nom = Point3.Dot(pointOnPlane - pointOnLine, planeNormal);
+            double numerator = Point3.Dot(pointOnPlane - pointOnLine, planeNormal);
 
-            return ( (nom / dice)*diff+ pointOnLine);
+            return ( (numerator / denominator)*direction+ pointOnLine);
         }
 
 
@@ -35,16 +35,16 @@ namespace SurfaceOptimization
 
             // Equals 1 - cos² of the angle between the normals, and is zero when the normals are
             // parallel.
-            double dice = 1- n1_n2 * n1_n2;
+            double denominator = 1- n1_n2 * n1_n2;
 
-            if (dice == 0)
+            if (denominator == 0)
                 return null;
 
             double x1 = Point3.Dot(normalOfPlane1, pointOnPlane1);
             double x2 = Point3.Dot(normalOfPlane2, pointOnPlane2);
 
-            double f1 = (x1 - (x2 * n1_n2)) / dice;
-            double f2 = (x2 - (x1 * n1_n2)) / dice;
+            double f1 = (x1 - (x2 * n1_n2)) / denominator;
+            double f2 = (x2 - (x1 * n1_n2)) / denominator;
 
 
             return new Point3[]
