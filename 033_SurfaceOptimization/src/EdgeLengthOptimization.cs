@@ -154,7 +154,7 @@ namespace SurfaceOptimization
 
         void CollectPolyLinesInSurf2D()
         {
-            int edgeIndex = 0;
+            int knotIndex = 0;
             //For U direction
             for (int i = 0; i < _surf2D.USize; i++)
             {
@@ -162,23 +162,23 @@ namespace SurfaceOptimization
                 for (int j = 0; j < _surf2D.VSize; j++)
                 {
                     // Knot index in row-major order: with USize 4, point (i 1, j 2) gets index 9.
-                    edgeIndex = j * _surf2D.USize + i;
-                    Knot knotOnPolyLine = new Knot(edgeIndex, _surf2D.GetVertPos(i, j));
-                    knots[edgeIndex] = knotOnPolyLine;
+                    knotIndex = j * _surf2D.USize + i;
+                    Knot knotOnPolyLine = new Knot(knotIndex, _surf2D.GetVertPos(i, j));
+                    knots[knotIndex] = knotOnPolyLine;
                     polyLine.AddPoint(knotOnPolyLine);
                 }
                 polyLine.UpdateLenght();
                 polyLines.Add(polyLine);
             }
-            edgeIndex = 0;
+            knotIndex = 0;
             //for V direction
             for (int j = 0; j < _surf2D.VSize; j++)
             {
                 PolyLine polyLine = new PolyLine();
                 for (int i = 0; i < _surf2D.USize; i++)
                 {
-                    edgeIndex = j * _surf2D.USize + i;
-                    Knot knotOnPolyLine = new Knot(edgeIndex, _surf2D.GetVertPos(i, j));
+                    knotIndex = j * _surf2D.USize + i;
+                    Knot knotOnPolyLine = new Knot(knotIndex, _surf2D.GetVertPos(i, j));
                     // V-direction polylines make new knots that are not stored in knots, so their
                     // moves are not applied through the knots array.
                     polyLine.AddPoint(knotOnPolyLine);
