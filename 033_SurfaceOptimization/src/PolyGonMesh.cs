@@ -410,13 +410,13 @@ namespace SurfaceOptimization
             if (ret.Count == 0)
             {
                 //Direct
-                int[] vertSetA = getEdgesUsingVert(vertIndex);
+                int[] edgeSetA = getEdgesUsingVert(vertIndex);
                 // This needs at least one neighbour; an isolated vertex fails here.
-                List<int> vertSetB = getVertsUsingEdge(vertSetA).Except(vertIndex);
+                List<int> vertSetB = getVertsUsingEdge(edgeSetA).Except(vertIndex);
                 int current = vertSetB[0];
                 //Indirect
-                int[] vertSetC = getFacesUsingVert(current);
-                List<int> vertSetD = getVertsUsingFace(vertSetC);
+                int[] faceSetC = getFacesUsingVert(current);
+                List<int> vertSetD = getVertsUsingFace(faceSetC);
                 //Remaining
                 IEnumerable<int> remainingIndices = vertSetB.Except(vertSetD);
                 List<int> vertSetE = vertSetB.Intersect(vertSetD).Except(current);
@@ -432,8 +432,8 @@ namespace SurfaceOptimization
 
         public List<int> GetAdjacentVerts(int vertIndex)
         {
-            int[] vertSetA = getEdgesUsingVert(vertIndex);
-            List<int> vertSetB = getVertsUsingEdge(vertSetA).Except(vertIndex);
+            int[] edgeSetA = getEdgesUsingVert(vertIndex);
+            List<int> vertSetB = getVertsUsingEdge(edgeSetA).Except(vertIndex);
             return vertSetB;
         }
 
@@ -852,15 +852,15 @@ namespace SurfaceOptimization
             foreach (int faceV in faceVerts)
             {
                 candidateVert = GetVertPos(faceV);
-                int[] border = getFacesUsingVert(faceV);
-                List<Point3> intersectLines = GetFaceNormal(border).ToList();
+                int[] vertFaces = getFacesUsingVert(faceV);
+                List<Point3> normals = GetFaceNormal(vertFaces).ToList();
 
                 //Single list of non parallel(non-convenient) normals
-                List<Point3> nonParallelNormals = new List<Point3>() { intersectLines[0] };
-                intersectLines.RemoveAt(0);
-                while (intersectLines.Count > 0)
+                List<Point3> nonParallelNormals = new List<Point3>() { normals[0] };
+                normals.RemoveAt(0);
+                while (normals.Count > 0)
                 {
-                    Point3 normal = intersectLines[0];
+                    Point3 normal = normals[0];
                     bool isParallel = false;
                     int index2 = 0;
                     while (!isParallel && index2 < nonParallelNormals.Count)
@@ -872,7 +872,7 @@ namespace SurfaceOptimization
                     {
                         nonParallelNormals.Add(normal);
                     }
-                    intersectLines.RemoveAt(0);
+                    normals.RemoveAt(0);
                 }
                 //Generate offset planes , cut planes , and everything to find nicely sampled(ready to use) face normal at edge
                 if (nonParallelNormals.Count == 1)
@@ -1715,10 +1715,10 @@ namespace SurfaceOptimization
             int[] faces = getFacesUsingEdge(edgeIndex);
             List<int> faceVerts = getVertsUsingFace(faces);
             List<int> edgeVerts = getVertsUsingEdge(edges);
-            List<int> intersection = edgeVerts.Except(faceVerts).ToList();
-            if (intersection.Count > 0)
+            List<int> oppositeVerts = edgeVerts.Except(faceVerts).ToList();
+            if (oppositeVerts.Count > 0)
             {
-                return intersection[0];
+                return oppositeVerts[0];
             }
             else
             {
@@ -1755,8 +1755,8 @@ namespace SurfaceOptimization
             int[] lastFaces = getFacesUsingVert(lastIndex);
             int[] currentFaces = getFacesUsingVert(currentIndex);
             List<int> Intersection = lastFaces.Intersect(currentFaces);
-            List<int> nextFaces = getVertsUsingFace(Intersection);
-            List<int> nextVert = getVertsUsingEdge(vertEdges).Except(nextFaces).ToList();
+            List<int> sharedFaceVerts = getVertsUsingFace(Intersection);
+            List<int> nextVert = getVertsUsingEdge(vertEdges).Except(sharedFaceVerts).ToList();
             if (nextVert.Count == 1)
             {
                 return nextVert[0];
