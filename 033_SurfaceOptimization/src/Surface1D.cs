@@ -350,9 +350,9 @@ namespace SurfaceOptimization
         {
             int safe = GetSafeIndex(index, numVerts);
             int U_EdgeIndex = _poly.getEdgesUsingVert(safe)[0];
-            Point3 unit = _poly.GetVertPos(safe);
+            Point3 vertPos = _poly.GetVertPos(safe);
             // The far end of the U edge is the vertex on that edge other than this one.
-            int otherIndex = IEnumExtension.Except((IEnumerable<int>)_poly.getVertsUsingEdge(U_EdgeIndex), safe)[0];
+            int otherIndex = IEnumExtension.Except(_poly.getVertsUsingEdge(U_EdgeIndex), safe)[0];
             Point3 Next = _poly.GetVertPos(otherIndex);
             int oppVert = _poly.GetOppositeVertexInEdge(safe, 0);
             // A negative opposite vertex means there is no neighbour on the other side, as at a
@@ -363,25 +363,25 @@ namespace SurfaceOptimization
                 // The distance between the midpoints of the two edges on either side equals half
                 // the distance from Next to OppPos; e.g. neighbours 2 units on each side in a
                 // straight line give 2.
-                return Point3.Distance(0.5f * (unit + Next), 0.5f * (unit + OppPos));
+                return Point3.Distance(0.5f * (vertPos + Next), 0.5f * (vertPos + OppPos));
             }
-            return Point3.Distance(unit, Next);
+            return Point3.Distance(vertPos, Next);
         }
 
         public double GetVertVLength(float index, float count, float u, float v, float w)
         {
             int safe = GetSafeIndex(index, numVerts);
             int V_EdgeIndex = _poly.getEdgesUsingVert(safe)[1];
-            Point3 unit = _poly.GetVertPos(safe);
-            int otherIndex = IEnumExtension.Except((IEnumerable<int>)_poly.getVertsUsingEdge(V_EdgeIndex), safe)[0];
+            Point3 vertPos = _poly.GetVertPos(safe);
+            int otherIndex = IEnumExtension.Except(_poly.getVertsUsingEdge(V_EdgeIndex), safe)[0];
             Point3 Next = _poly.GetVertPos(otherIndex);
             int oppVert = _poly.GetOppositeVertexInEdge(safe, 1);
             if (oppVert >= 0)
             {
                 Point3 OppPos = _poly.GetVertPos(oppVert);
-                return Point3.Distance(0.5f * (unit + Next), 0.5f * (unit + OppPos));
+                return Point3.Distance(0.5f * (vertPos + Next), 0.5f * (vertPos + OppPos));
             }
-            return Point3.Distance(unit , Next);
+            return Point3.Distance(vertPos , Next);
         }
 
         /// <summary>
