@@ -288,7 +288,6 @@ namespace SurfaceOptimization
                 int petalsnum = petals.Count;
                 Plane P0 = new Plane(_tri.GetVertPos(i), _tri.GetVertNormal(i));
                 int firstVert = -1;
-                int tmpVert = -1;
                 List<int> tmpVerts = new List<int>();
 
                 // create the first triangle 
@@ -300,23 +299,23 @@ namespace SurfaceOptimization
                 for (int j = 0; (j < (petalsnum - 1)); j = (j + 1))
                 {
                     Point3 pos = HexagonCorner(P0, petals[j], petals[(j + 1)]);
-                    this.SetHexagonVertex(j, pos, ref tmpVerts, ref tmpVert);
+                    this.SetHexagonVertex(j, pos, ref tmpVerts, ref firstVert);
                 }
 
                 // closing the hexagon
                 if ((petalsnum == 6) )
                 {                   
                     Point3 pos = HexagonCorner(P0, petals[5], petals[0]);
-                    this.SetHexagonVertex(5, pos, ref tmpVerts, ref tmpVert);
+                    this.SetHexagonVertex(5, pos, ref tmpVerts, ref firstVert);
                     
                     // After the sixth corner, tmpVerts holds centre and last corner. Adding the
                     // first corner closes the last triangle of the fan.
-                    tmpVerts.AddIfUnique(tmpVert);                   
+                    tmpVerts.AddIfUnique(firstVert);                   
                     SetFace(tmpVerts);
                 }
                 else
                 {
-                    if (tmpVert != -1) this.AddCornerVertex(i,petals[0], P0, ind_center, tmpVert);
+                    if (firstVert != -1) this.AddCornerVertex(i,petals[0], P0, ind_center, firstVert);
                     // The second cap uses the last corner still held in tmpVerts and goes back to
                     // the centre.
                     this.AddCornerVertex(i, petals[(petalsnum - 1)], P0, tmpVerts[(tmpVerts.Count - 1)], ind_center);
