@@ -201,8 +201,8 @@ namespace SurfaceOptimization
         private double ComputeTotalError(PolyGonMesh obj)
         {
             double sum = 0; //error
-            double err2 = 0; //fairness
-            double err3 = 0; //distance
+            double fairnessError = 0; //fairness
+            double distanceError = 0; //distance
             // Reset so the scan records this mesh's worst face; the strict comparison keeps the
             // first index on ties.
             _maximumError = 0;
@@ -224,10 +224,10 @@ namespace SurfaceOptimization
             }
             for (var i = 0; i < obj.numVerts; i++)
             {
-                err3 += _dist[i]*_dist[i];
-                err2 += (obj.GetFairness(i) - _fairness[i]).GetValue();
+                distanceError += _dist[i]*_dist[i];
+                fairnessError += (obj.GetFairness(i) - _fairness[i]).GetValue();
             }
-            return sum*_penaltyParam + err3*_Wdist + err2*_Wfair;
+            return sum*_penaltyParam + distanceError*_Wdist + fairnessError*_Wfair;
         }
 
         /// <summary>
@@ -238,8 +238,8 @@ namespace SurfaceOptimization
         private double ComputeTotalError(Surface2D obj)
         {
             double sum = 0; //error
-            double err2 = 0; //fairness
-            double err3 = 0; //distance
+            double fairnessError = 0; //fairness
+            double distanceError = 0; //distance
             _maximumError = 0;
             double val;
             {
@@ -263,12 +263,12 @@ namespace SurfaceOptimization
                             }
                             sum += val;
                         }
-                        err3 += _dist[ind]*_dist[ind];
-                        err2 += (obj.GetFairness(i, j) - _fairness[ind]).GetValue();
+                        distanceError += _dist[ind]*_dist[ind];
+                        fairnessError += (obj.GetFairness(i, j) - _fairness[ind]).GetValue();
                     }
                 }
             }
-            return sum*_penaltyParam + err3*_Wdist + err2*_Wfair;
+            return sum*_penaltyParam + distanceError*_Wdist + fairnessError*_Wfair;
         }
 
         /// <summary>
