@@ -1512,11 +1512,11 @@ namespace SurfaceOptimization
                 ddU = vplus.pos + vminus.pos - (2.0f * vert0.pos);
             }
 
-            Vertex w = GetPreviousVertInV(vert0);
-            Vertex z = GetNextVertInV(vert0);
-            if (w != null && z != null)
+            Vertex wminus = GetPreviousVertInV(vert0);
+            Vertex wplus = GetNextVertInV(vert0);
+            if (wminus != null && wplus != null)
             {
-                ddV = w.pos + z.pos - (2.0f * vert0.pos);
+                ddV = wminus.pos + wplus.pos - (2.0f * vert0.pos);
             }
 
             return new VertexFairness(ddU, ddV);
@@ -1653,11 +1653,11 @@ namespace SurfaceOptimization
             double ratio1 = _warpUFunc(ratioU, USize);
             double ratio2 = _warpVFunc(ratioV, VSize);
 
-            int index3 = GetVertex((int)(Math.Floor(ratio1)), (int)(Math.Floor(ratio2))).Index;
-            int index4 = GetVertex((int)(Math.Ceiling(ratio1)), (int)(Math.Ceiling(ratio2))).Index;
+            int floorIndex = GetVertex((int)(Math.Floor(ratio1)), (int)(Math.Floor(ratio2))).Index;
+            int ceilingIndex = GetVertex((int)(Math.Ceiling(ratio1)), (int)(Math.Ceiling(ratio2))).Index;
 
-            int[] faces1 = _poly.getFacesUsingVert(index3);
-            int[] faces2 = _poly.getFacesUsingVert(index4);
+            int[] faces1 = _poly.getFacesUsingVert(floorIndex);
+            int[] faces2 = _poly.getFacesUsingVert(ceilingIndex);
             List<int> commonIndices = faces1.Intersect(faces2).ToList();
 
             if (commonIndices.Count == 1)
