@@ -1407,8 +1407,7 @@ namespace SurfaceOptimization
                 {
                     foreach (int i in vertArray)
                     {
-                        int ii = i;
-                        ShiftedList.Add(new Vertex(ii, Counter, Counter2, GetVertPos(ii), GetVertNormal(ii)));
+                        ShiftedList.Add(new Vertex(i, Counter, Counter2, GetVertPos(i), GetVertNormal(i)));
                         Counter2++;
                     }
                     // The first real line sets the row length. A line of a different length only
