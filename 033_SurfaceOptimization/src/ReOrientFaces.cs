@@ -82,10 +82,9 @@ namespace SurfaceOptimization
                 _output.SetFace(faceIndex, inEdge, outVert, turn, GetNextVertIndex(turn, faceSize));
                 _output.SetPoint(inVert, _input.GetVertPos(inVert));
 
-                var temp = _input.getEdgesUsingVert(outVert);
                 // The next edge is the other edge of this face touching outVert, which keeps the
                 // walk going round the face.
-                var outEdge = temp.Intersect(_input.getEdgesUsingFace(faceIndex)).Except(inEdge)[0];
+                var outEdge = _input.getEdgesUsingVert(outVert).Intersect(_input.getEdgesUsingFace(faceIndex)).Except(inEdge)[0];
                 //Making up next generation
                 if (f == 2 && faceSize > 3)
                 {
@@ -221,8 +220,8 @@ namespace SurfaceOptimization
                     // The start vertex is the first end of the chosen edge, so which end is first
                     // decides the orientation given to the whole connected region.
                     var startVert = _input.edgeList[startEdge].Elements2[0];
-                    int mm, nn;
-                    MakeNewGen(startFace, startEdge, startVert, out mm, out nn, 0);
+                    int outgoingEdge, outgoingVert;
+                    MakeNewGen(startFace, startEdge, startVert, out outgoingEdge, out outgoingVert, 0);
                     _faces.Add(startFace);
                     UpdateGeneration();
                 }
