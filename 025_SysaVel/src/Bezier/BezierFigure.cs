@@ -1265,25 +1265,25 @@ namespace SysaVel.Bezier
 
             Pen p = Pens.LightGray;
 
-            double a = 0;
-            double b = 0;
-            double d = 0;
-            double c = 0;
+            double top = 0;
+            double bottom = 0;
+            double right = 0;
+            double left = 0;
 
-            // The world coordinates at the top-left corner give the left X (c) and the top Y (a).
-            // The bottom-right corner gives the right X (d) and the bottom Y (b).
-            PointInfo points = TransferPoint(0, 0);
-            c = points.X;
-            a = points.Y;
+            // The world coordinates at the top-left corner give the left X and the top Y. The
+            // bottom-right corner gives the right X and the bottom Y.
+            PointInfo topLeft = TransferPoint(0, 0);
+            left = topLeft.X;
+            top = topLeft.Y;
 
-            PointInfo point = TransferPoint(Width, Height);
-            d = point.X;
-            b = point.Y;
+            PointInfo bottomRight = TransferPoint(Width, Height);
+            right = bottomRight.X;
+            bottom = bottomRight.Y;
 
 
-            AdaptiveGrid grid = new AdaptiveGrid(b, a, 5, 25);
+            AdaptiveGrid horizontalGrid = new AdaptiveGrid(bottom, top, 5, 25);
             GridLines.HorizontalLines = new List<Tuple<int, double>>();
-            foreach (double item in grid.Lines)
+            foreach (double item in horizontalGrid.Lines)
             {
 
                 Point P = TransferPoint(0, item);
@@ -1295,10 +1295,10 @@ namespace SysaVel.Bezier
 
 
 
-            AdaptiveGrid gridY = new AdaptiveGrid(c, d, 5, 25);
+            AdaptiveGrid verticalGrid = new AdaptiveGrid(left, right, 5, 25);
 
             GridLines.VerticalLines = new List<Tuple<int, double>>();
-            foreach (double item in gridY.Lines)
+            foreach (double item in verticalGrid.Lines)
             {
 
                 Point P = TransferPoint(item, 0);
