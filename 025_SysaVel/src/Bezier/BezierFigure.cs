@@ -383,7 +383,7 @@ namespace SysaVel.Bezier
                             IsBezier[focusedIndex] = true;
                             IsCorner[focusedIndex] = false;
                             double x = 0;
-                            double y2 = 0;
+                            double incomingX = 0;
                             double y = 0;
                             if (focusedIndex == 0)
                             {
@@ -391,23 +391,23 @@ namespace SysaVel.Bezier
                             }
                             else if (focusedIndex == PointsOnCurve.Length - 1)
                             {
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
                             }
                             else
                             {
                                 x = 0.5 * (InComingVectors[focusedIndex + 1].X + PointsOnCurve[focusedIndex + 1].X -
                                                  PointsOnCurve[focusedIndex].X);
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
 
 
                             }
                             // Order matters for a smooth point. ChangeOutgoingVector runs last and
                             // mirrors onto the incoming handle, so for the interior points this
-                            // item is offered for, both handles end up as ±x, and y2 is
+                            // item is offered for, both handles end up as ±x, and incomingX is
                             // overwritten.
-                            ChangeIncomingVector(focusedIndex, y2, y);
+                            ChangeIncomingVector(focusedIndex, incomingX, y);
                             ChangeOutgoingVector(focusedIndex, x, y);
                             Invalidate();
                             PointTypeChanged?.Invoke(this, new PointChangedEventArgs(focusedIndex));
@@ -434,7 +434,7 @@ namespace SysaVel.Bezier
                             IsBezier[focusedIndex] = true;
                             IsCorner[focusedIndex] = true;
                             double x = 0;
-                            double y2 = 0;
+                            double incomingX = 0;
                             double y = 0;
                             if (focusedIndex == 0)
                             {
@@ -442,19 +442,19 @@ namespace SysaVel.Bezier
                             }
                             else if (focusedIndex == PointsOnCurve.Length - 1)
                             {
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
                             }
                             else
                             {
                                 x = 0.5 * (InComingVectors[focusedIndex + 1].X + PointsOnCurve[focusedIndex + 1].X -
                                                  PointsOnCurve[focusedIndex].X);
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
 
 
                             }
-                            ChangeIncomingVector(focusedIndex, y2, y);
+                            ChangeIncomingVector(focusedIndex, incomingX, y);
                             ChangeOutgoingVector(focusedIndex, x, y);
                             Invalidate();
                             PointTypeChanged?.Invoke(this, new PointChangedEventArgs(focusedIndex));
