@@ -327,7 +327,7 @@ namespace SysaVel.Bezier
         }
         private void BezierControl_MouseClick(object sender, MouseEventArgs e)
         {
-            var P2 = TransferPoint(e.X, e.Y);
+            var pointer = TransferPoint(e.X, e.Y);
             if (e.Button == MouseButtons.Right && Cursor != Cursors.No)
             {
                 if (_focusedIndex == -1 && !_adjacentPoint.IsEmpty)
@@ -349,7 +349,7 @@ namespace SysaVel.Bezier
             if (_focusedIndex == -1)
             {
                 _selectedIndex = -1;
-                PointDeSelected?.Invoke(P2.X, P2.Y);
+                PointDeSelected?.Invoke(pointer.X, pointer.Y);
                 Invalidate();
                 return;
             }
@@ -535,9 +535,9 @@ namespace SysaVel.Bezier
         /// </summary>
         private Point FindNearestPointOnCurve(Point p)
         {
-            var p2 = TransferPoint(p);
-            var y = _graph.Eval(p2.X);
-            var point = TransferPoint(p2.X, y);
+            var world = TransferPoint(p);
+            var y = _graph.Eval(world.X);
+            var point = TransferPoint(world.X, y);
             if (Math.Abs(p.Y - point.Y) < 3)
             {
                 return point;
@@ -548,7 +548,7 @@ namespace SysaVel.Bezier
 
         private void AddPoint(MouseEventArgs e)
         {
-            var p2 = TransferPoint(e.Location);
+            var newPoint = TransferPoint(e.Location);
             _adjacentPoint = FindNearestPointOnCurve(e.Location);
 
             if (!_adjacentPoint.IsEmpty)
@@ -556,32 +556,32 @@ namespace SysaVel.Bezier
                 // Before inserting, neighbour handles that reach past the click are cut back to
                 // half the gap. For example, previous point at X 0.2 with outgoing X 0.3 (tip 0.5)
                 // and a click at 0.4 gives outgoing X 0.1 (tip 0.3).
-                var prevIndex = PointsOnCurve.ToList().FindIndex(item => item.X > p2.X) - 1;
+                var prevIndex = PointsOnCurve.ToList().FindIndex(item => item.X > newPoint.X) - 1;
                 var outGoingNear = OutGoingVectors[prevIndex].X + PointsOnCurve[prevIndex].X;
 
-                var nextIndex = PointsOnCurve.ToList().FindIndex(item => item.X > p2.X);
+                var nextIndex = PointsOnCurve.ToList().FindIndex(item => item.X > newPoint.X);
                 var incomingNear = InComingVectors[nextIndex].X + PointsOnCurve[nextIndex].X;
-                if (p2.X < outGoingNear)
+                if (newPoint.X < outGoingNear)
                 {
-                    ChangeOutgoingVector(prevIndex, (p2.X - PointsOnCurve[prevIndex].X) / 2, OutGoingVectors[prevIndex].Y);
+                    ChangeOutgoingVector(prevIndex, (newPoint.X - PointsOnCurve[prevIndex].X) / 2, OutGoingVectors[prevIndex].Y);
                 }
-                if (p2.X > incomingNear)
+                if (newPoint.X > incomingNear)
                 {
-                    ChangeIncomingVector(nextIndex, (p2.X - PointsOnCurve[nextIndex].X) / 2, InComingVectors[nextIndex].Y);
+                    ChangeIncomingVector(nextIndex, (newPoint.X - PointsOnCurve[nextIndex].X) / 2, InComingVectors[nextIndex].Y);
                 }
             }
 
             var list = PointsOnCurve.ToList();
             // Inserting before the first point with a greater X keeps the arrays sorted by X,
             // which the neighbour checks everywhere rely on.
-            var index = list.FindIndex(item => item.X > p2.X);
-            list.Insert(index, p2);
+            var index = list.FindIndex(item => item.X > newPoint.X);
+            list.Insert(index, newPoint);
             PointsOnCurve = list.ToArray();
 
 
 
-            double diffa = (PointsOnCurve[index + 1].X - p2.X) / 2;
-            double diff = (p2.X - PointsOnCurve[index - 1].X) / 2;
+            double diffa = (PointsOnCurve[index + 1].X - newPoint.X) / 2;
+            double diff = (newPoint.X - PointsOnCurve[index - 1].X) / 2;
             // New handles are half the smaller gap, capped at 0.05, with a fixed slope of ±0.02.
             // For example, neighbours at 0.2 and 0.3 with a click at 0.28 give outgoing (0.01,
             // 0.02) and incoming (-0.01, -0.02).
@@ -670,8 +670,8 @@ namespace SysaVel.Bezier
         }
         private void BezierControl_MouseMove(object sender, MouseEventArgs e)
         {
-            var p3 = TransferPoint(e.Location);
-            PointerPosition?.Invoke(p3.X, p3.Y);
+            var pointer = TransferPoint(e.Location);
+            PointerPosition?.Invoke(pointer.X, pointer.Y);
             if (Zoom && _zooming)
             {
                 _endZoom = e.Location;
@@ -723,8 +723,8 @@ namespace SysaVel.Bezier
                     // the pointer. _lastPan is then advanced, so each step is incremental.
                     if (_isPaning)
                     {
-                        var LastPtoint = TransferPoint(_lastPan);
-                        Pan(LastPtoint.X- p3.X, LastPtoint.Y - p3.Y);
+                        var lastPoint = TransferPoint(_lastPan);
+                        Pan(lastPoint.X- pointer.X, lastPoint.Y - pointer.Y);
                         _lastPan = e.Location;
                     }
                 }
@@ -742,20 +742,20 @@ namespace SysaVel.Bezier
                 }
                 if (_selectionType == SelectionType.OnCurve)
                 {
-                    double diffX = p3.X - PointsOnCurve[_toDragIndex].X;
-                    double diffY = p3.Y - PointsOnCurve[_toDragIndex].Y;
-                    PointsOnCurve[_toDragIndex].Y = p3.Y;
+                    double diffX = pointer.X - PointsOnCurve[_toDragIndex].X;
+                    double diffY = pointer.Y - PointsOnCurve[_toDragIndex].Y;
+                    PointsOnCurve[_toDragIndex].Y = pointer.Y;
                     // Y always follows the pointer. X moves only for interior points, and only
                     // while this point's handle tips stay between its neighbours and the point
                     // stays between the neighbours' handle tips.
                     if (_toDragIndex != 0 && _toDragIndex != (NumberOfPoints - 1))
                     {
 
-                        if ((p3.X + OutGoingVectors[_toDragIndex].X - PointsOnCurve[_toDragIndex + 1].X < 0) && (p3.X + InComingVectors[_toDragIndex].X> PointsOnCurve[_toDragIndex - 1].X))
+                        if ((pointer.X + OutGoingVectors[_toDragIndex].X - PointsOnCurve[_toDragIndex + 1].X < 0) && (pointer.X + InComingVectors[_toDragIndex].X> PointsOnCurve[_toDragIndex - 1].X))
                         {
-                            if ((p3.X -PointsOnCurve[_toDragIndex + 1].X - InComingVectors[_toDragIndex + 1].X < 0) && ((p3.X) > PointsOnCurve[_toDragIndex - 1].X + OutGoingVectors[_toDragIndex - 1].X))
+                            if ((pointer.X -PointsOnCurve[_toDragIndex + 1].X - InComingVectors[_toDragIndex + 1].X < 0) && ((pointer.X) > PointsOnCurve[_toDragIndex - 1].X + OutGoingVectors[_toDragIndex - 1].X))
                             {
-                                PointsOnCurve[_toDragIndex].X = p3.X;
+                                PointsOnCurve[_toDragIndex].X = pointer.X;
                             }
                         }
                     }
@@ -767,19 +767,19 @@ namespace SysaVel.Bezier
                     // newPoint2 is the pointer mirrored through the point, which is where a smooth
                     // point's outgoing tip would land. It must stay left of the next point. If any
                     // bound fails, only the handle's Y follows the pointer.
-                    var diff = p3 - PointsOnCurve[_toDragIndex];
+                    var diff = pointer - PointsOnCurve[_toDragIndex];
                     var newPoint = -diff;
                     var newPoint2 = newPoint + PointsOnCurve[_toDragIndex];
                     bool state = true;
                     if (_toDragIndex < NumberOfPoints - 1)
                         state = newPoint2.X < PointsOnCurve[_toDragIndex + 1].X;
-                    if (( p3.X - PointsOnCurve[_toDragIndex].X < 0) && ((p3.X) > PointsOnCurve[_toDragIndex - 1].X) && state)
+                    if (( pointer.X - PointsOnCurve[_toDragIndex].X < 0) && ((pointer.X) > PointsOnCurve[_toDragIndex - 1].X) && state)
                     {
-                        InComingVectors[_toDragIndex] = p3 - PointsOnCurve[_toDragIndex];
+                        InComingVectors[_toDragIndex] = pointer - PointsOnCurve[_toDragIndex];
                     }
                     else
                     {
-                        InComingVectors[_toDragIndex].Y = (p3.Y - PointsOnCurve[_toDragIndex].Y);
+                        InComingVectors[_toDragIndex].Y = (pointer.Y - PointsOnCurve[_toDragIndex].Y);
                     }
 
                     if (IsBezier[_toDragIndex] && !IsCorner[_toDragIndex])
@@ -796,19 +796,19 @@ namespace SysaVel.Bezier
                     // This mirrors the incoming case. The reflected tip must stay right of the
                     // previous point, and the handle tip must stay between the point and the next
                     // point, or else only Y changes.
-                    var diff = p3 - PointsOnCurve[_toDragIndex];
+                    var diff = pointer - PointsOnCurve[_toDragIndex];
                     var newPoint = -diff;
                     var newPoint2 = newPoint + PointsOnCurve[_toDragIndex];
                     bool state = true;
                     if (_toDragIndex > 0)
                         state = newPoint2.X > PointsOnCurve[_toDragIndex - 1].X;
-                    if ((p3.X - PointsOnCurve[_toDragIndex].X > 0) && ((p3.X) < PointsOnCurve[_toDragIndex + 1].X) && state)
+                    if ((pointer.X - PointsOnCurve[_toDragIndex].X > 0) && ((pointer.X) < PointsOnCurve[_toDragIndex + 1].X) && state)
                     {
-                        OutGoingVectors[_toDragIndex] = p3 - PointsOnCurve[_toDragIndex];
+                        OutGoingVectors[_toDragIndex] = pointer - PointsOnCurve[_toDragIndex];
                     }
                     else
                     {
-                        OutGoingVectors[_toDragIndex].Y = (p3.Y - PointsOnCurve[_toDragIndex].Y);
+                        OutGoingVectors[_toDragIndex].Y = (pointer.Y - PointsOnCurve[_toDragIndex].Y);
                     }
                     if (IsBezier[_toDragIndex] && !IsCorner[_toDragIndex])
                     {
