@@ -764,16 +764,16 @@ namespace SysaVel.Bezier
                 if (_selectionType == SelectionType.Incoming)
                 {
 
-                    // newPoint2 is the pointer mirrored through the point, which is where a smooth
+                    // mirroredTip is the pointer mirrored through the point, which is where a smooth
                     // point's outgoing tip would land. It must stay left of the next point. If any
                     // bound fails, only the handle's Y follows the pointer.
                     var diff = pointer - PointsOnCurve[_toDragIndex];
-                    var newPoint = -diff;
-                    var newPoint2 = newPoint + PointsOnCurve[_toDragIndex];
-                    bool state = true;
+                    var mirroredHandle = -diff;
+                    var mirroredTip = mirroredHandle + PointsOnCurve[_toDragIndex];
+                    bool mirroredTipFits = true;
                     if (_toDragIndex < NumberOfPoints - 1)
-                        state = newPoint2.X < PointsOnCurve[_toDragIndex + 1].X;
-                    if (( pointer.X - PointsOnCurve[_toDragIndex].X < 0) && ((pointer.X) > PointsOnCurve[_toDragIndex - 1].X) && state)
+                        mirroredTipFits = mirroredTip.X < PointsOnCurve[_toDragIndex + 1].X;
+                    if (( pointer.X - PointsOnCurve[_toDragIndex].X < 0) && ((pointer.X) > PointsOnCurve[_toDragIndex - 1].X) && mirroredTipFits)
                     {
                         InComingVectors[_toDragIndex] = pointer - PointsOnCurve[_toDragIndex];
                     }
@@ -797,12 +797,12 @@ namespace SysaVel.Bezier
                     // previous point, and the handle tip must stay between the point and the next
                     // point, or else only Y changes.
                     var diff = pointer - PointsOnCurve[_toDragIndex];
-                    var newPoint = -diff;
-                    var newPoint2 = newPoint + PointsOnCurve[_toDragIndex];
-                    bool state = true;
+                    var mirroredHandle = -diff;
+                    var mirroredTip = mirroredHandle + PointsOnCurve[_toDragIndex];
+                    bool mirroredTipFits = true;
                     if (_toDragIndex > 0)
-                        state = newPoint2.X > PointsOnCurve[_toDragIndex - 1].X;
-                    if ((pointer.X - PointsOnCurve[_toDragIndex].X > 0) && ((pointer.X) < PointsOnCurve[_toDragIndex + 1].X) && state)
+                        mirroredTipFits = mirroredTip.X > PointsOnCurve[_toDragIndex - 1].X;
+                    if ((pointer.X - PointsOnCurve[_toDragIndex].X > 0) && ((pointer.X) < PointsOnCurve[_toDragIndex + 1].X) && mirroredTipFits)
                     {
                         OutGoingVectors[_toDragIndex] = pointer - PointsOnCurve[_toDragIndex];
                     }
