@@ -742,8 +742,6 @@ namespace SysaVel.Bezier
                 }
                 if (_selectionType == SelectionType.OnCurve)
                 {
-                    double diffX = pointer.X - PointsOnCurve[_toDragIndex].X;
-                    double diffY = pointer.Y - PointsOnCurve[_toDragIndex].Y;
                     PointsOnCurve[_toDragIndex].Y = pointer.Y;
                     // Y always follows the pointer. X moves only for interior points, and only
                     // while this point's handle tips stay between its neighbours and the point
