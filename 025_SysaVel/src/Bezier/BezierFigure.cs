@@ -580,12 +580,12 @@ namespace SysaVel.Bezier
 
 
 
-            double diffa = (PointsOnCurve[index + 1].X - newPoint.X) / 2;
-            double diff = (newPoint.X - PointsOnCurve[index - 1].X) / 2;
+            double halfGapAfter = (PointsOnCurve[index + 1].X - newPoint.X) / 2;
+            double halfGapBefore = (newPoint.X - PointsOnCurve[index - 1].X) / 2;
             // New handles are half the smaller gap, capped at 0.05, with a fixed slope of ±0.02.
             // For example, neighbours at 0.2 and 0.3 with a click at 0.28 give outgoing (0.01,
             // 0.02) and incoming (-0.01, -0.02).
-            var mindiff = Math.Min(diff, diffa);
+            var mindiff = Math.Min(halfGapBefore, halfGapAfter);
             var listout = OutGoingVectors.ToList();
             listout.Insert(index, new PointInfo(Math.Min(mindiff, 0.05), 0.02));
             OutGoingVectors = listout.ToArray();
