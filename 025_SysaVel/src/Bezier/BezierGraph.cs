@@ -302,11 +302,10 @@ namespace SysaVel.Bezier
 
                 // A vertical line at x. Its intersection with the segment gives the curve's Y at
                 // that x.
-                PointInfo p04 = new PointInfo(x, 0);
-                PointInfo p14 = new PointInfo(x, 1);
+                PointInfo lineStart = new PointInfo(x, 0);
+                PointInfo lineEnd = new PointInfo(x, 1);
 
-                PointInfo Pointans = curve.Intersect(p04, p14);
-                return Pointans.Y;
+                return curve.Intersect(lineStart, lineEnd).Y;
             }
         }
 
