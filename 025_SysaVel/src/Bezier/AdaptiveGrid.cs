@@ -61,19 +61,19 @@ namespace SysaVel.Bezier
             double deltaMultiple = 5;
             double deltaDivider = 2;
 
-            bool mFlag = false;     // used to test for getting into an infinite loop
-            bool dFlag = false;
-            bool tempmFlag = false;
-            bool tempdFlag = false;
+            bool flagMax = false;     // used to test for getting into an infinite loop
+            bool flagMin = false;
+            bool lastFlagMax = false;
+            bool lastFlagMin = false;
 
             double prevDelta = delta;
 
-            checkForDelta(ref delta, ref dFlag, ref mFlag);
-            tempdFlag = dFlag; tempmFlag = mFlag;
-            while (tempmFlag == mFlag && tempdFlag == dFlag)
+            checkForDelta(ref delta, ref flagMin, ref flagMax);
+            lastFlagMin = flagMin; lastFlagMax = flagMax;
+            while (lastFlagMax == flagMax && lastFlagMin == flagMin)
             {
                 prevDelta = delta;
-                if (dFlag && !mFlag)
+                if (flagMin && !flagMax)
                 {
                     delta *= deltaMultiple;
                 }
@@ -81,12 +81,12 @@ namespace SysaVel.Bezier
                 {
                     delta /= deltaDivider;
                 }
-                tempdFlag = dFlag; tempmFlag = mFlag;
-                checkForDelta(ref delta, ref dFlag, ref mFlag);
+                lastFlagMin = flagMin; lastFlagMax = flagMax;
+                checkForDelta(ref delta, ref flagMin, ref flagMax);
                 swap(ref deltaMultiple, ref deltaDivider);
             }
 
-            if (mFlag)
+            if (flagMax)
             {
                 return delta;
             }
