@@ -57,7 +57,7 @@ namespace SysaVel.Bezier
         /// </summary>
         private double Delta()
         {
-            double delta = 1.0f;
+            double delta = 1.0;
             double deltaMultiple = 5;
             double deltaDivider = 2;
 
