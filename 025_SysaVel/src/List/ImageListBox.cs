@@ -33,14 +33,14 @@ namespace SysaVel.List
                 {
                     // A focused row is filled one pixel shorter: with a height of 64 and a margin
                     // of 2, that is 65 px instead of 66.
-                    var tabRect = new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, ItemHeight + ItemMargin - 1);
+                    var rowRect = new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, ItemHeight + ItemMargin - 1);
 
-                    e.Graphics.FillRectangle(Brushes.Blue, tabRect);
+                    e.Graphics.FillRectangle(Brushes.Blue, rowRect);
                 }
                 else
                 {
-                    var tabRect = new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, ItemHeight + ItemMargin);
-                    e.Graphics.FillRectangle(Brushes.LightGray, tabRect);
+                    var rowRect = new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, ItemHeight + ItemMargin);
+                    e.Graphics.FillRectangle(Brushes.LightGray, rowRect);
                 }
                 if (File.Exists(item.ImageSource))
                 {
