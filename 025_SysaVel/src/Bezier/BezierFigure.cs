@@ -1118,16 +1118,14 @@ namespace SysaVel.Bezier
             double theY = 0;
 
 
-            var _x = (double)x / (double)Width;
+            var rateX = (double)x / Width;
 
 
-            var _y = (double)y / (double)Height;
+            var rateY = (double)y / Height;
 
             double diffX = _x1 - _x0;
             double diffY = _y1 - _y0;
 
-            var rateX = _x;
-            var rateY = _y;
 
 
 
