@@ -327,7 +327,7 @@ namespace SysaVel.Bezier
         }
         private void BezierControl_MouseClick(object sender, MouseEventArgs e)
         {
-            var P2 = TransferPoint(e.X, e.Y);
+            var pointer = TransferPoint(e.X, e.Y);
             if (e.Button == MouseButtons.Right && Cursor != Cursors.No)
             {
                 if (_focusedIndex == -1 && !_adjacentPoint.IsEmpty)
@@ -349,7 +349,7 @@ namespace SysaVel.Bezier
             if (_focusedIndex == -1)
             {
                 _selectedIndex = -1;
-                PointDeSelected?.Invoke(P2.X, P2.Y);
+                PointDeSelected?.Invoke(pointer.X, pointer.Y);
                 Invalidate();
                 return;
             }
@@ -383,7 +383,7 @@ namespace SysaVel.Bezier
                             IsBezier[focusedIndex] = true;
                             IsCorner[focusedIndex] = false;
                             double x = 0;
-                            double y2 = 0;
+                            double incomingX = 0;
                             double y = 0;
                             if (focusedIndex == 0)
                             {
@@ -391,23 +391,23 @@ namespace SysaVel.Bezier
                             }
                             else if (focusedIndex == PointsOnCurve.Length - 1)
                             {
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
                             }
                             else
                             {
                                 x = 0.5 * (InComingVectors[focusedIndex + 1].X + PointsOnCurve[focusedIndex + 1].X -
                                                  PointsOnCurve[focusedIndex].X);
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
 
 
                             }
                             // Order matters for a smooth point. ChangeOutgoingVector runs last and
                             // mirrors onto the incoming handle, so for the interior points this
-                            // item is offered for, both handles end up as ±x, and y2 is
+                            // item is offered for, both handles end up as ±x, and incomingX is
                             // overwritten.
-                            ChangeIncomingVector(focusedIndex, y2, y);
+                            ChangeIncomingVector(focusedIndex, incomingX, y);
                             ChangeOutgoingVector(focusedIndex, x, y);
                             Invalidate();
                             PointTypeChanged?.Invoke(this, new PointChangedEventArgs(focusedIndex));
@@ -434,7 +434,7 @@ namespace SysaVel.Bezier
                             IsBezier[focusedIndex] = true;
                             IsCorner[focusedIndex] = true;
                             double x = 0;
-                            double y2 = 0;
+                            double incomingX = 0;
                             double y = 0;
                             if (focusedIndex == 0)
                             {
@@ -442,19 +442,19 @@ namespace SysaVel.Bezier
                             }
                             else if (focusedIndex == PointsOnCurve.Length - 1)
                             {
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
                             }
                             else
                             {
                                 x = 0.5 * (InComingVectors[focusedIndex + 1].X + PointsOnCurve[focusedIndex + 1].X -
                                                  PointsOnCurve[focusedIndex].X);
-                                y2 = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
+                                incomingX = -0.5 * (PointsOnCurve[focusedIndex].X - PointsOnCurve[focusedIndex - 1].X -
                                                    OutGoingVectors[focusedIndex - 1].X);
 
 
                             }
-                            ChangeIncomingVector(focusedIndex, y2, y);
+                            ChangeIncomingVector(focusedIndex, incomingX, y);
                             ChangeOutgoingVector(focusedIndex, x, y);
                             Invalidate();
                             PointTypeChanged?.Invoke(this, new PointChangedEventArgs(focusedIndex));
@@ -535,9 +535,9 @@ namespace SysaVel.Bezier
         /// </summary>
         private Point FindNearestPointOnCurve(Point p)
         {
-            var p2 = TransferPoint(p);
-            var y = _graph.Eval(p2.X);
-            var point = TransferPoint(p2.X, y);
+            var world = TransferPoint(p);
+            var y = _graph.Eval(world.X);
+            var point = TransferPoint(world.X, y);
             if (Math.Abs(p.Y - point.Y) < 3)
             {
                 return point;
@@ -548,7 +548,7 @@ namespace SysaVel.Bezier
 
         private void AddPoint(MouseEventArgs e)
         {
-            var p2 = TransferPoint(e.Location);
+            var newPoint = TransferPoint(e.Location);
             _adjacentPoint = FindNearestPointOnCurve(e.Location);
 
             if (!_adjacentPoint.IsEmpty)
@@ -556,36 +556,36 @@ namespace SysaVel.Bezier
                 // Before inserting, neighbour handles that reach past the click are cut back to
                 // half the gap. For example, previous point at X 0.2 with outgoing X 0.3 (tip 0.5)
                 // and a click at 0.4 gives outgoing X 0.1 (tip 0.3).
-                var prevIndex = PointsOnCurve.ToList().FindIndex(item => item.X > p2.X) - 1;
+                var prevIndex = PointsOnCurve.ToList().FindIndex(item => item.X > newPoint.X) - 1;
                 var outGoingNear = OutGoingVectors[prevIndex].X + PointsOnCurve[prevIndex].X;
 
-                var nextIndex = PointsOnCurve.ToList().FindIndex(item => item.X > p2.X);
+                var nextIndex = PointsOnCurve.ToList().FindIndex(item => item.X > newPoint.X);
                 var incomingNear = InComingVectors[nextIndex].X + PointsOnCurve[nextIndex].X;
-                if (p2.X < outGoingNear)
+                if (newPoint.X < outGoingNear)
                 {
-                    ChangeOutgoingVector(prevIndex, (p2.X - PointsOnCurve[prevIndex].X) / 2, OutGoingVectors[prevIndex].Y);
+                    ChangeOutgoingVector(prevIndex, (newPoint.X - PointsOnCurve[prevIndex].X) / 2, OutGoingVectors[prevIndex].Y);
                 }
-                if (p2.X > incomingNear)
+                if (newPoint.X > incomingNear)
                 {
-                    ChangeIncomingVector(nextIndex, (p2.X - PointsOnCurve[nextIndex].X) / 2, InComingVectors[nextIndex].Y);
+                    ChangeIncomingVector(nextIndex, (newPoint.X - PointsOnCurve[nextIndex].X) / 2, InComingVectors[nextIndex].Y);
                 }
             }
 
             var list = PointsOnCurve.ToList();
             // Inserting before the first point with a greater X keeps the arrays sorted by X,
             // which the neighbour checks everywhere rely on.
-            var index = list.FindIndex(item => item.X > p2.X);
-            list.Insert(index, p2);
+            var index = list.FindIndex(item => item.X > newPoint.X);
+            list.Insert(index, newPoint);
             PointsOnCurve = list.ToArray();
 
 
 
-            double diffa = (PointsOnCurve[index + 1].X - p2.X) / 2;
-            double diff = (p2.X - PointsOnCurve[index - 1].X) / 2;
+            double halfGapAfter = (PointsOnCurve[index + 1].X - newPoint.X) / 2;
+            double halfGapBefore = (newPoint.X - PointsOnCurve[index - 1].X) / 2;
             // New handles are half the smaller gap, capped at 0.05, with a fixed slope of ±0.02.
             // For example, neighbours at 0.2 and 0.3 with a click at 0.28 give outgoing (0.01,
             // 0.02) and incoming (-0.01, -0.02).
-            var mindiff = Math.Min(diff, diffa);
+            var mindiff = Math.Min(halfGapBefore, halfGapAfter);
             var listout = OutGoingVectors.ToList();
             listout.Insert(index, new PointInfo(Math.Min(mindiff, 0.05), 0.02));
             OutGoingVectors = listout.ToArray();
@@ -670,8 +670,8 @@ namespace SysaVel.Bezier
         }
         private void BezierControl_MouseMove(object sender, MouseEventArgs e)
         {
-            var p3 = TransferPoint(e.Location);
-            PointerPosition?.Invoke(p3.X, p3.Y);
+            var pointer = TransferPoint(e.Location);
+            PointerPosition?.Invoke(pointer.X, pointer.Y);
             if (Zoom && _zooming)
             {
                 _endZoom = e.Location;
@@ -723,8 +723,8 @@ namespace SysaVel.Bezier
                     // the pointer. _lastPan is then advanced, so each step is incremental.
                     if (_isPaning)
                     {
-                        var LastPtoint = TransferPoint(_lastPan);
-                        Pan(LastPtoint.X- p3.X, LastPtoint.Y - p3.Y);
+                        var lastPoint = TransferPoint(_lastPan);
+                        Pan(lastPoint.X- pointer.X, lastPoint.Y - pointer.Y);
                         _lastPan = e.Location;
                     }
                 }
@@ -742,20 +742,18 @@ namespace SysaVel.Bezier
                 }
                 if (_selectionType == SelectionType.OnCurve)
                 {
-                    double diffX = p3.X - PointsOnCurve[_toDragIndex].X;
-                    double diffY = p3.Y - PointsOnCurve[_toDragIndex].Y;
-                    PointsOnCurve[_toDragIndex].Y = p3.Y;
+                    PointsOnCurve[_toDragIndex].Y = pointer.Y;
                     // Y always follows the pointer. X moves only for interior points, and only
                     // while this point's handle tips stay between its neighbours and the point
                     // stays between the neighbours' handle tips.
                     if (_toDragIndex != 0 && _toDragIndex != (NumberOfPoints - 1))
                     {
 
-                        if ((p3.X + OutGoingVectors[_toDragIndex].X - PointsOnCurve[_toDragIndex + 1].X < 0) && (p3.X + InComingVectors[_toDragIndex].X> PointsOnCurve[_toDragIndex - 1].X))
+                        if ((pointer.X + OutGoingVectors[_toDragIndex].X - PointsOnCurve[_toDragIndex + 1].X < 0) && (pointer.X + InComingVectors[_toDragIndex].X> PointsOnCurve[_toDragIndex - 1].X))
                         {
-                            if ((p3.X -PointsOnCurve[_toDragIndex + 1].X - InComingVectors[_toDragIndex + 1].X < 0) && ((p3.X) > PointsOnCurve[_toDragIndex - 1].X + OutGoingVectors[_toDragIndex - 1].X))
+                            if ((pointer.X -PointsOnCurve[_toDragIndex + 1].X - InComingVectors[_toDragIndex + 1].X < 0) && ((pointer.X) > PointsOnCurve[_toDragIndex - 1].X + OutGoingVectors[_toDragIndex - 1].X))
                             {
-                                PointsOnCurve[_toDragIndex].X = p3.X;
+                                PointsOnCurve[_toDragIndex].X = pointer.X;
                             }
                         }
                     }
@@ -764,22 +762,22 @@ namespace SysaVel.Bezier
                 if (_selectionType == SelectionType.Incoming)
                 {
 
-                    // newPoint2 is the pointer mirrored through the point, which is where a smooth
+                    // mirroredTip is the pointer mirrored through the point, which is where a smooth
                     // point's outgoing tip would land. It must stay left of the next point. If any
                     // bound fails, only the handle's Y follows the pointer.
-                    var diff = p3 - PointsOnCurve[_toDragIndex];
-                    var newPoint = -diff;
-                    var newPoint2 = newPoint + PointsOnCurve[_toDragIndex];
-                    bool state = true;
+                    var diff = pointer - PointsOnCurve[_toDragIndex];
+                    var mirroredHandle = -diff;
+                    var mirroredTip = mirroredHandle + PointsOnCurve[_toDragIndex];
+                    bool mirroredTipFits = true;
                     if (_toDragIndex < NumberOfPoints - 1)
-                        state = newPoint2.X < PointsOnCurve[_toDragIndex + 1].X;
-                    if (( p3.X - PointsOnCurve[_toDragIndex].X < 0) && ((p3.X) > PointsOnCurve[_toDragIndex - 1].X) && state)
+                        mirroredTipFits = mirroredTip.X < PointsOnCurve[_toDragIndex + 1].X;
+                    if (( pointer.X - PointsOnCurve[_toDragIndex].X < 0) && ((pointer.X) > PointsOnCurve[_toDragIndex - 1].X) && mirroredTipFits)
                     {
-                        InComingVectors[_toDragIndex] = p3 - PointsOnCurve[_toDragIndex];
+                        InComingVectors[_toDragIndex] = pointer - PointsOnCurve[_toDragIndex];
                     }
                     else
                     {
-                        InComingVectors[_toDragIndex].Y = (p3.Y - PointsOnCurve[_toDragIndex].Y);
+                        InComingVectors[_toDragIndex].Y = (pointer.Y - PointsOnCurve[_toDragIndex].Y);
                     }
 
                     if (IsBezier[_toDragIndex] && !IsCorner[_toDragIndex])
@@ -796,19 +794,19 @@ namespace SysaVel.Bezier
                     // This mirrors the incoming case. The reflected tip must stay right of the
                     // previous point, and the handle tip must stay between the point and the next
                     // point, or else only Y changes.
-                    var diff = p3 - PointsOnCurve[_toDragIndex];
-                    var newPoint = -diff;
-                    var newPoint2 = newPoint + PointsOnCurve[_toDragIndex];
-                    bool state = true;
+                    var diff = pointer - PointsOnCurve[_toDragIndex];
+                    var mirroredHandle = -diff;
+                    var mirroredTip = mirroredHandle + PointsOnCurve[_toDragIndex];
+                    bool mirroredTipFits = true;
                     if (_toDragIndex > 0)
-                        state = newPoint2.X > PointsOnCurve[_toDragIndex - 1].X;
-                    if ((p3.X - PointsOnCurve[_toDragIndex].X > 0) && ((p3.X) < PointsOnCurve[_toDragIndex + 1].X) && state)
+                        mirroredTipFits = mirroredTip.X > PointsOnCurve[_toDragIndex - 1].X;
+                    if ((pointer.X - PointsOnCurve[_toDragIndex].X > 0) && ((pointer.X) < PointsOnCurve[_toDragIndex + 1].X) && mirroredTipFits)
                     {
-                        OutGoingVectors[_toDragIndex] = p3 - PointsOnCurve[_toDragIndex];
+                        OutGoingVectors[_toDragIndex] = pointer - PointsOnCurve[_toDragIndex];
                     }
                     else
                     {
-                        OutGoingVectors[_toDragIndex].Y = (p3.Y - PointsOnCurve[_toDragIndex].Y);
+                        OutGoingVectors[_toDragIndex].Y = (pointer.Y - PointsOnCurve[_toDragIndex].Y);
                     }
                     if (IsBezier[_toDragIndex] && !IsCorner[_toDragIndex])
                     {
@@ -1120,16 +1118,14 @@ namespace SysaVel.Bezier
             double theY = 0;
 
 
-            var _x = (double)x / (double)Width;
+            var rateX = (double)x / Width;
 
 
-            var _y = (double)y / (double)Height;
+            var rateY = (double)y / Height;
 
             double diffX = _x1 - _x0;
             double diffY = _y1 - _y0;
 
-            var rateX = _x;
-            var rateY = _y;
 
 
 
@@ -1265,25 +1261,25 @@ namespace SysaVel.Bezier
 
             Pen p = Pens.LightGray;
 
-            double a = 0;
-            double b = 0;
-            double d = 0;
-            double c = 0;
+            double top = 0;
+            double bottom = 0;
+            double right = 0;
+            double left = 0;
 
-            // The world coordinates at the top-left corner give the left X (c) and the top Y (a).
-            // The bottom-right corner gives the right X (d) and the bottom Y (b).
-            PointInfo points = TransferPoint(0, 0);
-            c = points.X;
-            a = points.Y;
+            // The world coordinates at the top-left corner give the left X and the top Y. The
+            // bottom-right corner gives the right X and the bottom Y.
+            PointInfo topLeft = TransferPoint(0, 0);
+            left = topLeft.X;
+            top = topLeft.Y;
 
-            PointInfo point = TransferPoint(Width, Height);
-            d = point.X;
-            b = point.Y;
+            PointInfo bottomRight = TransferPoint(Width, Height);
+            right = bottomRight.X;
+            bottom = bottomRight.Y;
 
 
-            AdaptiveGrid grid = new AdaptiveGrid(b, a, 5, 25);
+            AdaptiveGrid horizontalGrid = new AdaptiveGrid(bottom, top, 5, 25);
             GridLines.HorizontalLines = new List<Tuple<int, double>>();
-            foreach (double item in grid.Lines)
+            foreach (double item in horizontalGrid.Lines)
             {
 
                 Point P = TransferPoint(0, item);
@@ -1295,10 +1291,10 @@ namespace SysaVel.Bezier
 
 
 
-            AdaptiveGrid gridY = new AdaptiveGrid(c, d, 5, 25);
+            AdaptiveGrid verticalGrid = new AdaptiveGrid(left, right, 5, 25);
 
             GridLines.VerticalLines = new List<Tuple<int, double>>();
-            foreach (double item in gridY.Lines)
+            foreach (double item in verticalGrid.Lines)
             {
 
                 Point P = TransferPoint(item, 0);
