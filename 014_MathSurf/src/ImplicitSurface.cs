@@ -152,9 +152,9 @@ namespace MathSurf
             inc = new Vector3D(5, 5, 5);
 		}
 
-        public void Set(string tr, double val)
+        public void Set(string name, double val)
         {
-            switch(tr)
+            switch(name)
             {
                 case "XMin":
                     this.XMin = val;
