@@ -443,7 +443,7 @@ namespace MathSurf
             bool ed2 = this.edge_code(v1, v2);
             bool ed3 = this.edge_code(v2, v0);
 
-            int p = adaptive_subdivides;
+            int depth = adaptive_subdivides;
             // A triangle is emitted as is when all three edges are flat, or once the depth counter
             // passes maximum_subdivision.
             if (ed && ed2 && ed3	    || 			// don't allow triangle subdivision
@@ -456,22 +456,22 @@ namespace MathSurf
             }
             else
             {
-                // Each level splits the triangle into four. p restores the depth before each
+                // Each level splits the triangle into four. depth is put back before each
                 // sibling, so every child starts at the same level rather than the level its
                 // previous sibling reached.
                 adaptive_subdivides++;
-                p = adaptive_subdivides;
+                depth = adaptive_subdivides;
 
                 implicit_point mid0 = this.midpoint(ed, v0, v1);
                 implicit_point mid1 = this.midpoint(ed2, v1, v2);
                 implicit_point mid2 = this.midpoint(ed3, v2, v0);
 
                 this.tri_adapt(v0, mid0, mid2);
-                adaptive_subdivides = p;
+                adaptive_subdivides = depth;
                 this.tri_adapt(v1, mid1, mid0);
-                adaptive_subdivides = p;
+                adaptive_subdivides = depth;
                 this.tri_adapt(v2, mid2, mid1);
-                adaptive_subdivides = p;
+                adaptive_subdivides = depth;
                 this.tri_adapt(mid0, mid1, mid2);
             }
         }
