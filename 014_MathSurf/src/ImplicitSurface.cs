@@ -653,8 +653,8 @@ namespace MathSurf
                         // pos*(max-min)/inc is taken component by component. With min=-2, max=2,
                         // inc=5, index 3 maps to -2 + 3*4/5 = 0.4.
                         Vector3D node = min + pos*(max - min) / inc;
-                        implicit_point temp = new implicit_point(node, parameters, boxIndex);
-                        boxNodes.Add(temp);
+                        implicit_point boxNode = new implicit_point(node, parameters, boxIndex);
+                        boxNodes.Add(boxNode);
                         if (x > 0 && y > 0 && z > 0)
                         {
                             int j = boxIndex;
@@ -669,16 +669,16 @@ namespace MathSurf
                             int IJK = I - (int)inc.z - 1;
                             int IJKj = IJK - 1;
 
-                            // t equals t2 only when all eight corner values share a sign (or are
-                            // zero), so a cell is split into tetrahedra only when f changes sign
-                            // somewhere across it.
-                            double t = Math.Abs(boxNodes[IJKj].d + boxNodes[IJK].d + boxNodes[IJ].d + boxNodes[I].d + boxNodes[KJ].d + boxNodes[K].d + boxNodes[J].d + boxNodes[j].d);
-                            double t2 = Math.Abs(boxNodes[IJKj].d) + Math.Abs(boxNodes[IJK].d) + Math.Abs(boxNodes[IJ].d) + Math.Abs(boxNodes[I].d) + Math.Abs(boxNodes[KJ].d) + Math.Abs(boxNodes[K].d) + Math.Abs(boxNodes[J].d) + Math.Abs(boxNodes[j].d);
-                            if (t != t2)
+                            // absOfSum equals sumOfAbs only when all eight corner values share a
+                            // sign (or are zero), so a cell is split into tetrahedra only when f
+                            // changes sign somewhere across it.
+                            double absOfSum = Math.Abs(boxNodes[IJKj].d + boxNodes[IJK].d + boxNodes[IJ].d + boxNodes[I].d + boxNodes[KJ].d + boxNodes[K].d + boxNodes[J].d + boxNodes[j].d);
+                            double sumOfAbs = Math.Abs(boxNodes[IJKj].d) + Math.Abs(boxNodes[IJK].d) + Math.Abs(boxNodes[IJ].d) + Math.Abs(boxNodes[I].d) + Math.Abs(boxNodes[KJ].d) + Math.Abs(boxNodes[K].d) + Math.Abs(boxNodes[J].d) + Math.Abs(boxNodes[j].d);
+                            if (absOfSum != sumOfAbs)
                             {
                                 // partitionNodes receives only the far corner of each cell that
                                 // the surface crosses. The loop only ever writes to it.
-                                this.partitionNodes.Add(temp);                                
+                                this.partitionNodes.Add(boxNode);                                
                                 // The six calls cut the cube into six tetrahedra that all share
                                 // the diagonal between IJKj and j. Each call must list its corners
                                 // in this order so that the faces of neighbouring tetrahedra
