@@ -451,8 +451,7 @@ namespace MathSurf
             {
                 // Face indices are 1-based, and the triangle's vertices are packed into the x, y
                 // and z of a Vector3D.
-                Vector3D i_ = new Vector3D(v0.boxindex + 1, v1.boxindex + 1, v2.boxindex + 1);
-                face_array.Add(i_);
+                face_array.Add(new Vector3D(v0.boxindex + 1, v1.boxindex + 1, v2.boxindex + 1));
             }
             else
             {
@@ -490,8 +489,7 @@ namespace MathSurf
             }
             else
             {
-                Vector3D i_ = new Vector3D(v01.boxindex + 1, v02.boxindex + 1, v03.boxindex + 1);
-                face_array.Add(i_);
+                face_array.Add(new Vector3D(v01.boxindex + 1, v02.boxindex + 1, v03.boxindex + 1));
             }            
         }
         /// <summary>
@@ -514,10 +512,8 @@ namespace MathSurf
             else
             {
 
-                Vector3D i_ = new Vector3D(v02.boxindex + 1, v03.boxindex + 1, v13.boxindex + 1);
-                Vector3D i2 = new Vector3D(v02.boxindex + 1, v13.boxindex + 1, v12.boxindex + 1);
-                face_array.Add(i_);
-                face_array.Add(i2);
+                face_array.Add(new Vector3D(v02.boxindex + 1, v03.boxindex + 1, v13.boxindex + 1));
+                face_array.Add(new Vector3D(v02.boxindex + 1, v13.boxindex + 1, v12.boxindex + 1));
             }            
         }
         private void simplex(implicit_point v0, implicit_point v1, implicit_point v2, implicit_point v3)
