@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValrilixMath;
-using System.Reflection;
 using ValrilixCSharp;
 
 
@@ -66,8 +65,7 @@ namespace MathSurf
                 ValrilixCSharp.FunctionCreator cr = new ValrilixCSharp.FunctionCreator(functionPreTemplate + formula + functionPostTemplate);
                 if (cr.Errors.Count() == 0)
                 {
-                    MethodInfo m = cr.definition;
-                    xyz = (Func<double, double, double,double[], double>)Delegate.CreateDelegate (typeof(Func<double, double, double, double[],double>), m);
+                    xyz = (Func<double, double, double,double[], double>)Delegate.CreateDelegate (typeof(Func<double, double, double, double[],double>), cr.definition);
                 }
                 else
                     ErrorLog += cr.Errors;
