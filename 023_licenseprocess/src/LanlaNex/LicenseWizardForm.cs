@@ -36,8 +36,8 @@ namespace LanlaNex
             startTrialPage.OnDemoActivatedEvent += new StartTrialPage.DemoActivatedEventHnadler(startTrialPage_OnDemoActivatedEvent);             
             secondPage = new SecondPage(demoDaysLeft);
             loginPage = new LoginPage(demoDaysLeft, licenseInfo, productCode, client);
-            loginPage.LoginSuccessEvent += new LoginPage.LoginSuccessEventHandler(continueTrialPage_LoginSuccessEvent);
-            loginPage.LoginFailedEvent += new LoginPage.LoginFailedEventHandler(continueTrialPage_LoginFailedEvent);        
+            loginPage.LoginSuccessEvent += new LoginPage.LoginSuccessEventHandler(loginPage_LoginSuccessEvent);
+            loginPage.LoginFailedEvent += new LoginPage.LoginFailedEventHandler(loginPage_LoginFailedEvent);        
             activationPage = new ActivationPage(client, licenseInfo,productCode);
             activationPage.LicenseFailedEvent += new ActivationPage.LicenseFailedEventHandler(activationPage_LicenseFailedEvent);
             activatedPage = new ActivatedPage();
@@ -99,12 +99,12 @@ namespace LanlaNex
             OnLicenseFailedEvent();
         }
 
-        void continueTrialPage_LoginFailedEvent()
+        void loginPage_LoginFailedEvent()
         {
             OnLoginFailedEvent();
         }
 
-        void continueTrialPage_LoginSuccessEvent(LoginPage.LoginSuccesEventArgs args)
+        void loginPage_LoginSuccessEvent(LoginPage.LoginSuccesEventArgs args)
         {
             // The signed-in user from login is the only user activationPage receives here.
             activationPage.user = args.user;            
