@@ -207,11 +207,11 @@ namespace licenseprocess
                 // a network error.
                 var result = sendPostRequest(Configuration.LicensesUri);
 
-                LicenseList loginResult = JsonConvert.DeserializeObject<LicenseList>(result.responseString);
-                if (loginResult.Result == true)
+                LicenseList licenseList = JsonConvert.DeserializeObject<LicenseList>(result.responseString);
+                if (licenseList.Result == true)
                 {
                     
-                    return loginResult.Licenses;
+                    return licenseList.Licenses;
                 }
                 else
                 {
