@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValrilixMath;
-using System.Reflection;
 using ValrilixCSharp;
 
 
@@ -66,8 +65,7 @@ namespace MathSurf
                 ValrilixCSharp.FunctionCreator cr = new ValrilixCSharp.FunctionCreator(functionPreTemplate + formula + functionPostTemplate);
                 if (cr.Errors.Count() == 0)
                 {
-                    MethodInfo m = cr.definition;
-                    xyz = (Func<double, double, double,double[], double>)Delegate.CreateDelegate (typeof(Func<double, double, double, double[],double>), m);
+                    xyz = (Func<double, double, double,double[], double>)Delegate.CreateDelegate (typeof(Func<double, double, double, double[],double>), cr.definition);
                 }
                 else
                     ErrorLog += cr.Errors;
@@ -152,9 +150,9 @@ namespace MathSurf
             inc = new Vector3D(5, 5, 5);
 		}
 
-        public void Set(string tr, double val)
+        public void Set(string name, double val)
         {
-            switch(tr)
+            switch(name)
             {
                 case "XMin":
                     this.XMin = val;
@@ -443,7 +441,7 @@ namespace MathSurf
             bool ed2 = this.edge_code(v1, v2);
             bool ed3 = this.edge_code(v2, v0);
 
-            int p = adaptive_subdivides;
+            int depth = adaptive_subdivides;
             // A triangle is emitted as is when all three edges are flat, or once the depth counter
             // passes maximum_subdivision.
             if (ed && ed2 && ed3	    || 			// don't allow triangle subdivision
@@ -451,27 +449,26 @@ namespace MathSurf
             {
                 // Face indices are 1-based, and the triangle's vertices are packed into the x, y
                 // and z of a Vector3D.
-                Vector3D i_ = new Vector3D(v0.boxindex + 1, v1.boxindex + 1, v2.boxindex + 1);
-                face_array.Add(i_);
+                face_array.Add(new Vector3D(v0.boxindex + 1, v1.boxindex + 1, v2.boxindex + 1));
             }
             else
             {
-                // Each level splits the triangle into four. p restores the depth before each
+                // Each level splits the triangle into four. depth is put back before each
                 // sibling, so every child starts at the same level rather than the level its
                 // previous sibling reached.
                 adaptive_subdivides++;
-                p = adaptive_subdivides;
+                depth = adaptive_subdivides;
 
                 implicit_point mid0 = this.midpoint(ed, v0, v1);
                 implicit_point mid1 = this.midpoint(ed2, v1, v2);
                 implicit_point mid2 = this.midpoint(ed3, v2, v0);
 
                 this.tri_adapt(v0, mid0, mid2);
-                adaptive_subdivides = p;
+                adaptive_subdivides = depth;
                 this.tri_adapt(v1, mid1, mid0);
-                adaptive_subdivides = p;
+                adaptive_subdivides = depth;
                 this.tri_adapt(v2, mid2, mid1);
-                adaptive_subdivides = p;
+                adaptive_subdivides = depth;
                 this.tri_adapt(mid0, mid1, mid2);
             }
         }
@@ -490,8 +487,7 @@ namespace MathSurf
             }
             else
             {
-                Vector3D i_ = new Vector3D(v01.boxindex + 1, v02.boxindex + 1, v03.boxindex + 1);
-                face_array.Add(i_);
+                face_array.Add(new Vector3D(v01.boxindex + 1, v02.boxindex + 1, v03.boxindex + 1));
             }            
         }
         /// <summary>
@@ -514,10 +510,8 @@ namespace MathSurf
             else
             {
 
-                Vector3D i_ = new Vector3D(v02.boxindex + 1, v03.boxindex + 1, v13.boxindex + 1);
-                Vector3D i2 = new Vector3D(v02.boxindex + 1, v13.boxindex + 1, v12.boxindex + 1);
-                face_array.Add(i_);
-                face_array.Add(i2);
+                face_array.Add(new Vector3D(v02.boxindex + 1, v03.boxindex + 1, v13.boxindex + 1));
+                face_array.Add(new Vector3D(v02.boxindex + 1, v13.boxindex + 1, v12.boxindex + 1));
             }            
         }
         private void simplex(implicit_point v0, implicit_point v1, implicit_point v2, implicit_point v3)
@@ -653,8 +647,8 @@ namespace MathSurf
                         // pos*(max-min)/inc is taken component by component. With min=-2, max=2,
                         // inc=5, index 3 maps to -2 + 3*4/5 = 0.4.
                         Vector3D node = min + pos*(max - min) / inc;
-                        implicit_point temp = new implicit_point(node, parameters, boxIndex);
-                        boxNodes.Add(temp);
+                        implicit_point boxNode = new implicit_point(node, parameters, boxIndex);
+                        boxNodes.Add(boxNode);
                         if (x > 0 && y > 0 && z > 0)
                         {
                             int j = boxIndex;
@@ -669,16 +663,16 @@ namespace MathSurf
                             int IJK = I - (int)inc.z - 1;
                             int IJKj = IJK - 1;
 
-                            // t equals t2 only when all eight corner values share a sign (or are
-                            // zero), so a cell is split into tetrahedra only when f changes sign
-                            // somewhere across it.
-                            double t = Math.Abs(boxNodes[IJKj].d + boxNodes[IJK].d + boxNodes[IJ].d + boxNodes[I].d + boxNodes[KJ].d + boxNodes[K].d + boxNodes[J].d + boxNodes[j].d);
-                            double t2 = Math.Abs(boxNodes[IJKj].d) + Math.Abs(boxNodes[IJK].d) + Math.Abs(boxNodes[IJ].d) + Math.Abs(boxNodes[I].d) + Math.Abs(boxNodes[KJ].d) + Math.Abs(boxNodes[K].d) + Math.Abs(boxNodes[J].d) + Math.Abs(boxNodes[j].d);
-                            if (t != t2)
+                            // absOfSum equals sumOfAbs only when all eight corner values share a
+                            // sign (or are zero), so a cell is split into tetrahedra only when f
+                            // changes sign somewhere across it.
+                            double absOfSum = Math.Abs(boxNodes[IJKj].d + boxNodes[IJK].d + boxNodes[IJ].d + boxNodes[I].d + boxNodes[KJ].d + boxNodes[K].d + boxNodes[J].d + boxNodes[j].d);
+                            double sumOfAbs = Math.Abs(boxNodes[IJKj].d) + Math.Abs(boxNodes[IJK].d) + Math.Abs(boxNodes[IJ].d) + Math.Abs(boxNodes[I].d) + Math.Abs(boxNodes[KJ].d) + Math.Abs(boxNodes[K].d) + Math.Abs(boxNodes[J].d) + Math.Abs(boxNodes[j].d);
+                            if (absOfSum != sumOfAbs)
                             {
                                 // partitionNodes receives only the far corner of each cell that
                                 // the surface crosses. The loop only ever writes to it.
-                                this.partitionNodes.Add(temp);                                
+                                this.partitionNodes.Add(boxNode);                                
                                 // The six calls cut the cube into six tetrahedra that all share
                                 // the diagonal between IJKj and j. Each call must list its corners
                                 // in this order so that the faces of neighbouring tetrahedra
