@@ -207,11 +207,11 @@ namespace licenseprocess
                 // a network error.
                 var result = sendPostRequest(Configuration.LicensesUri);
 
-                LicenseList licenseList = JsonConvert.DeserializeObject<LicenseList>(result.responseString);
-                if (licenseList.Result == true)
+                LicenseList loginResult = JsonConvert.DeserializeObject<LicenseList>(result.responseString);
+                if (loginResult.Result == true)
                 {
                     
-                    return licenseList.Licenses;
+                    return loginResult.Licenses;
                 }
                 else
                 {
